@@ -1,0 +1,17 @@
+using Ixvanix.Exchange.Bybit.APIs;
+using Ixvanix.Models.Models.Exchanges;
+
+namespace Ixvanix.Exchange.BybitFutures.APIs
+{
+    /// <summary>
+    /// Reuses the base market-data logic and only swaps the contract category and stream endpoint.
+    /// </summary>
+    public class MarketDataApi : Bybit.APIs.MarketDataApi
+    {
+        public MarketDataApi(ExchangeBase account) : base(account) { }
+
+        protected override string Category => "linear";
+        protected override string WebSocketEndpoint => "wss://stream.bybit.com/v5/private";
+    }
+
+}

@@ -1,0 +1,7 @@
+using Ixvanix.Requests.Models;
+
+/// <summary>
+/// Marker request with no data.
+/// </summary>
+public sealed class FinalizeRequest : IFinalizeServiceRequest {
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Threading.Tasks;
+
+/// <summary>
+/// The panel owns both the item list and a filtered view over it, so searching acts on the view.
+/// </summary>
+internal interface IItemsPanel : IDisposable
+{
+    ObservableCollection<AlertViewModelBase> Items { get; }
+
+    ICollectionView View { get; }
+
+    Task RefreshAsync();
+    Task SearchAsync(string searchText);
+    Task ClearAsync();
+    Task AddAsync(AlertViewModelBase item);
+    Task RemoveAsync(AlertViewModelBase item);
+    Task SaveAsync();
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+public interface IUpdateChecker
+{
+    /// <summary>
+    /// IsNewVersionApplied reports whether applying has already been done.
+    /// </summary>
+    Task ApplyUpdateAsync();
+
+    bool IsNewVersionApplied { get; }
+}

@@ -1,0 +1,51 @@
+using Ixvanix.App.ViewModels.ChartHandlers;
+using Ixvanix.Common;
+using Ixvanix.Common.Extensions;
+using CefSharp.DevTools.Network;
+using Notifications.Wpf;
+
+using System;
+using System.Threading.Tasks;
+using static Ixvanix.App.ViewModels.ChartOptionsViewModel;
+
+namespace Ixvanix.App.Services.HttpHandlers
+{
+    class BrowserBoundObject
+    {
+
+
+        private readonly BaseChartHandler _handler;
+
+        public BrowserBoundObject(BaseChartHandler handler)
+        {
+            _handler = handler;
+        }
+
+        public BrowserBoundObject()
+        {
+            
+        }
+
+        public void OpenAddChartDialog()
+        {
+            // With the parameterless constructor there is no handler, so this request is silently
+            // ignored instead of throwing.
+            _handler?.OnOpenAddChartDialog();
+        }
+
+        public void CandleHover(string msg)
+        {
+            // The message is split on colons, and the first part is read as a timestamp.
+            var t = msg.Split(':');
+            var timestamp = Int64.TryParse(t[0], out var nts);
+        }
+
+        public async Task SaveChart(string chartId, string content)
+        {
+            // A null or empty chart identifier skips the save entirely. The content is passed on
+            // unchanged, together with the handler's dialog identifier.
+            if (!string.IsNullOrEmpty(chartId))
+                await _handler.MultiChartsRequests.UpdateContent(chartId, content, _handler.DialogId);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using Ixvanix.Models.Models;
+using Ixvanix.Requests;
+using GalaSoft.MvvmLight.Messaging;
+using EvtaRia.Common.Data;
+using EvtaRia.Common.Misc;
+
+namespace QualaFen.Views
+{
+	/// <summary>
+	/// Interaction logic for ScreenerChartsView.xaml
+	/// </summary>
+	internal sealed partial class ScreenerChartsView : UserControl
+	{
+
+		/// <summary>
+		/// The chart browser lives in the inner BrowserContainer, which gets this context by
+		/// inheritance.
+		/// </summary>
+		public ScreenerChartsView(QuickChartsDialogViewModel screenerChartsViewModel)
+		{
+			this.DataContext = screenerChartsViewModel;
+			InitializeComponent();
+		}
+	}
+}

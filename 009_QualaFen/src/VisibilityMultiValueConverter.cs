@@ -1,0 +1,25 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
+using System.Windows.Data;
+
+/// <summary>
+/// Visible only when the second value is true and the first is Visible or not a Visibility at all.
+/// </summary>
+public sealed class VisibilityMultiValueConverter : IMultiValueConverter
+{
+    public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+    {
+        var x = values.ElementAtOrDefault(0) as Visibility?;
+        // Anything that is not a bool, including a missing value, counts as false.
+        var y = values.ElementAtOrDefault(1) as bool?;
+
+        return (x == Visibility.Visible || x == null) && y == true ? Visibility.Visible : Visibility.Collapsed;
+    }
+
+    public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
+}

@@ -1,0 +1,38 @@
+using System.Net.Security;
+using Ixvanix.Common;
+using Ixvanix.Common.SDK;
+using Ixvanix.Common.SDK.Account;
+using Ixvanix.Common.SDK.MarketData;
+using Ixvanix.Exchange.BinanceFutures.APIs;
+using Ixvanix.Exchange.BinanceFutures.Models;
+using Ixvanix.Models.Constants;
+using Ixvanix.Models.Enums;
+using Autofac;
+
+namespace Ixvanix.Exchange.BinanceFutures.Misc;
+
+public class ServicesRegistration:IServicesRegistration
+{
+    private readonly string _exchangeName = typeof(Account).FullName;
+    
+    public ServicesRegistration()
+    {
+    }
+
+    public void Register(ContainerBuilder builder)
+    {
+        builder.RegisterType<Account>()
+            .Keyed<Ixvanix.Models.Models.Exchanges.ExchangeBase>(RegistrationKey.Account);
+
+        builder.RegisterType<AccountApi>()
+            .Named<IAccountApi>(_exchangeName);
+
+        builder
+            .RegisterType<ExchangeDataApi>()
+            .Named<IExchangeDataApi>(_exchangeName);
+
+        builder
+            .RegisterType<Ixvanix.Exchange.BinanceFutures.APIs.MarketDataApi>()
+            .Named<IMarketDataApi>(_exchangeName);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixvanix.Models.Enums
+{
+    public enum WebSocketCompressionMode
+    {
+        /// <summary>
+        /// None is zero, so by default there is no compression.
+        /// </summary>
+        None,
+        GZip,
+        Deflate,
+    }
+}

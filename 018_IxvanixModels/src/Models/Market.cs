@@ -1,0 +1,65 @@
+using Ixvanix.Models.Utils;
+using System;
+
+namespace Ixvanix.Models.Models
+{
+    [Serializable]
+    public class Market
+    {
+        #region Public Methods
+
+        /// <summary>
+        /// Id is worked out only here, from the symbols and exchange as given; changing them later
+        /// through derived setters does not update it.
+        /// </summary>
+        public Market(string baseSymbol, string quoteSymbol, string exchangeId)
+        {
+            BaseSymbol = baseSymbol;
+            QuoteSymbol = quoteSymbol;
+            ExchangeId = exchangeId;
+            // The same base, quote and exchange always hash to the same Id. Because the parts are
+            // joined with no separator, "AB"+"C" and "A"+"BC" on one exchange give the same Id.
+            Id = Utils.Utils.CalculateMd5Hash(BaseSymbol + QuoteSymbol + ExchangeId);
+        }
+
+        public string Id { get; }
+        public string ExchangeId { get; protected set; }
+        public string BaseSymbol { get; protected set; }
+        public string QuoteSymbol { get; protected set; }
+        /// <summary>
+        /// For base "BTC" and quote "USDT", Symbol is "BTCUSDT".
+        /// </summary>
+        public string Symbol => BaseSymbol + QuoteSymbol;
+        public string OriginalSymbol => OriginalBaseSymbol + OriginalQuoteSymbol;
+
+        private string _originalBaseSymbol;
+        private string _originalQuoteSymbol;
+
+        public string OriginalBaseSymbol
+        {
+            // Falls back to the normalized symbol when the exchange's own spelling was never set.
+            get => _originalBaseSymbol ?? BaseSymbol;
+            set => _originalBaseSymbol = value;
+        }
+
+        public string OriginalQuoteSymbol
+        {
+            get => _originalQuoteSymbol ?? QuoteSymbol;
+            set => _originalQuoteSymbol = value;
+        }
+
+        public MarketLimitsInfo Limits { get; set; }
+        public MarketTicker Ticker { get; set; }
+
+        #endregion
+
+        #region Overrides of Object
+
+        public override string ToString()
+        {
+            return Symbol;
+        }
+
+        #endregion
+    }
+}

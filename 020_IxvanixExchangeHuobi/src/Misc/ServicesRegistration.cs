@@ -1,0 +1,35 @@
+using Ixvanix.Common;
+using Ixvanix.Common.SDK;
+using Ixvanix.Exchange.Huobi.APIs;
+using Ixvanix.Models.Constants;
+using Ixvanix.Models.Models.Exchanges;
+using Autofac;
+using static Ixvanix.Models.Constants.Constants.Endpoints;
+
+namespace Ixvanix.Exchange.Huobi.Misc
+{
+    public class ServicesRegistration : IServicesRegistration
+    {
+        /// <summary>
+        /// Every API is registered under the Account type's full name, which links them to this
+        /// exchange.
+        /// </summary>
+        readonly string _type = typeof(Account).FullName;
+
+        public void Register(ContainerBuilder builder)
+        {
+            // The account is keyed by a shared key; the APIs are named per exchange.
+            builder.RegisterType<Account>()
+                .Keyed<ExchangeBase>(RegistrationKey.Account);
+
+            builder.RegisterType<AccountApi>()
+                .Named<IAccountApi>(_type);
+
+            builder.RegisterType<ExchangeDataApi>()
+                .Named<IExchangeDataApi>(_type);
+
+            builder.RegisterType<MarketDataApi>()
+                .Named<IMarketDataApi>(_type);
+        }
+    }
+}
