@@ -27,7 +27,7 @@ namespace Ixvanix.Models.Models
         /// <summary>
         /// Invokes PropertyChanged event with specified property name
         /// </summary>
-        protected void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
