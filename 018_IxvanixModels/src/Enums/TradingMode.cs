@@ -7,5 +7,6 @@ namespace Ixvanix.Models.Enums
         /// </summary>
         Spot,
         Futures,
+        Demo,
     }
 }

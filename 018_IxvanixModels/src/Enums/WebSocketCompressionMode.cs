@@ -8,5 +8,6 @@ namespace Ixvanix.Models.Enums
         None,
         GZip,
         Deflate,
+        Standard,
     }
 }

@@ -48,6 +48,10 @@ namespace Ixvanix.Models.Models
             set => _originalQuoteSymbol = value;
         }
 
+        /// <summary>
+        /// The exchange's own pair key, where its ticker keys follow neither symbol form.
+        /// </summary>
+        public string RawSymbol { get; set; }
         public MarketLimitsInfo Limits { get; set; }
         public MarketTicker Ticker { get; set; }
 

@@ -87,6 +87,8 @@ namespace Ixvanix.Models.Models.Exchanges
             get => _webSocketKlinesUpdates;
             set => _webSocketKlinesUpdates = value;
         }
+
+        public bool HasAllMarketTickerStream { get; set; }
         #endregion
 
         #region Static

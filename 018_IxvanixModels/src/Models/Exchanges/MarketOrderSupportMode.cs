@@ -10,5 +10,8 @@ namespace Ixvanix.Models.Models.Exchanges
         TotalOnly,
         TotalForBuyAmountForSell,
         None,
+        Both,
+        BaseAndQuote,
+        OrderPlaceOnly,
     }
 }
