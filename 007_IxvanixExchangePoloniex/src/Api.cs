@@ -19,7 +19,7 @@ namespace Ixvanix.Exchange.Poloniex
     /// </summary>
     public abstract class Api : ApiBase
     {
-        protected const string Endpoint = "https://api.poloniex.com";
+        protected static string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_POLONIEX") ?? "https://api.poloniex.com";
         private readonly Account _account;
         protected Api(ExchangeBase account) : base(account)
         {
@@ -93,7 +93,7 @@ namespace Ixvanix.Exchange.Poloniex
         protected override Task OpenWebSocketConnection()
         {
             // Only the public websocket is used; pings every 10 seconds keep the connection alive.
-            return WebSocketService.Open(_account, "wss://ws.poloniex.com/ws/public", new WebsocketOptions(WebSocketMessageHandler.Handle) { PingInterval = 10000 });
+            return WebSocketService.Open(_account, Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_POLONIEX_WS") ?? "wss://ws.poloniex.com/ws/public", new WebsocketOptions(WebSocketMessageHandler.Handle) { PingInterval = 10000 });
         }
     }
 }

@@ -39,6 +39,6 @@ internal sealed class AlertCreatorViewModel : DialogViewModel<QualaFen.Views.Cro
     public Alert GetAlert(CreateAlertDialogViewModel dialog) => new CrossingAlert
     {
         TargetPrice = decimal.Parse(Price),
-        AlertDirection = decimal.Parse(Price) > dialog.CurrentPrice ? AlertDirection.Ascending : AlertDirection.Descending
+        AlertDirection = decimal.Parse(Price) > dialog.CurrentPrice ? AlertDirection.Up : AlertDirection.Down
     };
 }

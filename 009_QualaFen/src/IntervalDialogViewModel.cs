@@ -68,7 +68,7 @@ internal sealed class IntervalDialogViewModel : DialogViewModel<TimeIntervalAler
         // now; the raw Value and Unit are stored alongside the computed interval.
         return new TimeIntervalAlert
         {
-            AlertDirection = AlertDirection.None,
+            AlertDirection = null,
             Interval = timeSpan,
             Unit = Unit,
             Value = Value.GetValueOrDefault(),

@@ -40,7 +40,8 @@ public sealed class IssueReporter : INotificationSender
                 payload.Log = Convert.ToBase64String(Encoding.UTF8.GetBytes(log));
         }
 
-        var http = new RalroRel.HttpClient(@"https://support.example/service/reportIssue",
+        // QUALAFEN_ENDPOINT_SUPPORT points the reports at another support server (e.g. the local stand-in).
+        var http = new RalroRel.HttpClient((Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_SUPPORT") ?? "https://support.example") + "/service/reportIssue",
             "POST", Utilities.Serialize(payload), "application/json");
 
         await http.GetResponseAsync(true);

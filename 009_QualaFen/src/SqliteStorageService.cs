@@ -116,8 +116,9 @@ public sealed class SqliteStorageService : IRelationalDbStorageService
                     foreach (var parameterName in parameters)
                     {
                         // Placeholder values only so the parameters exist; each row overwrites
-                        // them before executing.
-                        command.Parameters.AddWithValue(parameterName, "");
+                        // them before executing. Callers pass value types here, not names, so
+                        // the parameters stay unnamed and bind to the "?" placeholders by position.
+                        command.Parameters.AddWithValue(null, "");
                     }
 
                     foreach (var param in dataToWrite)
@@ -126,7 +127,7 @@ public sealed class SqliteStorageService : IRelationalDbStorageService
                         // rest; a longer one throws.
                         for (int i = 0; i < param.Length; i++)
                         {
-                            command.Parameters[parameters[i]].Value = param[i];
+                            command.Parameters[i].Value = param[i];
                         }
 
                         command.ExecuteNonQuery();

@@ -53,7 +53,7 @@ internal static class Utilities
 
     public static string GetDomain(string url)
     {
-        if (url.IsNullOrEmpty())
+        if (string.IsNullOrEmpty(url))
         {
             return null;
         }

@@ -16,8 +16,9 @@ namespace Ixvanix.Exchange.Kraken
 {
     public abstract class Api : ApiBase
     {
-        protected const string Endpoint = "https://api.kraken.com/0/private";
-        protected readonly string PublicEndpoint = $"https://api.kraken.com/0/public";
+        private static string Host => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_KRAKEN") ?? "https://api.kraken.com";
+        protected static string Endpoint => Host + "/0/private";
+        protected string PublicEndpoint => $"{Host}/0/public";
         private readonly Account _account;
 
         protected Api(ExchangeBase account) : base(account)
@@ -70,7 +71,7 @@ namespace Ixvanix.Exchange.Kraken
 
         protected override Task OpenWebSocketConnection()
         {
-            return WebSocketService.Open(Account, "wss://ws-auth.kraken.com/", new WebsocketOptions(WebSocketMessageHandler.Handle)
+            return WebSocketService.Open(Account, Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_KRAKEN_WS") ?? "wss://ws-auth.kraken.com/", new WebsocketOptions(WebSocketMessageHandler.Handle)
             {
                 PingInterval = 30000
             });

@@ -11,6 +11,6 @@ namespace Ixvanix.Common
         /// Gets the specified account.
         /// </summary>
         /// <param name="account">The account.</param>
-        T Get<T>(Models.Models.Exchanges.ExchangeBase account) where T : class, IExchangeBaseApi;
+        T Get<T>(global::Ixvanix.Models.Models.Exchanges.ExchangeBase account) where T : class, IExchangeBaseApi;
     }
 }

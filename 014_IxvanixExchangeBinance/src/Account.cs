@@ -12,6 +12,6 @@ namespace Ixvanix.Exchange.Binance
     [Group("Spot")]
     public class Account : KeySecretAuthExchangeBase
     {
-
+        public virtual string SignupUrl => "https://accounts.binance.com/register";
     }
 }

@@ -27,8 +27,8 @@ namespace Ixvanix.Exchange.Binance
             this.account = (Account)account;
         }
 
-        protected virtual string Endpoint => "https://api.binance.com/api/v3/";
-        protected virtual string SocketEndpoint => "wss://stream.binance.com:9443/ws/";
+        protected virtual string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCE") ?? "https://api.binance.com/api/v3/";
+        protected virtual string SocketEndpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCE_WS") ?? "wss://stream.binance.com:9443/ws/";
 
         protected Account Account => account;
 
@@ -96,7 +96,7 @@ namespace Ixvanix.Exchange.Binance
 
         internal async Task<AccountInfo> GetAccountInfo()
         {
-            var request = new HttpClient($"{Endpoint}account", ContentTypes.Json);
+            var request = new HttpClient($"{Endpoint}account", HttpMethod.GET);
             await SendSignedRequest(request);
             return request.ResponseText.ParseJsonObject<AccountInfo>();
         }

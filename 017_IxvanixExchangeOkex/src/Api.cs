@@ -23,7 +23,7 @@ namespace Ixvanix.Exchange.Okex;
 public abstract class Api : ApiBase
 {
     //Constants
-    protected const string Endpoint = "https://www.okx.com";
+    protected static string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_OKEX") ?? "https://www.okx.com";
 
 
     //Private
@@ -88,5 +88,5 @@ public abstract class Api : ApiBase
     /// <summary>
     /// Only the public channel is opened, so candle subscriptions need no login.
     /// </summary>
-    protected override Task OpenWebSocketConnection() => WebSocketService.Open(Account, "wss://ws.okx.com:8443/ws/v5/public", new(WebSocketMessageHandler.Handle) { CompressionMode = Ixvanix.Models.Enums.WebSocketCompressionMode.Standard });
+    protected override Task OpenWebSocketConnection() => WebSocketService.Open(Account, Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_OKEX_WS") ?? "wss://ws.okx.com:8443/ws/v5/public", new(WebSocketMessageHandler.Handle) { CompressionMode = Ixvanix.Models.Enums.WebSocketCompressionMode.Standard });
 }

@@ -2,6 +2,7 @@ using Ixvanix.Common.Constants;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.SDK;
 using Ixvanix.Models.Models.Exchanges;
+using Ixvanix.Exchange.KuCoin.Constants;
 using Ixvanix.Exchange.KuCoin.Models;
 using Ixvanix.Exchange.KuCoin.Misc;
 using Ixvanix.Models.Models.Misc;
@@ -21,7 +22,7 @@ namespace Ixvanix.Exchange.KuCoin
     /// </summary>
     public abstract class Api : ApiBase
     {
-        protected const string Endpoint = "https://api.kucoin.com";
+        protected static string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_KUCOIN") ?? "https://api.kucoin.com";
         private readonly Account _account;
 
         protected Api(ExchangeBase account) : base(account)

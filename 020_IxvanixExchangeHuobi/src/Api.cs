@@ -17,7 +17,7 @@ namespace Ixvanix.Exchange.Huobi
 {
     public abstract class Api : ApiBase
     {
-        protected const string Endpoint = "https://api.huobi.pro";
+        protected static string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_HUOBI") ?? "https://api.huobi.pro";
 
         private readonly Account _account;
         protected Account Account => _account;

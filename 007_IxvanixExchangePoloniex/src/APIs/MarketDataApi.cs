@@ -79,7 +79,7 @@ namespace Ixvanix.Exchange.Poloniex.APIs
                 Event = "subscribe",
                 Channel = new List<string>()
                 {
-                    $"candles_minute_{nativeResolution.ToLower()}"
+                    $"candles_{nativeResolution.ToLower()}"
                 },
                 Symbols = new List<string>()
                 {
@@ -99,7 +99,7 @@ namespace Ixvanix.Exchange.Poloniex.APIs
                 Event = "unsubscribe",
                 Channel = new List<string>()
                 {
-                    $"candles_minute_{nativeResolution.ToLower()}"
+                    $"candles_{nativeResolution.ToLower()}"
                 },
                 Symbols = new List<string>()
                 {

@@ -17,7 +17,7 @@ namespace Ixvanix.Exchange.Poloniex.Misc
         /// </summary>
         public static object Handle(string message, Dictionary<string, object> data, WebsocketOptions options)
         {
-            if (message.Contains("candles_minute_"))
+            if (message.Contains("candles_"))
             {
                 return getBarsUpdate(message);
             }
@@ -43,7 +43,7 @@ namespace Ixvanix.Exchange.Poloniex.Misc
             return new CandlesWebsocketUpdate()
             {
                 MarketSymbol = msg.Data[0].Symbol.Replace("_", string.Empty),
-                OriginalResolution = msg.Channel.Replace("candles_minute_", string.Empty).ToUpper(),
+                OriginalResolution = msg.Channel.Replace("candles_", string.Empty).ToUpper(),
                 TimeStamp = msg.Data[0].StartTime,
                 Open = decimal.Parse(msg.Data[0].Open),
                 High = decimal.Parse(msg.Data[0].High),

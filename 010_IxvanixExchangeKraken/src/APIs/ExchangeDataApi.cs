@@ -20,7 +20,7 @@ namespace Ixvanix.Exchange.Kraken.APIs
 
         public async Task<List<Market>> GetMarkets()
         {
-            var client = new HttpClient(PublicEndpoint + "/AssetPairs", ContentTypeUrlEncoded);
+            var client = new HttpClient(PublicEndpoint + "/AssetPairs", "GET");
 
             // Throws if the exchange reports an error, so the parse below always sees a successful
             // response.
@@ -47,7 +47,8 @@ namespace Ixvanix.Exchange.Kraken.APIs
                 var market = new Market(pieces[0].ToGeneralSymbol(), pieces[1].ToGeneralSymbol(), Account.Id)
                 {
                     OriginalBaseSymbol = pieces[0],
-                    OriginalQuoteSymbol = pieces[1]
+                    OriginalQuoteSymbol = pieces[1],
+                    RawSymbol = ((JProperty)property).Name.ToUpper()
                 };
                 var limitInfo = new MarketLimitsInfo
                 {
@@ -85,7 +86,7 @@ namespace Ixvanix.Exchange.Kraken.APIs
 
         public async Task<List<MarketTicker>> GetAllTickers(List<Market> markets)
         {
-            var client = new HttpClient(PublicEndpoint + "/Ticker", ContentTypeUrlEncoded);
+            var client = new HttpClient(PublicEndpoint + "/Ticker", "GET");
 
             await SendUnsignedRequest(client);
 

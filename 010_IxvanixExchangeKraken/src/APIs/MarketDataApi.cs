@@ -30,7 +30,7 @@ namespace Ixvanix.Exchange.Kraken.APIs
             var nativeResolution = GetCandlesProps().GetNativeResolution(resolution);
             // Only 'since' is sent; the upper bound is applied in the loop below.
             var url = $"/OHLC?pair={symbol}&interval={nativeResolution}&since={from}";
-            var client = new HttpClient(PublicEndpoint + url, ContentTypeUrlEncoded);
+            var client = new HttpClient(PublicEndpoint + url, "GET");
 
             await SendUnsignedRequest(client);
 
@@ -69,9 +69,7 @@ namespace Ixvanix.Exchange.Kraken.APIs
 
         public CandlesProps GetCandlesProps()
         {
-            // Maps chart resolutions in minutes to native intervals. A native value like "12h" or
-            // "1d" makes int.Parse throw in the subscribe methods, so only the numeric ones can be
-            // used for live updates.
+            // Maps chart resolutions in minutes to native intervals, also in minutes.
             return new CandlesProps
             {
                 Resolutions =
@@ -82,8 +80,8 @@ namespace Ixvanix.Exchange.Kraken.APIs
                     new ChartResolution("30", "30"),
                     new ChartResolution("60", "60"),
                     new ChartResolution("240", "240"),
-                    new ChartResolution("720", "12h"),
-                    new ChartResolution("1440", "1d")
+                    new ChartResolution("720", "720"),
+                    new ChartResolution("1440", "1440")
                 }
             };
         }

@@ -16,7 +16,7 @@ namespace Ixvanix.Exchange.Kraken.Misc
         {
             // Checked before the heartbeat test, so a message matching both is treated as a candle
             // update.
-            if (message.StartsWith("{") && message.Contains("\"result\":{"))
+            if (message.StartsWith("[") && message.Contains("\"ohlc-"))
             {
                 return HandleCandlesMessage(message);
             }

@@ -26,7 +26,7 @@ public static class StringUtils
         return sb.ToString();
     }
 
-    public static byte[] Sha256Hash(string value)
+    public static byte[] Sha256Hash(this string value)
     {
         using var hash = System.Security.Cryptography.SHA256.Create();
         return hash.ComputeHash(Encoding.UTF8.GetBytes(value));

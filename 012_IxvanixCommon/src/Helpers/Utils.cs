@@ -33,7 +33,7 @@ public static class Utils
     /// <typeparam name="T">Class</typeparam>
     /// <param name="json">Json</param>
     /// <returns>New Instance</returns>
-    public static T ParseJsonObject<T>(string json) where T : class
+    public static T ParseJsonObject<T>(this string json) where T : class
     {
         if (string.IsNullOrEmpty(json))
         {
@@ -108,7 +108,7 @@ public static class Utils
     /// <summary>
     /// Throws on null, empty or non-array JSON, unlike the object parsers above.
     /// </summary>
-    public static List<T> ParseJsonArray<T>(string json) where T : class, new()
+    public static List<T> ParseJsonArray<T>(this string json) where T : class, new()
     {
         // Parse the new JObject
         var obj = JArray.Parse(json);
@@ -151,7 +151,7 @@ public static class Utils
     }
 
     // Pass in formatting = Formatting.Indented to get a easier to read json.
-    public static string ToJsonString(object o, Formatting formatting = Formatting.None)
+    public static string ToJsonString(this object o, Formatting formatting = Formatting.None)
     {
         var settings = new JsonSerializerSettings
         {
@@ -185,7 +185,7 @@ public static class Utils
         return AppDomain.CurrentDomain.GetAssemblies().Any(r => r.FullName.Contains("xunit"));
     }
 
-    public static int? GetPrecision(decimal? num)
+    public static int? GetPrecision(this decimal? num)
     {
         if (num == null)
             return null;
@@ -196,7 +196,7 @@ public static class Utils
             Convert.ToChar(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)).ElementAtOrDefault(1) ?? string.Empty).TrimEnd('0').Length;
     }
 
-    public static int? GetPrecision(double? num)
+    public static int? GetPrecision(this double? num)
     {
         if (num == null)
             return null;

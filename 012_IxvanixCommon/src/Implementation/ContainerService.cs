@@ -120,10 +120,10 @@ public static class ContainerService
     
     private static void RegisterAssemblies(ContainerBuilder builder)
     {
-        // Assemblies already in the domain whose names contain either marker; one containing both
-        // is listed twice.
+        // Assemblies already in the domain whose names contain either marker, and the app itself (QualaFen); one
+        // containing both markers is listed twice.
         var relevantAssemblies = AppDomain.CurrentDomain.GetAssemblies().Where(r => r.FullName.Contains("Ixvanix")).ToList();
-        relevantAssemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies().Where(r => r.FullName.Contains("Pix")).ToList());
+        relevantAssemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies().Where(r => r.FullName.Contains("Pix") || r.GetName().Name == "QualaFen").ToList());
 
         RegisterAssemblies(builder, relevantAssemblies);
     }
@@ -137,10 +137,9 @@ public static class ContainerService
             builder.RegisterJobHandlers(assembly);
             builder.RegisterMediatorHandlers(assembly);
             
-            // Any public method with this name qualifies, whatever its signature or whether it is
-            // static.
-            _initializationTypes.AddRange(exportedTypes.Where(r => r.IsClass && r.GetMethods().Any(a => a.Name is "InitializeContainer")).ToList());
-            _finalizationTypes.AddRange(exportedTypes.Where(r => r.IsClass && r.GetMethods().Any(a => a.Name is "FinalizeContainer")).ToList());
+            // Start-up and shut-down requests are the classes implementing the marker request interfaces.
+            _initializationTypes.AddRange(exportedTypes.Where(r => r.IsClass && typeof(Ixvanix.Requests.Models.IInitializeServiceRequest).IsAssignableFrom(r)).ToList());
+            _finalizationTypes.AddRange(exportedTypes.Where(r => r.IsClass && typeof(Ixvanix.Requests.Models.IFinalizeServiceRequest).IsAssignableFrom(r)).ToList());
 
             // Only the first registration class per assembly is used; it needs a public
             // parameterless constructor.

@@ -1,5 +1,3 @@
-using Ixvanix.Common.Attributes;
-using Ixvanix.Common.Interfaces;
 using MediatR;
 using Microsoft.Extensions.Logging;
 using System;
@@ -7,7 +5,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Linq;
-using Ixvanix.Common.Interfaces.API;
 
 namespace Ixvanix.Common.Implementation
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ixvanix.Common.Storage;
 using Autofac;
 using Microsoft.Extensions.Logging;
@@ -43,6 +44,32 @@ public class SettingsService : ISettingService
         catch (Exception e1)
         {
             _logger.LogError(e1, Strings.SettingsCollectionUpdateError, child.GetType().FullName);
+        }
+    }
+    /// <summary>
+    /// Returns the one instance of T, read from storage (or created and stored) on first use;
+    /// its changes are written back by OnChildPropertyChanged.
+    /// </summary>
+    public T GetSettings<T>() where T : SettingsBase
+    {
+        lock (_settingsLock)
+        {
+            var settings = _settings.OfType<T>().FirstOrDefault();
+            if (settings != null)
+            {
+                return settings;
+            }
+
+            settings = _settingsCollection.FindById(typeof(T).FullName) as T;
+            if (settings == null)
+            {
+                settings = Activator.CreateInstance<T>();
+                _settingsCollection.Insert(settings);
+            }
+
+            settings.PropertyChanged += OnChildPropertyChanged;
+            _settings.Add(settings);
+            return settings;
         }
     }
     public void ResetSettings()

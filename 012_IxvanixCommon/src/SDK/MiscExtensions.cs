@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.Chart;
+using Ixvanix.Models.Models.Exchanges;
 using EvtaRia.Misc;
 using Newtonsoft.Json.Linq;
 using Quartz;
@@ -37,7 +38,7 @@ namespace Ixvanix.Common.SDK
         /// All arrays in barsData must be at least as long as Time, and every Time entry must have
         /// a value, or this throws. The market and resolution arguments are not used.
         /// </summary>
-        public static List<CandleInfo> ConvertToCandles(BarsData barsData, Market market, string resolution)
+        public static List<CandleInfo> ConvertToCandles(this BarsData barsData, Market market, string resolution)
         {
             return barsData.Time.Select((time, index) => new CandleInfo()
                 {
@@ -68,7 +69,7 @@ namespace Ixvanix.Common.SDK
         /// Monthly bars pass when they are 28 to 31 days apart; every other resolution needs exact
         /// spacing. Empty and single-bar lists count as continuous.
         /// </summary>
-        public static bool IsCandlesContinuous(List<CandleInfo> bars, string resolution)
+        public static bool IsCandlesContinuous(this List<CandleInfo> bars, string resolution)
         {
             if (bars.Count > 1)
             {
@@ -100,7 +101,7 @@ namespace Ixvanix.Common.SDK
         /// Relies on each candle's NextTime; this holds only if it matches the next candle's Time
         /// exactly.
         /// </summary>
-        public static bool IsCandlesContinuous(List<CandleInfo> candles)
+        public static bool IsCandlesContinuous(this List<CandleInfo> candles)
         {
             for (var i = 0; i < candles.Count; i++)
             {
@@ -115,7 +116,7 @@ namespace Ixvanix.Common.SDK
             return true;
         }
 
-        public static BarsData ToBarsData(List<CandleInfo> cachedBars)
+        public static BarsData ToBarsData(this List<CandleInfo> cachedBars)
         {
             var barsData = new BarsData();
             foreach (var cachedBar in cachedBars)
@@ -140,7 +141,7 @@ namespace Ixvanix.Common.SDK
         /// minutes. Examples: "15" gives 900, "2D" gives 172800, "1M" gives 2678400. A non-numeric
         /// remainder makes int.Parse throw.
         /// </summary>
-        public static long GetSingleBarSeconds(string resolution)
+        public static long GetSingleBarSeconds(this string resolution)
         {
             double multiplier = TimeSpan.FromMinutes(1).TotalSeconds;
             if (resolution.EndsWith(Resolutions.Day))
@@ -223,11 +224,11 @@ namespace Ixvanix.Common.SDK
             try
             {
                 var extension = Path.GetExtension(filename);
-                return Utils.CalculateMd5Hash(filename) + extension;
+                return global::Ixvanix.Models.Utils.Utils.CalculateMd5Hash(filename) + extension;
             }
             catch (Exception)
             {
-                return Utils.CalculateMd5Hash(filename);
+                return global::Ixvanix.Models.Utils.Utils.CalculateMd5Hash(filename);
             }
         }
     }

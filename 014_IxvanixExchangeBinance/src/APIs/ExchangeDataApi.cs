@@ -30,7 +30,7 @@ namespace Ixvanix.Exchange.Binance.APIs
 
             var response = http.ResponseText;
 
-            ExchangeInfo exchangeObject = Utils.ParseJsonObject<ExchangeInfo>(response);
+            Models.ExchangeInfo exchangeObject = Utils.ParseJsonObject<Models.ExchangeInfo>(response);
 
             var markets = new List<Market>();
 
@@ -107,7 +107,7 @@ namespace Ixvanix.Exchange.Binance.APIs
         /// Builds one limits entry per symbol from its filters; a missing filter leaves the
         /// matching fields null.
         /// </summary>
-        private List<MarketLimitsInfo> CreateLimits(ExchangeInfo res)
+        private List<MarketLimitsInfo> CreateLimits(Models.ExchangeInfo res)
         {
             var limits = new List<MarketLimitsInfo>();
             foreach (var pair in res.Symbols)

@@ -58,7 +58,7 @@ namespace Ixvanix.Exchange.Binance.APIs
             // The symbol is base and quote joined with no separator, and at most 1000 bars come
             // back per call, so longer ranges need several calls.
             var path = $"klines?symbol={pair.BaseSymbol}{pair.QuoteSymbol}&interval={nativeResolution}&startTime={from}&endTime={to}&limit=1000";
-            var request = new HttpClient($"{Endpoint}{path}", ContentTypes.Json);
+            var request = new HttpClient($"{Endpoint}{path}", HttpMethod.GET);
             await SendUnsignedRequest(request);
 
             // Each bar is a positional array: open time, open, high, low, close, volume; prices
@@ -111,7 +111,7 @@ namespace Ixvanix.Exchange.Binance.APIs
         }
 
         /// <summary>
-        /// A new instance is built on every call; the first value of each resolution is the native
+        /// A new instance is built on every call; the second value of each resolution is the native
         /// interval sent in queries and stream names.
         /// </summary>
         public CandlesProps GetCandlesProps()
@@ -120,15 +120,15 @@ namespace Ixvanix.Exchange.Binance.APIs
             {
                 Resolutions =
                 {
-                    new ChartResolution("1m", "1 Minute"),
-                    new ChartResolution("5m", "5 Minutes"),
-                    new ChartResolution("15m", "15 Minutes"),
-                    new ChartResolution("30m", "30 Minutes"),
-                    new ChartResolution("1h", "1 Hour"),
-                    new ChartResolution("4h", "4 hours"),
-                    new ChartResolution("1d", "1 Day"),
-                    new ChartResolution("1w", "1 Week"),
-                    new ChartResolution("1M", "1 Month")
+                    new ChartResolution("1", "1m"),
+                    new ChartResolution("5", "5m"),
+                    new ChartResolution("15", "15m"),
+                    new ChartResolution("30", "30m"),
+                    new ChartResolution("60", "1h"),
+                    new ChartResolution("240", "4h"),
+                    new ChartResolution("1D", "1d"),
+                    new ChartResolution("1W", "1w"),
+                    new ChartResolution("1M", "1M")
                 }
             };
         }

@@ -20,7 +20,7 @@ public class ExchangeDataApi : Api, IExchangeDataApi
     {
         // Public instruments listing; only spot instruments are requested, so markets from other
         // instrument types never appear.
-        var client = new HttpClient($"{Endpoint}/api/v5/public/instruments?instType=SPOT", ContentType);
+        var client = new HttpClient($"{Endpoint}/api/v5/public/instruments?instType=SPOT", "GET");
         await SendUnsignedRequest(client);
 
         var instruments = Utils.ParseJsonObject<GetInstrumentsResponse>(client.ResponseText);
@@ -67,7 +67,7 @@ public class ExchangeDataApi : Api, IExchangeDataApi
     {
         // A single request returns tickers for every spot instrument, so the markets argument is
         // not used to filter.
-        var client = new HttpClient($"{Endpoint}/api/v5/market/tickers?instType=SPOT", ContentType);
+        var client = new HttpClient($"{Endpoint}/api/v5/market/tickers?instType=SPOT", "GET");
         await SendUnsignedRequest(client);
 
         var infos = Utils.ParseJsonObject<GetTickersResponse>(client.ResponseText);

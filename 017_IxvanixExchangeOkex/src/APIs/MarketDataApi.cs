@@ -32,7 +32,7 @@ public class MarketDataApi : Api, IMarketDataApi
         // gives after=200001 and before=99999. before is clamped so it never goes below zero.
         string url = $"{Endpoint}/api/v5/market/candles?instId={instrument}&bar={nativeResolution}&after={to * 1000 + 1}&before={Math.Max(from * 1000 - 1, 0)}";
 
-        var client = new HttpClient(url, ContentType);
+        var client = new HttpClient(url, "GET");
         await SendUnsignedRequest(client);
 
         var barsDataResponse = Utils.ParseJsonObject<GetBarsResponse>(client.ResponseText);
@@ -109,19 +109,19 @@ public class MarketDataApi : Api, IMarketDataApi
     {
         Resolutions =
         {
-            new ChartResolution(nativeResolution: "1m", description: "1 minute"),
-            new ChartResolution(nativeResolution: "3m", description: "3 minutes"),
-            new ChartResolution(nativeResolution: "5m", description: "5 minutes"),
-            new ChartResolution(nativeResolution: "15m", description: "15 minutes"),
-            new ChartResolution(nativeResolution: "30m", description: "30 minutes"),
-            new ChartResolution(nativeResolution: "1H", description: "1 hour"),
-            new ChartResolution(nativeResolution: "2H", description: "2 hours"),
-            new ChartResolution(nativeResolution: "4H", description: "4 hours"),
-            new ChartResolution(nativeResolution: "6H", description: "6 hours"),
-            new ChartResolution(nativeResolution: "12H", description: "12 hours"),
-            new ChartResolution(nativeResolution: "1D", description: "1 day"),
-            new ChartResolution(nativeResolution: "1W", description: "1 week"),
-            new ChartResolution(nativeResolution: "1M", description: "1 month"),
+            new ChartResolution("1", originalResolution: "1m"),
+            new ChartResolution("3", originalResolution: "3m"),
+            new ChartResolution("5", originalResolution: "5m"),
+            new ChartResolution("15", originalResolution: "15m"),
+            new ChartResolution("30", originalResolution: "30m"),
+            new ChartResolution("60", originalResolution: "1H"),
+            new ChartResolution("120", originalResolution: "2H"),
+            new ChartResolution("240", originalResolution: "4H"),
+            new ChartResolution("360", originalResolution: "6H"),
+            new ChartResolution("720", originalResolution: "12H"),
+            new ChartResolution("1D", originalResolution: "1D"),
+            new ChartResolution("1W", originalResolution: "1W"),
+            new ChartResolution("1M", originalResolution: "1M"),
         },
     };
 }

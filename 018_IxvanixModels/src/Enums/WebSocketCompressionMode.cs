@@ -6,7 +6,7 @@ namespace Ixvanix.Models.Enums
         /// None is zero, so by default there is no compression.
         /// </summary>
         None,
-        GZip,
+        Gzip,
         Deflate,
         Standard,
     }

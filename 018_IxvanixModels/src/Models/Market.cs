@@ -1,5 +1,6 @@
 using Ixvanix.Models.Utils;
 using System;
+using Newtonsoft.Json;
 
 namespace Ixvanix.Models.Models
 {
@@ -54,6 +55,17 @@ namespace Ixvanix.Models.Models
         public string RawSymbol { get; set; }
         public MarketLimitsInfo Limits { get; set; }
         public MarketTicker Ticker { get; set; }
+
+        // The ticker's 24 h figures as the screener presets read them; zero where the ticker gives none.
+        [JsonIgnore] public string Base => BaseSymbol;
+        [JsonIgnore] public string Quote => QuoteSymbol;
+        [JsonIgnore] public decimal Last => Ticker?.Price ?? 0;
+        [JsonIgnore] public decimal High => Ticker?.High ?? 0;
+        [JsonIgnore] public decimal Low => Ticker?.Low ?? 0;
+        [JsonIgnore] public decimal Volume => Ticker?.Volume ?? 0;
+        [JsonIgnore] public decimal Change24Hrs => Ticker?.Change ?? 0;
+        [JsonIgnore] public decimal AbsoluteChg24Hrs => Math.Abs(Change24Hrs);
+        [JsonIgnore] public decimal PercentMove24Hrs => Low != 0 ? (High - Low) / Low * 100 : 0;
 
         #endregion
 

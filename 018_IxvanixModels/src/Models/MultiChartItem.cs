@@ -20,5 +20,6 @@ namespace Ixvanix.Models.Models
         /// </summary>
         public int? OrderIndex { get; set; }
         public string Content { get; set; }
+        public string ChartState { get; set; }
     }
 }

@@ -67,6 +67,11 @@ namespace Ixvanix.Models.Settings
             }
         }
 
+        /// <summary>
+        /// The home currency the screener presets leave out.
+        /// </summary>
+        public string BaseCurrency { get; set; }
+
         public string LastUsedPreset
         {
             get => _lastUsedPreset;

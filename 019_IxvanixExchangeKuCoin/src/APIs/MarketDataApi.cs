@@ -23,8 +23,8 @@ namespace Ixvanix.Exchange.KuCoin.APIs
 
         public async Task<BarsData> GetBars(Market pair, long from, long to, string resolution)
         {
-            // The platform resolution code is mapped to the exchange form first, e.g. "15M"
-            // becomes "15minute".
+            // The platform resolution code is mapped to the exchange form first, e.g. "15"
+            // becomes "15min".
             var nativeResolution = this.GetCandlesProps().GetNativeResolution(resolution);
             var url = Endpoint + string.Format(Paths.Candles, nativeResolution, pair.BaseSymbol, pair.QuoteSymbol, from, to);
 
@@ -88,8 +88,9 @@ namespace Ixvanix.Exchange.KuCoin.APIs
         }
 
         /// <summary>
-        /// The resolution codes the platform offers, each paired with the exchange's own interval
-        /// name. Codes not listed here cannot be used for candles.
+        /// The resolution codes the platform offers (minutes, or D/W as GetSingleBarSeconds reads
+        /// them), each paired with the exchange's own interval name. Codes not listed here cannot
+        /// be used for candles.
         /// </summary>
         public CandlesProps GetCandlesProps()
         {
@@ -97,17 +98,17 @@ namespace Ixvanix.Exchange.KuCoin.APIs
             {
                 Resolutions =
                 {
-                    new ChartResolution("1M", "1minute"),
-                    new ChartResolution("3M", "3minute"),
-                    new ChartResolution("5M", "5minute"),
-                    new ChartResolution("15M", "15minute"),
-                    new ChartResolution("30M", "30minute"),
-                    new ChartResolution("1H", "1hour"),
-                    new ChartResolution("2H", "2hour"),
-                    new ChartResolution("4H", "4hour"),
-                    new ChartResolution("6H", "6hour"),
-                    new ChartResolution("8H", "8hour"),
-                    new ChartResolution("12H", "12hour"),
+                    new ChartResolution("1", "1min"),
+                    new ChartResolution("3", "3min"),
+                    new ChartResolution("5", "5min"),
+                    new ChartResolution("15", "15min"),
+                    new ChartResolution("30", "30min"),
+                    new ChartResolution("60", "1hour"),
+                    new ChartResolution("120", "2hour"),
+                    new ChartResolution("240", "4hour"),
+                    new ChartResolution("360", "6hour"),
+                    new ChartResolution("480", "8hour"),
+                    new ChartResolution("720", "12hour"),
                     new ChartResolution("1D", "1day"),
                     new ChartResolution("1W", "1week")
                 }

@@ -5,6 +5,7 @@ using Ixvanix.Exchange.Huobi.Models.WebSocket;
 using Ixvanix.Models.Enums;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.Chart;
+using Ixvanix.Models.Models.Exchanges;
 using Ixvanix.Models.Models.Misc;
 using Ixvanix.Requests.Notifications.WebSocket;
 using RalroRel;

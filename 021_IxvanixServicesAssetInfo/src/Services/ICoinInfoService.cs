@@ -15,6 +15,8 @@ namespace Ixvanix.Services.AssetInfo.Services
 
         Task<List<CoinInfo>> GetAllInfos();
 
+        Task<ExtendedAssetInfo> GetExtendedInfo(string symbol);
+
         /// <summary>
         /// Expected before Update so that the bundled coins are already cached and are not
         /// announced as new.

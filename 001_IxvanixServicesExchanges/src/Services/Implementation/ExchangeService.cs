@@ -80,21 +80,16 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
 
         public async Task<List<ExchangeBase>> GetExchanges()
         {
-            // Sorting looks up each account's GetName() in a fixed rank table, so an account whose
-            // name is not one of these eight keys makes the indexer throw KeyNotFoundException and
-            // the whole listing fails. Accounts with the same rank are then ordered by name.
+            // Sorting looks up each account's GetName() in a fixed rank table; names not in it
+            // come last. Accounts with the same rank are then ordered by name.
             var accounts = await Task.FromResult(_cacheService.GetExchanges()
                 .OrderBy(x => new Dictionary<string, int>
                 {
-                    { nameof(CoinbaseProExchange), 0},
-                    { nameof(BinanceExchange), 1},
-                    { nameof(OkexExchange), 2},
-                    { nameof(KucoinExchange), 3},
-                    { nameof(BitfinexExchange), 4},
-                    { nameof(HuobiExchange), 5},
-                    { nameof(BitmexExchange), 6},
-                    { nameof(BitstampExchange), 7}
-                }[x.GetName()])
+                    { "Binance", 1},
+                    { "Okex", 2},
+                    { "KuCoin", 3},
+                    { "Huobi", 5}
+                }.TryGetValue(x.GetName() ?? "", out var rank) ? rank : int.MaxValue)
                 .ThenBy(x => x.GetName())
                 .ToList());
             return accounts;

@@ -31,9 +31,9 @@ namespace Ixvanix.Misc.Handlers
 
         public async Task Handle(ExchangeRemoved notification, CancellationToken cancellationToken)
         {
-            // Loads every quick chart and filters here by the exchange on each chart's Resolution.
+            // Loads every quick chart and filters here by each chart's exchange.
             var quickCharts = await _quickChartsService.GetAll(null);
-            var chartsToDelete = quickCharts.Where(x => x.Resolution.ExchangeId == notification.Id).ToList();
+            var chartsToDelete = quickCharts.Where(x => x.ExchangeId == notification.ExchangeId).ToList();
             // Charts are removed one at a time, each awaited before the next; a failure stops the
             // rest.
             foreach (var item in chartsToDelete)

@@ -8,7 +8,7 @@ using Ixvanix.Models.Models.Services;
 using Ixvanix.Models.Settings;
 using Ixvanix.Requests.Notifications.Alerts;
 using Microsoft.Extensions.Logging;
-using RalroRel.Emails;
+using Ixvanix.Common.Helpers;
 
 namespace Ixvanix.Services.Notifications.Services.Implementation
 {
@@ -25,9 +25,8 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
 
         public async Task<string> SendTestNotification()
         {
-            // A null trigger only matches recipients whose trigger list contains a null entry, so
-            // the test uses the first such recipient.
-            var recipient = GetRecipients(null)
+            // The test goes to the first recipient that receives alert e-mails.
+            var recipient = GetRecipients(ToString(new AlertPriceReached()))
                 .FirstOrDefault();
             if (recipient == null)
                 throw new Exception("Unable to send test email - No recipient of that type configured");
@@ -81,8 +80,8 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
             try
             {
                 // The send call is synchronous, so it runs on the thread pool to avoid blocking
-                // the caller.
-                await Task.Run(() => RalroRelEmailService.Instance.SendEmailMessage(id, emailContent, recipientEmailAddress, subject, content));
+                // the caller. The HTML template is the body; id and the plain sentence go unused.
+                await Task.Run(() => EmailHelper.SendEmail(emailContent, subject, recipientEmailAddress, SettingService.GetSettings<SettingsEmail>()));
             }
             catch (Exception ex)
             {

@@ -50,7 +50,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
 
         private async Task Handle(AlertTriggerInfo triggerInfo)
         {
-            var body = LoadTemplate("telegram.html", BuildAlertVars(triggerInfo));
+            var body = LoadTemplate("telegram", BuildAlertVars(triggerInfo));
             await SendMessage(body);
         }
 
@@ -84,7 +84,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
                 if (string.IsNullOrEmpty(chatId)) return;
 
                 // Only the body is URL-encoded; the key and chat id are inserted as they stand.
-                var url = "https://api.telegram.org/bot" + settings.ApiKey + "/sendMessage?chat_id=" + chatId + "&text=" + HttpUtility.UrlEncode(body);
+                var url = (Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_TELEGRAM") ?? "https://api.telegram.org") + "/bot" + settings.ApiKey + "/sendMessage?chat_id=" + chatId + "&text=" + HttpUtility.UrlEncode(body);
 
                 await new HttpClient(url, "GET").GetResponseAsync(true);
             }

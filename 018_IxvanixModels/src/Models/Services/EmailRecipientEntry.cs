@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Ixvanix.Models.Models.Services
 {
     /// <summary>
@@ -9,6 +11,10 @@ namespace Ixvanix.Models.Models.Services
 
         public string Email { get; set; }
         public bool IsValid { get; set; }
+        /// <summary>
+        /// Names of the notifications this recipient is mailed for, e.g. "Notifications.AlertPriceReached".
+        /// </summary>
+        public List<string> AlertTriggers { get; set; }
 
         #endregion
     }

@@ -13,6 +13,7 @@ namespace Ixvanix.Models.Models.Services
         /// </summary>
         public string Method { get => _method ?? (_method = "POST"); set => _method = value; }
         public bool IsValid { get; set; }
+        public bool Enabled { get; set; } = true;
 
         #endregion
     }

@@ -13,7 +13,7 @@ namespace Ixvanix.Services.Markets.Extensions
     /// </summary>
     public static class TriggerExtensions
     {
-        public static async Task SendAlertCreated(this ITriggerService triggerService, Models.Models.Alerts.Alert alert)
+        public static async Task SendAlertCreated(this ITriggerService triggerService, Ixvanix.Models.Models.Alerts.Alert alert)
         {
             // The alert id is copied next to the alert itself, so a null alert throws here before
             // anything is pushed.
@@ -40,7 +40,7 @@ namespace Ixvanix.Services.Markets.Extensions
         }
 
         public static async Task SendAlertPriceReached(this ITriggerService triggerService,
-            Models.Models.Alerts.Alert alert, AlertTriggerInfo trigger)
+            Ixvanix.Models.Models.Alerts.Alert alert, AlertTriggerInfo trigger)
         {
             // The alert and the trigger info travel in one notification, so handlers get the
             // reached price details together with the alert.
@@ -67,7 +67,7 @@ namespace Ixvanix.Services.Markets.Extensions
         }
 
         public static async Task SendMarketInfoUpdated(this ITriggerService triggerService,
-            Models.Models.Market market)
+            Ixvanix.Models.Models.Market market)
         {
             await triggerService.Push(new MarketInfoUpdated
             {
@@ -75,7 +75,7 @@ namespace Ixvanix.Services.Markets.Extensions
             });
         }
 
-        public static async Task SendMarketRemoved(this ITriggerService triggerService, Models.Models.Market market)
+        public static async Task SendMarketRemoved(this ITriggerService triggerService, Ixvanix.Models.Models.Market market)
         {
             await triggerService.Push(new MarketRemoved
             {
@@ -83,7 +83,7 @@ namespace Ixvanix.Services.Markets.Extensions
             });
         }
 
-        public static async Task SendMarketAdded(this ITriggerService triggerService, Models.Models.Market market)
+        public static async Task SendMarketAdded(this ITriggerService triggerService, Ixvanix.Models.Models.Market market)
         {
             await triggerService.Push(new MarketAdded
             {
@@ -113,7 +113,7 @@ namespace Ixvanix.Services.Markets.Extensions
         }
 
         public static async Task SendWatchListItemUpdated(this ITriggerService triggerService,
-            Models.Models.Misc.QuickChartItem ticker)
+            Ixvanix.Models.Models.Misc.QuickChartItem ticker)
         {
             // Only the market id and price are pushed, so a handler of this update cannot tell
             // which ticker or owner dialog changed, and a null ticker throws here before anything
@@ -125,7 +125,7 @@ namespace Ixvanix.Services.Markets.Extensions
         }
 
         public static async Task SendMultiChartItemAdded(this ITriggerService triggerService,
-            Models.Models.MultiChartItem item)
+            Ixvanix.Models.Models.MultiChartItem item)
         {
             await triggerService.Push(new MultiChartItemAdded
             {
@@ -138,7 +138,7 @@ namespace Ixvanix.Services.Markets.Extensions
         /// sender.
         /// </summary>
         public static async Task SendMultiChartItemUpdated(this ITriggerService triggerService,
-            Models.Models.MultiChartItem item, string senderId = null)
+            Ixvanix.Models.Models.MultiChartItem item, string senderId = null)
         {
             await triggerService.Push(new MultiChartItemUpdated
             {

@@ -7,7 +7,6 @@ using Ixvanix.Common;
 using Ixvanix.Models.Models.Exchanges;
 using Ixvanix.Requests.Models;
 using Ixvanix.Requests.Models.Markets;
-using Ixvanix.Requests.Models.Market;
 using Ixvanix.Requests.Notifications.Exchanges;
 using Ixvanix.Requests.Notifications.Markets;
 using Ixvanix.Requests.Requests;

@@ -118,8 +118,8 @@ namespace Ixvanix.Services.Markets.Misc
             // Find XEC/XEC market (main asset on base currency)
             var xecXecMarket = markets.Where(IsChartMarket)
                 .FirstOrDefault(m => !IsStableCoinChartMarket(m) &&
-                                     m.Ticker?.Market?.BaseCurrency?.Ticker == "XEC" &&
-                                     m.Ticker?.Market?.QuoteCurrency?.Ticker == "XEC");
+                                     m.BaseSymbol == "XEC" &&
+                                     m.QuoteSymbol == "XEC");
 
             // With no matching market the preset shows nothing rather than falling back to another
             // market.
@@ -157,8 +157,8 @@ namespace Ixvanix.Services.Markets.Misc
             // Find BTC/BTC market
             var btcBtcMarket = markets.Where(IsChartMarket)
                 .FirstOrDefault(m => !IsStableCoinChartMarket(m) &&
-                                     m.Ticker?.Market?.BaseCurrency?.Ticker == "BTC" &&
-                                     m.Ticker?.Market?.QuoteCurrency?.Ticker == "BTC");
+                                     m.BaseSymbol == "BTC" &&
+                                     m.QuoteSymbol == "BTC");
 
             // The BTC/BTC chart is optional; without it at most 5 charts are returned.
             if (btcBtcMarket != null)
@@ -178,7 +178,7 @@ namespace Ixvanix.Services.Markets.Misc
             var topMarkets = markets.Where(IsChartMarket)
                 .Where(m => 
                     !IsStableCoinChartMarket(m) &&
-                    m.Ticker?.Market?.QuoteCurrency?.Ticker == "BTC" &&
+                    m.QuoteSymbol == "BTC" &&
                     symbolResolutions.Contains(m.BaseSymbol))
                 .Take(5);
 
@@ -231,8 +231,8 @@ namespace Ixvanix.Services.Markets.Misc
             // back.
             return markets
                 .Where(IsChartMarket)
-                .Where(m => !IsStableCoinChartMarket(m) && (m.Ticker?.Volume?.Value ?? 0) > 0)
-                .OrderByDescending(m => m.Ticker?.Volume?.Value ?? 0)
+                .Where(m => !IsStableCoinChartMarket(m) && (m.Ticker?.Volume ?? 0) > 0)
+                .OrderByDescending(m => m.Ticker?.Volume ?? 0)
                 .Take(6)
                 .Select(m => new MultiChartItem
                 {
@@ -302,7 +302,7 @@ namespace Ixvanix.Services.Markets.Misc
                 })
                 .OrderBy(x => x.Range)
                 .ThenBy(x => x.AbsChange)
-                .ThenByDescending(x => x.Market.Ticker?.Volume?.Value)
+                .ThenByDescending(x => x.Market.Ticker?.Volume)
                 .Take(6)
                 .Select(x => x.Market)
                 .Select(m => new MultiChartItem

@@ -194,11 +194,11 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             // Strict comparison: a price exactly equal to TargetPrice does not fire. Only a
             // crossing alert moves to Triggered, which drops it from later checks until
             // Reactivate.
-            if (alert.AlertDirection == AlertDirection.Long && alert.CurrentPrice > alert.TargetPrice)
+            if (alert.AlertDirection == AlertDirection.Up && alert.CurrentPrice > alert.TargetPrice)
             {
                 shot = true;
             }
-            else if (alert.AlertDirection == AlertDirection.Short && alert.CurrentPrice < alert.TargetPrice)
+            else if (alert.AlertDirection == AlertDirection.Down && alert.CurrentPrice < alert.TargetPrice)
             {
                 shot = true;
             }
@@ -224,9 +224,9 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                 alert.HighPrice = alert.LowPrice + alert.TriggerEvery;
             }
 
-            var longTrigger = alert.AlertDirection == AlertDirection.Long ||
+            var longTrigger = alert.AlertDirection == AlertDirection.Up ||
                               alert.AlertDirection == AlertDirection.Both;
-            var shortTrigger = alert.AlertDirection == AlertDirection.Short ||
+            var shortTrigger = alert.AlertDirection == AlertDirection.Down ||
                                alert.AlertDirection == AlertDirection.Both;
 
             decimal? currentTrigger = null;

@@ -84,7 +84,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
         {
             var market = await marketService.GetMarketBySymbol(update.ExchangeId, update.MarketSymbol);
             var resolutions = await chartRequestsService.GetResolutions(update.ExchangeId);
-            var resolution = resolutions.FirstOrDefault(x => x.Name.Equals(update.Resolution, StringComparison.OrdinalIgnoreCase))?.Resolution;
+            var resolution = resolutions.FirstOrDefault(x => x.OriginalResolution.Equals(update.OriginalResolution, StringComparison.OrdinalIgnoreCase))?.Resolution;
             var notification = new CandleUpdated(update, resolution.GetSingleBarSeconds())
             {
                 Market = market,

@@ -7,7 +7,6 @@ using Ixvanix.Common.Extensions;
 using Ixvanix.Models.Models;
 using Ixvanix.Requests.Requests;
 using Ixvanix.Services.Markets.Extensions;
-using Ixvanix.Services.Markets.Services.Abstract.Base;
 
 namespace Ixvanix.Services.Markets.Services.Implementation
 {
@@ -45,7 +44,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                 var allInfo = tickers.GroupBy(t => t.QuoteSymbol).Select(g => new PrecisionInfo
                 {
                     QuoteSymbol = g.Key,
-                    Precision = g.Max(t => t.Last?.GetDecimalPlaces())
+                    Precision = g.Max(t => t.Price?.GetDecimalPlaces())
                 }).ToList();
 
                 foreach (var market in markets)

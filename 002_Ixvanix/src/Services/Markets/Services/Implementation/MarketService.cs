@@ -10,7 +10,6 @@ using Ixvanix.Models.Models.Exchanges;
 using Ixvanix.Requests.Requests;
 using Ixvanix.Services.Strings.Static;
 using Ixvanix.Services.Markets.Extensions;
-using Ixvanix.Services.Markets.Services.Abstract.Base;
 using Microsoft.Extensions.Logging;
 
 namespace Ixvanix.Services.Markets.Services.Implementation
@@ -68,7 +67,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                     // Every fetched market is saved, even an existing one, so changed details are
                     // refreshed. Only markets with no equal old entry are announced as added.
                     _cache.SaveForMarket(newMarket);
-                    if (oldMarkets?.FirstOrDefault(m => m == newMarket) != null)
+                    if (oldMarkets?.FirstOrDefault(m => m.Id == newMarket.Id) != null)
                     {
                         continue;
                     }
@@ -78,7 +77,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                 // assumes oldMarkets is not null, unlike the null-conditional check above.
                 foreach (var oldMarket in oldMarkets.ToList())
                 {
-                    if (allMarkets.FirstOrDefault(m => m == oldMarket) != null)
+                    if (allMarkets.FirstOrDefault(m => m.Id == oldMarket.Id) != null)
                     {
                         continue;
                     }

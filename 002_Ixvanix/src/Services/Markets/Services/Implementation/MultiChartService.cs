@@ -87,7 +87,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             // not supply it.
             if(!props.Has24HrPriceChangeInfo)
             {
-                result = result.Where(x => x.HasPriceChangeInfo == false).ToList();
+                result = result.Where(x => x.Requires24hrChangeInfo == false).ToList();
             }
 
             return result;
@@ -210,8 +210,8 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             // The ticker and asset caches for this exchange are cleared first, so the markets and
             // tickers read below are fetched fresh and a preset ranks or filters on current data
             // rather than cached values.
-            await this.cacheService.Remove(Constants.CacheKeys.EXCHANGE_TICKERS_KEY + exchangeId);
-            await this.cacheService.Remove(Constants.CacheKeys.ASSETS_KEY + exchangeId);
+            this.cacheService.Remove(Constants.CacheKeys.EXCHANGE_TICKERS_KEY + exchangeId);
+            this.cacheService.Remove(Constants.CacheKeys.ASSETS_KEY + exchangeId);
 
             var markets = await this.marketService.GetMarkets(exchangeId);
             var tickers = await this.tickerRequest.GetAll(exchangeId);
