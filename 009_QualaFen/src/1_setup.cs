@@ -4,11 +4,14 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
+#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 using Ixvanix.App.ViewModels.QuickCharts;
+#endif
 using Ixvanix.Common;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Localization;
 using Ixvanix.Models;
+using Enums = Ixvanix.Models.Enums;
 using Ixvanix.Models.Attributes;
 using Ixvanix.Models.Settings;
 using Ixvanix.Requests.Models;
@@ -62,9 +65,10 @@ public static class SingleInstanceGuard {
 	}
 
 	private static bool TryAcquire(string dataFolder) {
-		// The data folder path is used as the mutex name, so every process pointed at the same
-		// folder contends for the same mutex.
-		Mutex mutex = new(false, dataFolder);
+		// The data folder path is used as the mutex name (backslashes, which Windows reads as a
+		// namespace separator, made slashes), so every process pointed at the same folder contends
+		// for the same mutex.
+		Mutex mutex = new(false, dataFolder.Replace('\\', '/'));
 		try {
 			// A zero timeout makes this a non-blocking test; a mutex not acquired is disposed so
 			// no handle is kept.
@@ -123,6 +127,7 @@ sealed class ExpandableItem {
 public sealed class InitializeDebugSettingsRequest : IInitializeServiceRequest {
 }
 
+#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 sealed class NotificationTestDialogViewModel : DialogViewModel<InternalTestingToolDialog> {
 	protected override ICommand EscCommand { get { return CloseCommand; } }
 
@@ -154,7 +159,7 @@ sealed class NotificationTestDialogViewModel : DialogViewModel<InternalTestingTo
 				// together.
 				ChromeNotificationRequests.Add(Enums.ChromeNotificationType.Warning, "Test", "Test Content");
 				ChromeNotificationRequests.Add(Enums.ChromeNotificationType.Error, "Test", "Test Content");
-				ChromeNotificationRequests.Add(Enums.ChromeNotificationType.Info, "Test", "Test Content");
+				ChromeNotificationRequests.Add(Enums.ChromeNotificationType.Information, "Test", "Test Content");
 			});
 		}
 	}
@@ -181,6 +186,7 @@ sealed class NotificationTestDialogViewModel : DialogViewModel<InternalTestingTo
 
 	#endregion
 }
+#endif
 
 public sealed class SeqUserAccount {
 	[JsonProperty("first_name")]
@@ -190,6 +196,7 @@ public sealed class SeqUserAccount {
 	public string? UserName { get; set; }
 }
 
+#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 sealed class QuickChartsSettingsViewModel : DialogViewModel<QuickChartsSettingsView> {
 	private SettingsQuickCharts? settings;
 
@@ -295,3 +302,4 @@ sealed class QuickChartsSettingsViewModel : DialogViewModel<QuickChartsSettingsV
 
 	#endregion
 }
+#endif

@@ -1,5 +1,4 @@
 using Ixvanix.Common.Localization;
-using Ixvanix.Common.Views;
 using Ixvanix.App.ViewModels.Other;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Extensions.Configuration;
@@ -23,7 +22,7 @@ sealed class AboutViewModel : DialogViewModel<AboutDialog> {
 
     public ICommand NavigateCommand => new RelayCommand<string>(Navigate);
 
-    public ICommand OpenNoticesCommand => new RelayCommand(() => GuiUtils.Invoke(OpenNotices, true));
+    public ICommand OpenNoticesCommand => new RelayCommand(() => GuiUtils.Invoke(() => _ = OpenNotices(), true));
 
     protected override ICommand EscCommand => CloseCommand;
 
@@ -71,7 +70,7 @@ sealed class AboutViewModel : DialogViewModel<AboutDialog> {
             dialog.input = new EvtaRia.Windows.ViewTextArgs() {
                 Text = await response.Content.ReadAsStringAsync()
             };
-            await dialog.HaZw();
+            await dialog.ShowAsync();
         }
         catch { }
     }

@@ -9,7 +9,6 @@ using Ixvanix.App.ViewModels.Exchanges;
 using Ixvanix.Common;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Localization;
-using Ixvanix.Common.Views;
 using Ixvanix.Models.Models.Exchanges;
 using Ixvanix.Requests.Requests;
 using GalaSoft.MvvmLight.Messaging;

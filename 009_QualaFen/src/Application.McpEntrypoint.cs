@@ -34,6 +34,17 @@ public sealed class LinkTile
     private static readonly string s_asmName =
         Assembly.GetExecutingAssembly().GetName().Name;
 
+    public LinkTile(string title, string subtitle, string url, string logoPath, Color color)
+    {
+        _stateLabel = title;
+        _logoUri = subtitle;
+        _url = url;
+        _logo = LogoFromUri(logoPath);
+        _tileBack = Frozen(new SolidColorBrush(WithAlpha(color, 0x20)));
+        _borderBrush = Frozen(new SolidColorBrush(WithAlpha(color, 0x60)));
+        _hoverBorderBrush = Frozen(new SolidColorBrush(color));
+    }
+
     public string Title => _stateLabel;
 
     public string Subtitle => _logoUri;
@@ -212,6 +223,7 @@ public static class OutdatedShortcutChecker
     }
 }
 
+#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 /// <summary>
 /// A titled group of hotkey rows. The entries are copied into a new collection, so later changes to
 /// the source are not reflected.
@@ -246,3 +258,4 @@ internal sealed class GroupViewModel : ViewModelBase
         }
     }
 }
+#endif

@@ -22,7 +22,7 @@ public sealed class CommandBindingsManager : IDisposable
         HotkeyOverrides.AddChangedHandler(GlobalChanged);
     }
 
-    public CommandBindingsManager Bind(string id, ICommand command, object commandParameter)
+    public CommandBindingsManager Bind(string id, ICommand command, object commandParameter = null)
     {
         if (command != null)
         {

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Ixvanix.App.ViewModels.Markets;
 using Ixvanix.Common;
-using Ixvanix.Common.Extentions;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Localization;
 using Ixvanix.Models.Enums;

@@ -20,7 +20,7 @@ internal sealed class HotKeySettingsViewModel : DialogViewModel<HotkeysSettingsV
     public HotKeySettingsViewModel()
     {
         _Groups = new ObservableCollection<GroupViewModel>(HotKeyRegistry.bindings
-            .GroupBy(h => h.Group)
+            .GroupBy(h => h.GetCategory())
             .Select(CreateGroup));
     }
 
@@ -36,14 +36,14 @@ internal sealed class HotKeySettingsViewModel : DialogViewModel<HotkeysSettingsV
     /// </summary>
     public ICommand ResetAllCommand => new DelegateCommand(ResetAll, CanResetAll);
 
-    public bool HasOverrides => Groups.SelectMany(g => g.Shortcuts).Any(s => s.IsOverridden);
+    public bool HasOverrides => Groups.SelectMany(g => g.Items).Any(s => s.IsOverridden);
 
     private void ResetAll()
     {
         // Overrides are cleared first so every refreshed shortcut reads its default binding before
         // conflicts are checked again.
         HotkeyOverrides.ClearOverrides();
-        foreach (var sc in Groups.SelectMany(g => g.Shortcuts))
+        foreach (var sc in Groups.SelectMany(g => g.Items))
             sc.RefreshAll();
         RefreshOverrides();
     }
@@ -83,7 +83,7 @@ internal sealed class HotKeySettingsViewModel : DialogViewModel<HotkeysSettingsV
     /// </summary>
     internal void RefreshOverrides()
     {
-        foreach (var sc in Groups.SelectMany(g => g.Shortcuts))
+        foreach (var sc in Groups.SelectMany(g => g.Items))
             sc.ValidateConflicts();
         RaisePropertyChanged(() => HasOverrides);
     }

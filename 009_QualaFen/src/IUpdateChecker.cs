@@ -8,4 +8,7 @@ public interface IUpdateChecker
     Task ApplyUpdateAsync();
 
     bool IsNewVersionApplied { get; }
+
+    /// <summary>The version the last new-version notice (TextNotification) named; null when none came.</summary>
+    string NewAvailableVersion();
 }

@@ -3,7 +3,6 @@ using Ixvanix.App.ViewModels.Other;
 using Ixvanix.Common;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Implementation;
-using Ixvanix.Common.Interfaces;
 using Ixvanix.Common.Localization;
 using Ixvanix.Models;
 using Ixvanix.Models.Enums;
@@ -510,7 +509,7 @@ public sealed partial class MainWindowViewModel : TabbedWindowViewModel, IBuildU
 
     private void OnTypeSelected(TypeSelectedNotification notification)
     {
-        OpenTab(notification.EventType());
+        OpenTab(notification.EventType);
     }
 
     private void OnOpenWorkspace(OpenWorkspaceInNewTab notification)
@@ -540,7 +539,7 @@ public sealed partial class MainWindowViewModel : TabbedWindowViewModel, IBuildU
         if (!showUpdate)
             return;
 
-        ChromeNotificationService.Add(ChromeNotificationType.Info, Loc.Get("Update.NewUpdateTitle"), Loc.Get("Update.NewUpdateBody"));
+        ChromeNotificationService.Add(ChromeNotificationType.Information, Loc.Get("Update.NewUpdateTitle"), Loc.Get("Update.NewUpdateBody"));
 
         // We're handling the release notes
         if (!settings.ShowUpdateDetails)

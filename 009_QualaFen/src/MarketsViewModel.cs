@@ -199,7 +199,7 @@ internal sealed class MarketsViewModel : TriggerViewModelBase, IMarketCatalog, I
         foreach (var marketViewModel in items)
         {
             // A market whose base symbol has no asset gets CoinInfo set to null.
-            var assetInfo = res.FirstOrDefault(x => x.Code == marketViewModel.Model.BaseSymbol);
+            var assetInfo = res.FirstOrDefault(x => x.Symbol == marketViewModel.Model.BaseSymbol);
 
             marketViewModel.CoinInfo = assetInfo;
         }

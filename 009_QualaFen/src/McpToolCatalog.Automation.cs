@@ -295,7 +295,7 @@ internal static partial class AutomationBridge
         var tabControl = (Application.Current?.MainWindow?.DataContext as TabbedWindowViewModel)?.TabControl;
         return tabControl == null
             ? new List<DialogViewModel>()
-            : tabControl.Items.OfType<ChromeTabItem>().Select(t => t.Content).OfType<DialogViewModel>().ToList();
+            : tabControl.Items.OfType<ChromeTabItem>().Select(t => (t.Content as FrameworkElement)?.DataContext).OfType<DialogViewModel>().ToList();
     }
 
     /// <summary>The dialog in the selected tab.</summary>
@@ -304,7 +304,6 @@ internal static partial class AutomationBridge
         var selected = (Application.Current?.MainWindow?.DataContext as TabbedWindowViewModel)
             ?.TabControl?.SelectedItem as ChromeTabItem;
         // The tab's content is a FrameworkElement here, and its DataContext is the dialog.
-        // AllOpenDialogs instead treats the content itself as the dialog.
         return (selected?.Content as FrameworkElement)?.DataContext as DialogViewModel;
     }
 
@@ -598,6 +597,9 @@ internal static partial class AutomationBridge
     {
         return McpEnvelope.Fail(code, message);
     }
+
+    /// <summary>Runs the work on the UI thread, where the window and its view models live.</summary>
+    private static Task<JObject> Marshal(Func<JObject> work) => McpBridge.RunOnDispatcher(() => Task.FromResult(work()));
 
     private static JObject Result(UiResult result)
     {

@@ -98,7 +98,7 @@ internal static partial class McpTools
                 Prop("name", "string", "Name for the workspace."),
                 Prop("rows", "integer", "Grid rows, 1-6."),
                 Prop("columns", "integer", "Grid columns, 1-6."),
-                Prop("layout", "string", "Instead of a grid, one of the named layouts: " + string.Join(", ", ChartLayouts.All.Select(l => l.Code)) + ". The number is how many charts it shows; where one cell is bigger (-left, -top, -bottom, -right, -big) the first chart goes there. Leave it out for a rows x columns grid.")),
+                Prop("layout", "string", "Instead of a grid, one of the named layouts: " + string.Join(", ", ChartLayouts.All.Select(l => l.Id)) + ". The number is how many charts it shows; where one cell is bigger (-left, -top, -bottom, -right, -big) the first chart goes there. Leave it out for a rows x columns grid.")),
             new[] { "name" }));
 
         tools.Add(Def("qualafen_set_layout",
@@ -108,7 +108,7 @@ internal static partial class McpTools
                 Prop("workspaceId", "string", "Workspace id, from qualafen_workspaces."),
                 Prop("rows", "integer", "Grid rows, 1-6."),
                 Prop("columns", "integer", "Grid columns, 1-6."),
-                Prop("layout", "string", "Instead of a grid, one of the named layouts: " + string.Join(", ", ChartLayouts.All.Select(l => l.Code)) + ". The number is how many charts it shows; where one cell is bigger (-left, -top, -bottom, -right, -big) the first chart goes there. Leave it out for a rows x columns grid.")),
+                Prop("layout", "string", "Instead of a grid, one of the named layouts: " + string.Join(", ", ChartLayouts.All.Select(l => l.Id)) + ". The number is how many charts it shows; where one cell is bigger (-left, -top, -bottom, -right, -big) the first chart goes there. Leave it out for a rows x columns grid.")),
             new[] { "workspaceId" }));
 
         tools.Add(Def("qualafen_open_charts",
@@ -374,7 +374,7 @@ internal static partial class McpTools
             // A timeout of 0 means the argument was absent. The 1-60 range and the default of 10
             // are left to the bridge.
             case "qualafen_ui_wait": return await AutomationBridge.WaitFor(McpEnvelope.Str(args, "target"), McpEnvelope.Str(args, "path"), args?["expected"], McpEnvelope.Int(args, "timeoutSeconds", 0));
-            case "qualafen_ui_type_into": return await AutomationBridge.TypeInto(McpEnvelope.Str(args, "element"), McpEnvelope.Str(args, "text"), McpEnvelope.Bool(args, "append", false));
+            case "qualafen_ui_type_into": return await AutomationBridge.TypeInto(McpEnvelope.Str(args, "element"), McpEnvelope.Str(args, "text"), !McpEnvelope.Bool(args, "append", false));
             case "qualafen_screenshot":
                 return await AutomationBridge.Screenshot(McpEnvelope.Str(args, "mode"), McpEnvelope.Int(args, "scale", 1));
             case "qualafen_ui_key": return await AutomationBridge.PressKey(McpEnvelope.Str(args, "key"), McpEnvelope.Str(args, "element"));
@@ -464,7 +464,7 @@ internal static partial class McpTools
     {
         // The error lists every known layout code, so the client can retry with a valid one
         // without another call.
-        return McpEnvelope.Fail("INVALID_ARGUMENT", "Unknown layout '" + layout + "'. Known: " + string.Join(", ", ChartLayouts.All.Select(l => l.Code)) + ".");
+        return McpEnvelope.Fail("INVALID_ARGUMENT", "Unknown layout '" + layout + "'. Known: " + string.Join(", ", ChartLayouts.All.Select(l => l.Id)) + ".");
     }
 
     static JObject AlertToJson(Alert alert)

@@ -91,7 +91,7 @@ internal sealed partial class MultiChartDialogViewModel : DialogViewModel<MultiC
 
     private void OpenSettingsDialog()
     {
-        TriggerService.Push(new NavigateMessage { SelectedViewType = typeof(ChartSettingsViewModel) });
+        TriggerService.PushTypeAsync(typeof(ChartSettingsViewModel));
     }
 
 
@@ -227,7 +227,7 @@ internal sealed partial class MultiChartDialogViewModel : DialogViewModel<MultiC
 
             // If the embedded browser cannot start, the dialog keeps its item list but never
             // builds a chart handler or subscribes to notifications.
-            if (!await Dialog.chartsList.InitializeBrowser())
+            if (!await Dialog.chartsList.GetInitializationTask())
                 return;
 
             var browser = Dialog.chartsList.GetBrowser();

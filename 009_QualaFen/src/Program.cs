@@ -29,6 +29,7 @@ public static class Program
     static void Run()
     {
         EntryApplication application = new EntryApplication();
+        application.InitializeComponent();
         application.Run();
     }
 }

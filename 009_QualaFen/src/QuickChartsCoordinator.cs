@@ -100,7 +100,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
         }
         catch (Exception e2)
         {
-            GetLogger().LogError(e2, "Load user multi charts");
+            Logger.LogError(e2, "Load user multi charts");
             // The error is logged here and rethrown, so the caller still sees the load fail.
             throw;
         }
@@ -166,7 +166,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
         }
         catch (Exception e2)
         {
-            GetLogger().LogError(e2, "User ticker added");
+            Logger.LogError(e2, "User ticker added");
         }
     }
 
@@ -174,9 +174,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
     {
         try
         {
-            // The dialog check sits inside the predicate, so for another dialog no item matches.
-            var it = Items.FirstOrDefault(x =>
-                e.OwnerDialogId == DialogId && x.Model.MarketId == e.MarketId && x.Model.TickerId == e.TickerId);
+            var it = Items.FirstOrDefault(x => x.Model.TickerId == e.TickerId);
 
             if (null != it)
             {
@@ -189,7 +187,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
         }
         catch (Exception e2)
         {
-            GetLogger().LogError(e2, "User ticker removed");
+            Logger.LogError(e2, "User ticker removed");
         }
     }
 
@@ -200,7 +198,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
             // Copied to a list so that items added or removed during the awaits below do not
             // disturb the loop.
             var it = Items
-                .Where(x => x.Model.MarketId == e.MarketId && x.Model.TickerId == e.TickerId)
+                .Where(x => x.Model.MarketId == e.MarketId)
                 .ToList();
 
             foreach (var quickChartsViewModel in it)
@@ -210,7 +208,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
         }
         catch (Exception e2)
         {
-            GetLogger().LogError(e2, "User ticker updated");
+            Logger.LogError(e2, "User ticker updated");
         }
     }
 

@@ -55,7 +55,7 @@ internal sealed class QuickChartsDialogViewModel : DialogViewModel<ScreenerChart
 
             // If the browser never initializes, loading stops early and no handler, settings or
             // collection subscriptions are made.
-            if (!await Dialog!.BrowserView.WaitForInitializationAsync())
+            if (!await Dialog!.BrowserView.GetInitializationTask())
                 return;
 
             //Clear the context menu handler as we don't need it.

@@ -9,7 +9,7 @@ internal static class ScheduledJobs
     /// <summary>
     /// Registers CacheSavingJob to run every 180 seconds, i.e. every 3 minutes.
     /// </summary>
-    private static async Task ScheduleCacheSavingJob(ISchedulerService schedulerService)
+    internal static async Task ScheduleCacheSavingJob(ISchedulerService schedulerService)
     {
         var @params = new DefaultJobParameters()
         {
@@ -20,7 +20,7 @@ internal static class ScheduledJobs
         await schedulerService.ScheduleJob(typeof(CacheSavingJob), @params);
     }
 
-    private static async Task ExecuteStartupJob(ISchedulerService schedulerService)
+    internal static async Task ExecuteStartupJob(ISchedulerService schedulerService)
     {
         var @params = new StartupJobParameters()
         {

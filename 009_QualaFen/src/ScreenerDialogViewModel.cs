@@ -8,14 +8,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Ixvanix.App.Dialogs;
 using Ixvanix.App.ViewModels;
 using Ixvanix.App.ViewModels.Exchanges;
 using Ixvanix.App.ViewModels.Markets;
 using Ixvanix.Common;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Localization;
-using Ixvanix.Common.TriggerCommands;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.AssetInfo;
 using Ixvanix.Models.Models.Exchanges;
@@ -377,14 +375,14 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 	{
 		yield return new MenuItemViewModel(
 		                                   Loc.Get("Screener.DataView"),
-		                                   () => ViewMode = ScreenerViewMode.Pnl,
-		                                   () => ViewMode == ScreenerViewMode.Pnl
+		                                   () => ViewMode = ScreenerViewMode.Compact,
+		                                   () => ViewMode == ScreenerViewMode.Compact
 		                                  );
 
 		yield return new MenuItemViewModel(
 		                                   Loc.Get("Screener.QuickView"),
-		                                   () => ViewMode = ScreenerViewMode.Quick,
-		                                   () => ViewMode == ScreenerViewMode.Quick
+		                                   () => ViewMode = ScreenerViewMode.Relaxed,
+		                                   () => ViewMode == ScreenerViewMode.Relaxed
 		                                  );
 	}
 
@@ -434,7 +432,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 	private void OpenSettingsDialog()
 	{
 		var message = new NavigateMessage();
-		message.SetPageType(typeof(ScreenerSettingsViewModel));
+		message.SetTargetType(typeof(ScreenerSettingsViewModel));
 		TriggerService.Push(message);
 	}
 
@@ -495,7 +493,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 
 		// Blank quote currencies are dropped, and duplicates are dropped so each symbol appears
 		// once.
-		var supportedQuotes = markets.Select(m => m.QuoteCurrency).Where(m => !string.IsNullOrWhiteSpace(m)).Distinct().ToList();
+		var supportedQuotes = markets.Select(m => m.QuoteSymbol).Where(m => !string.IsNullOrWhiteSpace(m)).Distinct().ToList();
 
 		// Known quote symbols come first in the fixed order above, keeping only those the exchange
 		// lists. Any other quotes follow in alphabetical order. For example, markets quoted in
@@ -533,7 +531,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 			{
 				var vm = new MarketViewModel(market, currentExchangeViewModel)
 				         {
-					         CoinInfo = AssetInfos.FirstOrDefault(a => a.Symbol.Equals(market.BaseCurrency, StringComparison.OrdinalIgnoreCase))
+					         CoinInfo = AssetInfos.FirstOrDefault(a => a.Symbol.Equals(market.BaseSymbol, StringComparison.OrdinalIgnoreCase))
 				         };
 
 				viewModels.Add(vm);
@@ -582,7 +580,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 			foreach (var item in Items.ToList()) // ToList used to make a local snapshot
 			{
 				// A market with no matching ticker gets null passed to UpdateTicker.
-				var ticker = tickers.FirstOrDefault(t => t.Pair == item.Pair);
+				var ticker = tickers.FirstOrDefault(t => t.Symbol == item.Pair);
 				item.UpdateTicker(ticker);
 			}
 		}

@@ -259,6 +259,8 @@ sealed class MarketSelectorViewModel : DialogViewModel<MarketSelectionView> {
         return Task.CompletedTask;
     }
 
+    public Task ReloadAsync() => LoadMarketsAsync();
+
     async Task LoadMarketsAsync() {
         // Guards against a second load when the dialog is loaded again.
         if(_loaded) {

@@ -2,6 +2,7 @@ using System.Collections;
 using Ixvanix.Common.Localization;
 using Ixvanix.Models.Models;
 using EvtaRia.Controls;
+using EvtaRia.Controls.TabsControl;
 using EvtaRia.Misc;
 using EvtaRia.ViewModels;
 using QualaFen.Views;
@@ -9,7 +10,7 @@ using QualaFen.Views;
 /// <summary>
 ///     View model of the screener dialog.
 /// </summary>
-internal sealed partial class ScreenerDialogViewModel : DialogViewModel<ScreenerDialogView>, TabsControl.IReopenableTab
+internal sealed partial class ScreenerDialogViewModel : DialogViewModel<ScreenerDialogView>, IReopenableTab
 {
     /// <summary>
     ///     Gets the context menu.
@@ -23,15 +24,15 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
             // ViewMode each time the menu is shown.
             var compactItem = MenuItemFactory.Create(Loc.Get("Screener.ViewCompact"), ChangeViewModeCommand,
                 FlatIcon.Get("ViewModeCompactIcon"),
-                ScreenerViewMode.ViewModeCompact);
-            compactItem.IsChecked = ViewMode == ScreenerViewMode.ViewModeCompact;
+                ScreenerViewMode.Compact);
+            compactItem.IsChecked = ViewMode == ScreenerViewMode.Compact;
             yield return compactItem;
             var relaxedItem = MenuItemFactory.Create(Loc.Get("Screener.ViewRelaxed"), ChangeViewModeCommand,
                 FlatIcon.Get("ViewModeRelaxedIcon"),
-                ScreenerViewMode.ViewModeRelaxed);
+                ScreenerViewMode.Relaxed);
             // Exactly one item is checked only while ViewMode is one of these two modes.
             relaxedItem.IsChecked =
-      ViewMode == ScreenerViewMode.ViewModeRelaxed;
+      ViewMode == ScreenerViewMode.Relaxed;
             yield return relaxedItem;
         }
     }

@@ -381,7 +381,7 @@ internal sealed class EmailSettingsViewModel : DialogViewModel<EmailSettingsView
     /// </summary>
     private bool CanExecuteTestCommand()
     {
-        return this.Items?.Any(x => x.IsValid() && x.IsEnabledEmailNotification()) ?? false;
+        return this.Items?.Any(x => x.IsValid && x.IsEnabledEmailNotification()) ?? false;
     }
 
     private ICommand _testCommand;

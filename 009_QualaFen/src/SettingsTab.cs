@@ -30,7 +30,7 @@ internal sealed class SettingsTab : EvtaRia.ViewModels.SettingsPageViewModel, IR
                 new ObservableCollection<DialogViewModel>()
                 {
                     new PopupNotificationSettingsViewModel().BuildUp(),
-                    new SoundSettingsViewModel().BuildUp(),
+                    new TelegramSettingsViewModel().BuildUp(),
                     new EmailSettingsViewModel().BuildUp(),
                     new WebhookSettingsViewModel().BuildUp(),
                     new LocalAppsSettingsViewModel().BuildUp()

@@ -61,7 +61,7 @@ internal static class TextMeasurer
         {
             case SegmentKind.Digit:
                 return MaxDigitWidth();
-            case SegmentKind.Text:
+            case SegmentKind.Count:
                 // Letters are estimated, not measured: with a digit width of 0.5, "ABC" gives 0.5
                 // × 0.56 × 3 = 0.84.
                 return MaxDigitWidth() * 0.56 * token.Text.Length;

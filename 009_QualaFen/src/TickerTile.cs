@@ -237,7 +237,7 @@ internal sealed class TickerTile : Button
             int state = _heldIndex >= 0 && i >= _heldIndex
                 ? (GetDirection() > 0 ? 1 : 2)
                 : 0;
-            if (token.GetCategory() == SegmentKind.Subscript)
+            if (token.GetCategory() == SegmentKind.Count)
             {
                 double pitch = fontSize * 0.56;
                 // Subscript digits sit on a baseline 1.88 pitches below xPattern, with pitch at

@@ -593,7 +593,7 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
                 // the first public one with an all-market ticker stream is added, and the search
                 // stops there.
                 var instance = (ExchangeBase)Activator.CreateInstance(exchange.Type);
-                if (instance.TradingMode != TradingMode.Public) continue;
+                if (instance.TradingMode != TradingMode.Spot) continue;
 
                 var props = await ApiProvider.Get<IExchangeDataApi>(instance).GetProps();
                 if (!props.HasAllMarketTickerStream) continue;
@@ -626,7 +626,7 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
 
         foreach (var exchange in list ?? new List<ExchangeBase>())
         {
-            if (exchange.TradingMode != TradingMode.Public) continue;
+            if (exchange.TradingMode != TradingMode.Spot) continue;
             var props = await ExchangeRequestsService.GetProps(exchange.Id);
             if (props?.HasAllMarketTickerStream == true) return exchange;
         }

@@ -18,7 +18,6 @@ using Ixvanix.Models.Settings;
 using MenuItem = EvtaRia.Misc.MenuItem;
 using Ixvanix.App.ViewModels.Markets;
 using EvtaRia.Controls.TabsControl;
-using EvtaRia.Extent;
 using EvtaRia.Misc;
 using QualaFen.Views;
 
@@ -72,7 +71,7 @@ internal sealed partial class TradingPageViewModel : DialogViewModel<TradingTabV
         context.smallImageUrl = tradingDialog?.Market?.CoinInfo?.SmallImageUrl;
         return context.marketViewModel == null
             ? null
-            : new ClosedTab(Title, context.aqz, context.emz,
+            : new ClosedTab(Title, context.Icon, context.Reopen,
                 $"market:{context.marketViewModel.ExchangeId}:{context.marketViewModel.Id}");
     }
 
@@ -139,8 +138,8 @@ internal sealed partial class TradingPageViewModel : DialogViewModel<TradingTabV
 
             menuItems = new List<MenuItem>
             {
-                MenuItemFactory.Create(Loc.Get("Trading.Fullscreen"), ChangeViewModeCommand, null, TradingViewMode.All),
-                MenuItemFactory.Create(Loc.Get("Trading.Classic"), ChangeViewModeCommand, null, TradingViewMode.Markets),
+                MenuItemFactory.Create(Loc.Get("Trading.Fullscreen"), ChangeViewModeCommand, null, TradingViewMode.FullScreen),
+                MenuItemFactory.Create(Loc.Get("Trading.Classic"), ChangeViewModeCommand, null, TradingViewMode.Classic),
                 MenuItemFactory.Create(Loc.Get("Trading.ChartOnly"), ChangeViewModeCommand, null, TradingViewMode.ChartOnly)
             };
 

@@ -37,7 +37,7 @@ public sealed class EntryGroup
     _enabled = enabled;
     // Entries that fail to parse are dropped silently, so a group can end up with fewer gestures
     // than were passed, or none.
-    _entries = [.. entries.Select(ShortcutGesture.Parse).Where(x => x.Valid)];
+    _entries = [.. entries.Select(ShortcutGesture.Parse).Where(x => x != null)];
   }
 
   public string Id => _id;

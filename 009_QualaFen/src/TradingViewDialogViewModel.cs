@@ -196,7 +196,7 @@ internal sealed class TradingViewDialogViewModel : DialogViewModel
             //create the exchange selection for the market and link it with the selection button
             _exchangeKeyState = Ixvanix.Common.Helpers.ContainerExtensions.BuildUp(new ExchangeSelectionViewModel(Market));
             _exchangeKeyState.MarketSelection = RequirementLevel.Required;
-            _exchangeKeyState.AddChangedStateHandler(ChangeMarket);
+            _exchangeKeyState.AddMarketSelectedHandler(ChangeMarket);
             _exchangeKeyState.AddCancelHandler(ExchangeSelectionCancelled);
             _exchangeSelectionButton.DataContext = _exchangeKeyState;
 

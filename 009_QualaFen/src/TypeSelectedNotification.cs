@@ -6,9 +6,5 @@ using MediatR;
 /// </summary>
 internal sealed class TypeSelectedNotification : INotification
 {
-    private Type _eventType;
-
-    public Type EventType() => _eventType;
-
-    public void EventType(Type value) => _eventType = value;
+    public Type EventType { get; set; }
 }

@@ -75,18 +75,18 @@ internal sealed class WebPageDialog : DialogViewModel<WebBrowserView>
 
     /// <summary>
     /// Focus is requested first so Escape works while the page is still loading; the browser is
-    /// only loaded when erx reports true.
+    /// only loaded once its initialization reports success.
     /// </summary>
     protected override async Task OnLoaded()
     {
         GuiUtils.Invoke(FocusDialog, true);
-        if (await Dialog.WebBrowser.erx())
+        if (await Dialog.WebBrowser.GetInitializationTask())
         {
             // The frame border stays visible until the first title arrives, when HideFrameBorder
             // collapses it again.
             Dialog.FrameBorder.Visibility = Visibility.Visible;
 
-            browser = Dialog.WebBrowser.erw();
+            browser = Dialog.WebBrowser.GetBrowser();
             // Subscribing before Load ensures the first title change is not missed.
             browser.TitleChanged += OnBrowserTitleChanged;
             browser.Load(url);

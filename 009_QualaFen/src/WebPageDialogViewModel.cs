@@ -22,7 +22,7 @@ internal sealed class WebPageDialogViewModel : DialogViewModel<WebBrowserTabView
     /// </summary>
     protected override async Task OnLoaded()
     {
-        if (!await Dialog.WebBrowser.InitializeAsync())
+        if (!await Dialog.WebBrowser.GetInitializationTask())
             return;
 
         // This border is shown while the page loads. ShowPage hides it when the first title

@@ -1,15 +1,9 @@
 using Ixvanix.Common.SDK;
-using Ixvanix.Models.Exceptions;
 using Ixvanix.Models.Models;
-using Ixvanix.Models.Models.Account;
 using Ixvanix.Models.Models.Exchanges;
-using Ixvanix.Models.Models.Market;
-using Ixvanix.Models.Models.Orders;
-using Ixvanix.Models.Models.TradingRules;
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ixvanix.Models.Extensions;
 using System.Threading.Tasks;
 
 namespace Ixvanix.Exchange.Bybit.APIs

@@ -1,11 +1,8 @@
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.SDK;
 using Ixvanix.Exchange.Bybit.Helper;
-using Ixvanix.Models.Data.Klines;
-using Ixvanix.Models.Exchanges.Bybit.Options;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.Exchanges;
-using Ixvanix.Models.Models.Trading;
 using RalroRel;
 using Newtonsoft.Json;
 using System;

@@ -1,3 +1,5 @@
+using System;
+
 namespace Ixvanix.Exchange.BinanceFutures;
 
 public class Api:Binance.APIs.MarketDataApi
@@ -6,5 +8,5 @@ public class Api:Binance.APIs.MarketDataApi
     {
     }
     
-    protected override string SocketEndpoint => "wss://fstream.binance.com";
+    protected override string SocketEndpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCEFUTURES_WS") ?? "wss://fstream.binance.com/ws/";
 }

@@ -29,11 +29,11 @@ namespace QualaFen.Tests.Common
     {
         private static readonly Lazy<IContainer> Built = new(() =>
         {
-            // ContainerService scans the Ixvanix assemblies already loaded (services, the tests' stand-in for the app's
-            // own registrations), then the exchange plug-ins of the Modules folder; every test uses this one container.
-            _ = new[] { typeof(MarketsReady), typeof(ContainerService), typeof(Ixvanix.Services.Exchanges.Models.InitializeExchangeServiceRequest),
-                typeof(Ixvanix.Services.Markets.Models.InitializeMarketsServiceRequest), typeof(Ixvanix.Misc.Services.IChartService), typeof(Ixvanix.Tests.AppServices.AppServicesStandIn) };
-            ContainerService.Initialize(Path.Combine(QualaFen.Tests.Exchanges.StandInExchange.Root, "009_QualaFen/bin/Debug/net48/Modules/Exchanges"));
+            // The container as the program builds it (AppStartup): the Ixvanix assemblies beside the app, the app's own
+            // registrations and handlers, and the exchange plug-ins of its Modules folder; the data go to a new temp
+            // folder (--simulate-first-launch). Every test uses this one container.
+            AppStartup.ApplyMode(new Ixvanix.App.Models.BrowseVerb { SimulateFirstLaunch = true });
+            AppStartup.InitializeContainer(Path.Combine(QualaFen.Tests.Exchanges.StandInExchange.Root, "009_QualaFen/bin/Debug/net48"));
             return ContainerService.GetContainer();
         });
 
@@ -116,22 +116,24 @@ namespace QualaFen.Tests.Common
             await scheduler.Stop();
         }
 
+        public class Ping : MediatR.INotification { } // pushed by this test only
+
         [Fact]
         public async Task PushedTriggerReachesSubscriberUntilItUnsubscribes()
         {
             var triggers = TestContainer.Container.Resolve<ITriggerService>();
             object subscriber = new object(), marker = new object();
             int received = 0, markerReceived = 0;
-            Action<MarketsReady> handler = _ => Interlocked.Increment(ref received);
+            Action<Ping> handler = _ => Interlocked.Increment(ref received);
             await triggers.Subscribe(subscriber, handler);
-            await triggers.Subscribe<MarketsReady>(marker, _ => Interlocked.Increment(ref markerReceived));
+            await triggers.Subscribe<Ping>(marker, _ => Interlocked.Increment(ref markerReceived));
 
-            await triggers.Push(new MarketsReady());
+            await triggers.Push(new Ping());
             await WaitFor(() => markerReceived == 1);
             Assert.Equal(1, received);
 
             await triggers.Unsubscribe(subscriber, handler);
-            await triggers.Push(new MarketsReady());
+            await triggers.Push(new Ping());
             await WaitFor(() => markerReceived == 2);
             Assert.Equal(1, received);
             triggers.UnsubscribeFromAll(marker);

@@ -41,9 +41,11 @@ namespace QualaFen.Tests.Exchanges
             {
                 ("POLONIEX", "/poloniex", "/poloniex/ws/public"), ("KRAKEN", "/kraken", "/kraken/ws"), ("KUCOIN", "/kucoin", null),
                 ("BINANCE", "/binance/api/v3/", "/binance/ws/"), ("OKEX", "/okx", "/okx/ws/v5/public"), ("HUOBI", "/huobi", "/huobi/ws"),
+                ("BYBIT", "/bybit/", "/bybit/v5/public/spot"), ("BYBITFUTURES", null, "/bybitfutures/v5/public/linear"),
+                ("BINANCEFUTURES", "/binancefutures/fapi/v1/", "/binancefutures/ws/"),
             })
             {
-                Environment.SetEnvironmentVariable("QUALAFEN_ENDPOINT_" + name, Url + rest);
+                if (rest != null) Environment.SetEnvironmentVariable("QUALAFEN_ENDPOINT_" + name, Url + rest);
                 if (socket != null) Environment.SetEnvironmentVariable("QUALAFEN_ENDPOINT_" + name + "_WS", ws + socket);
             }
             _ = QualaFen.Tests.Common.TestContainer.Container;

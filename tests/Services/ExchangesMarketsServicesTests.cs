@@ -28,12 +28,12 @@ namespace QualaFen.Tests.Services
 {
     /// <summary>
     /// The exchanges, tickers, markets and candles services (001, 002) in the container ContainerService builds with
-    /// the exchange plug-ins, against the stand-in exchange; data in a temp folder (Ixvanix.Tests.AppServices).
+    /// the exchange plug-ins, against the stand-in exchange; data in a temp folder (TestContainer).
     /// </summary>
     [Collection("StandInExchange")]
     public class ExchangesMarketsServicesTests
     {
-        private static readonly Lazy<Task<IContainer>> Built = new(Build);
+        internal static readonly Lazy<Task<IContainer>> Built = new(Build);
         private static readonly Lazy<Task<ExchangeBase>> Binance = new(() => AddAndLoad("Ixvanix.Exchange.Binance.Account", "My Binance"));
         private readonly StandInExchange _ex;
 

@@ -13,7 +13,7 @@ namespace Ixvanix.Exchange.BybitFutures.APIs
         /// of the base connector's default.
         /// </summary>
         protected override string Category => "linear";
-        protected override string WebSocketEndpoint => "wss://stream.bybit.com/v5/private";
+        protected override string WebSocketEndpoint => System.Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BYBITFUTURES_WS") ?? "wss://stream.bybit.com/v5/public/linear";
 
         /// <summary>
         /// Returns fixed descriptive data with no network call. The template's {0} is filled with

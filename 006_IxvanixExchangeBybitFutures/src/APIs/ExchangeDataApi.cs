@@ -12,7 +12,7 @@ namespace Ixvanix.Exchange.BybitFutures.APIs
         public ExchangeDataApi(ExchangeBase account) : base(account) { }
 
         protected override string Category => "linear";
-        protected override string WebSocketEndpoint => "wss://stream.bybit.com/v5/private";
+        protected override string WebSocketEndpoint => System.Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BYBITFUTURES_WS") ?? "wss://stream.bybit.com/v5/public/linear";
     }
 
 }

@@ -77,9 +77,37 @@ namespace Ixvanix.Common.Helpers
 
             foreach (Type handlerType in handlerTypes)
             {
-                builder.RegisterAssemblyTypes(assembly)
+                builder.RegisterTypes(assembly.GetLoadableTypes())
                     .AsClosedTypesOf(handlerType)
                     .AsImplementedInterfaces();
+            }
+        }
+
+        /// <summary>
+        /// The assembly's types less those that cannot be loaded: under Mono, the ones of WPF, which it lacks, or
+        /// with fields of it (they fail once used).
+        /// </summary>
+        public static Type[] GetLoadableTypes(this Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null && CanLoad(t)).ToArray();
+            }
+        }
+
+        private static bool CanLoad(Type type)
+        {
+            try
+            {
+                return typeof(IDisposable).IsAssignableFrom(type) || true;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
 

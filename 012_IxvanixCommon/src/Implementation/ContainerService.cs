@@ -132,7 +132,7 @@ public static class ContainerService
     {
         foreach (var assembly in assemblies)
         {
-            var exportedTypes = assembly.GetExportedTypes();
+            var exportedTypes = assembly.GetLoadableTypes().Where(t => t.IsVisible).ToArray();
             
             builder.RegisterJobHandlers(assembly);
             builder.RegisterMediatorHandlers(assembly);

@@ -239,7 +239,7 @@ public class LocalizationService : ILocalizationService, INotifyPropertyChanged
 
         foreach (string file in Directory.GetFiles(folder, "*.i18n.xml"))
         {
-            string baseName = Path.GetFileNameWithoutExtension(file);
+            string baseName = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(file));
             string language = LanguageFromFileName(baseName);
 
             var table = LoadElementChildren(file);
@@ -323,8 +323,7 @@ public class LocalizationService : ILocalizationService, INotifyPropertyChanged
     private static string LanguageFromFileName(string baseName)
     {
         int dot = baseName.IndexOf('.');
-        // Path.GetFileNameWithoutExtension removes only ".xml", so "app.nl.i18n" gives "nl.i18n".
-        // That is the text after the first dot.
+        // The base name comes without ".i18n.xml": "app.nl" gives "nl", "app" gives "en".
         return dot >= 0 ? baseName.Substring(dot + 1) : "en";
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Ixvanix.Common.SDK.Account;
 using Ixvanix.Exchange.Binance.APIs;
 using Ixvanix.Models.Models.Exchanges;
 
@@ -12,8 +11,8 @@ public class AccountApi : Binance.APIs.AccountApi
     {
     }
     
-    protected override string Endpoint => "https://fapi.binance.com";
-    protected override string SocketEndpoint => "wss://fstream.binance.com";
+    protected override string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCEFUTURES") ?? "https://fapi.binance.com/fapi/v1/";
+    protected override string SocketEndpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCEFUTURES_WS") ?? "wss://fstream.binance.com/ws/";
 
     public override async Task<ExchangeInfo> GetPublicInfo()
     {

@@ -1,10 +1,5 @@
-using ActorSharp2;
-using Ixvanix.Common.SDK.MarketData;
-using Ixvanix.Common.SDK.Price;
+using System;
 using Ixvanix.Exchange.Binance.APIs;
-using Ixvanix.Exchange.Binance.Common;
-using Binance.Net.Objects.Models.Futures.Socket;
-using CryptoExchange.Net.Sockets;
 
 namespace Ixvanix.Exchange.BinanceFutures.APIs;
 
@@ -14,6 +9,6 @@ public class MarketDataApi : Binance.APIs.MarketDataApi
     {
     }
 
-    protected override string Endpoint => "https://fapi.binance.com";
-    protected override string SocketEndpoint => "wss://fstream.binance.com";
+    protected override string Endpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCEFUTURES") ?? "https://fapi.binance.com/fapi/v1/";
+    protected override string SocketEndpoint => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_BINANCEFUTURES_WS") ?? "wss://fstream.binance.com/ws/";
 }

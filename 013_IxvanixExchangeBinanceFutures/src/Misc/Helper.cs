@@ -1,6 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using Ixvanix.Common.SDK.Enums;
-using Binance.Net.Enums;
 
 namespace Ixvanix.Exchange.BinanceFutures.Misc;
 

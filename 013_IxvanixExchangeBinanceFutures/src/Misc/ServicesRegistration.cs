@@ -1,8 +1,6 @@
 using System.Net.Security;
 using Ixvanix.Common;
 using Ixvanix.Common.SDK;
-using Ixvanix.Common.SDK.Account;
-using Ixvanix.Common.SDK.MarketData;
 using Ixvanix.Exchange.BinanceFutures.APIs;
 using Ixvanix.Exchange.BinanceFutures.Models;
 using Ixvanix.Models.Constants;

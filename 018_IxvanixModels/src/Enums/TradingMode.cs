@@ -8,5 +8,6 @@ namespace Ixvanix.Models.Enums
         Spot,
         Futures,
         Demo,
+        Bot,
     }
 }

@@ -47,13 +47,13 @@ namespace Ixvanix.Models.Settings
             }
         }
 
-        public List<StudiesTemplate> StudiesTemplate
+        public List<StudiesTemplate> IndicatorTemplates
         {
             get => _studiesTemplates ?? (_studiesTemplates = new List<StudiesTemplate>());
             set
             {
                 _studiesTemplates = value;
-                OnPropertyChanged(nameof(StudiesTemplate));
+                OnPropertyChanged(nameof(IndicatorTemplates));
             }
         }
 
@@ -72,7 +72,7 @@ namespace Ixvanix.Models.Settings
             }
         }
 
-        public string DefaultStudiesTemplate
+        public string DefaultIndicatorTemplate
         {
             get => _defaultIndicatorsTemplate;
             set
@@ -80,7 +80,7 @@ namespace Ixvanix.Models.Settings
                 // Equal values return early so bindings do not loop on their own echo.
                 if (value == _defaultIndicatorsTemplate) return;
                 _defaultIndicatorsTemplate = value;
-                OnPropertyChanged(nameof(DefaultStudiesTemplate));
+                OnPropertyChanged(nameof(DefaultIndicatorTemplate));
             }
         }
 
@@ -193,7 +193,7 @@ namespace Ixvanix.Models.Settings
 
         public void RaiseStudiesTemplateUpdated()
         {
-            OnPropertyChanged(nameof(StudiesTemplate));
+            OnPropertyChanged(nameof(IndicatorTemplates));
         }
 
     }

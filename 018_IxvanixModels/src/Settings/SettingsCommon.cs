@@ -210,6 +210,15 @@ namespace Ixvanix.Models.Settings
             }
         }
 
+        private bool _sendErrorReports;
+        private System.DateTime? _errorReportsConsentAt;
+        private string _errorReportsConsentSource;
+
+        /// <summary>The user's choice on sending error reports, with when and where it was last made.</summary>
+        public bool SendErrorReports { get => _sendErrorReports; set { _sendErrorReports = value; OnPropertyChanged(nameof(SendErrorReports)); } }
+        public System.DateTime? ErrorReportsConsentAt { get => _errorReportsConsentAt; set { _errorReportsConsentAt = value; OnPropertyChanged(nameof(ErrorReportsConsentAt)); } }
+        public string ErrorReportsConsentSource { get => _errorReportsConsentSource; set { _errorReportsConsentSource = value; OnPropertyChanged(nameof(ErrorReportsConsentSource)); } }
+
         public string LastUsedVersion
         {
             get => _lastUsedVersion;

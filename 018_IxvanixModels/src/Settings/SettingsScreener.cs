@@ -68,9 +68,9 @@ namespace Ixvanix.Models.Settings
         }
 
         /// <summary>
-        /// The home currency the screener presets leave out.
+        /// The home currency the screener presets leave out; USD, the one they single out, unless set.
         /// </summary>
-        public string BaseCurrency { get; set; }
+        public string BaseCurrency { get; set; } = "USD";
 
         public string LastUsedPreset
         {

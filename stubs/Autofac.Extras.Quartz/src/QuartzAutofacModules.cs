@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Reflection;
+using Autofac.Features.ResolveAnything;
 using Quartz;
 using Quartz.Impl;
 using Quartz.Spi;
@@ -65,7 +66,8 @@ namespace Autofac.Extras.Quartz
     {
         protected override void Load(ContainerBuilder builder)
         {
-            builder.RegisterAssemblyTypes(assemblies).Where(t => typeof(IJob).IsAssignableFrom(t)).AsSelf().InstancePerDependency();
+            // Resolved on demand rather than scanned, so an assembly with types that cannot be loaded (WPF under Mono) is fine.
+            builder.RegisterSource(new AnyConcreteTypeNotAlreadyRegisteredSource(t => typeof(IJob).IsAssignableFrom(t) && Array.IndexOf(assemblies, t.Assembly) >= 0));
         }
     }
 }

@@ -1,6 +1,5 @@
 using Ixvanix.Common;
 using Ixvanix.Common.Localization;
-using Ixvanix.Common.Views;
 using System.Windows.Controls;
 
 namespace QualaFen.Views

@@ -11,12 +11,8 @@ using System.Windows.Markup;
 
 namespace QualaFen.Views
 {
-	internal sealed class AdditionalChromeContent : UserControl, IComponentConnector
+	internal sealed partial class AdditionalChromeContent : UserControl
 	{
-		internal NotificationButtonView NotificationsPanel;
-
-		private bool contentLoaded;
-
 		[SuppressMessage("Microsoft.Design", "CA1062", Justification = "<Pending>")]
 		internal AdditionalChromeContent(ChromeViewModel viewModel)
 		{
@@ -25,30 +21,5 @@ namespace QualaFen.Views
 			NotificationsPanel.DataContext = viewModel.Notifications;
 		}
 
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/chrome/additionalchromecontent.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId != 1)
-			{
-				this.contentLoaded = true;
-				return;
-			}
-			this.NotificationsPanel = (NotificationButtonView)target;
-		}
 	}
 }

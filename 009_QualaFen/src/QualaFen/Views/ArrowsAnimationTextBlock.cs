@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 namespace QualaFen.Views
 {
-    public sealed class ArrowsAnimationTextBlock : UserControl, IComponentConnector
+    public sealed partial class ArrowsAnimationTextBlock : UserControl
     {
         private static readonly Color UpColor;
 
@@ -27,12 +27,6 @@ namespace QualaFen.Views
         private readonly Storyboard upStoryboard;
 
         private double? previousValue;
-
-        internal Border backgroundBorder;
-        internal FlatIcon upIcon;
-        internal FlatIcon downIcon;
-
-        private bool contentLoaded;
 
         static ArrowsAnimationTextBlock()
         {
@@ -151,39 +145,5 @@ namespace QualaFen.Views
             storyboard.Children.Add(restoreAnimation);
         }
 
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this.contentLoaded)
-            {
-                return;
-            }
-            this.contentLoaded = true;
-            Uri resourceLocator = new Uri("/QualaFen;component/views/controls/arrowsanimationtextblock.xaml", UriKind.Relative);
-            Application.LoadComponent(this, resourceLocator);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.backgroundBorder = (Border)target;
-                    return;
-                case 2:
-                    this.upIcon = (FlatIcon)target;
-                    return;
-                case 3:
-                    this.downIcon = (FlatIcon)target;
-                    return;
-                default:
-                    this.contentLoaded = true;
-                    return;
-            }
-        }
     }
 }

@@ -93,7 +93,7 @@ namespace QualaFen.Views
 		private void CreateBrowser()
 		{
 			m_webView = new CefSharp.Wpf.ChromiumWebBrowser();
-			m_webView.BrowserSettings.WindowlessFrameRate = FrameRateHelper.bux();
+			m_webView.BrowserSettings.WindowlessFrameRate = FrameRateHelper.WindowlessFrameRate();
 			m_webView.IsBrowserInitializedChanged += Handle_BrowserInitialized;
 			BrowserHost.Children.Add(m_webView);
 		}

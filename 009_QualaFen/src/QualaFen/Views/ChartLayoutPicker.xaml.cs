@@ -16,7 +16,7 @@ using System.Windows.Markup;
 
 namespace QualaFen.Views
 {
-	internal sealed class ChartLayoutPicker : UserControl, IComponentConnector
+	internal sealed partial class ChartLayoutPicker : UserControl
 	{
 		private bool isUpdatingGrid;
 
@@ -36,20 +36,12 @@ namespace QualaFen.Views
 
 		private readonly IReadOnlyList<LayoutGroup> groups;
 
-		internal ChartLayoutPicker PickerRoot;
-
-		internal Button GridButton;
-
-		internal Popup LayoutPopup;
-
-		private bool contentLoaded;
-
 		[SuppressMessage("Microsoft.Design", "CA1501", Justification = "<Pending>")]
 		[SuppressMessage("Microsoft.Design", "CA1506", Justification = "<Pending>")]
 		public ChartLayoutPicker()
 		{
 			this.groups = (from layout in ChartLayouts.All
-			group layout by layout.Arity into g
+			group layout by layout.ChartCount into g
 			select new LayoutGroup(g.Key, (from layout in g
 			select new LayoutOption(layout)).ToList<LayoutOption>())).ToList<LayoutGroup>();
 			this.InitializeComponent();
@@ -219,44 +211,9 @@ namespace QualaFen.Views
 
 		[DebuggerNonUserCode]
 		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/multicharts/chartlayoutpicker.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
 		internal Delegate CreateHandler(Type delegateType, string handler)
 		{
 			return Delegate.CreateDelegate(delegateType, this, handler);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-				case 1:
-					this.PickerRoot = (ChartLayoutPicker)target;
-					break;
-				case 2:
-					this.GridButton = (Button)target;
-					break;
-				case 3:
-					this.LayoutPopup = (Popup)target;
-					break;
-				default:
-					this.contentLoaded = true;
-					break;
-			}
 		}
 
 		private void SelectOption(LayoutOption option)

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using EvtaRia.Common.Misc;
 
 namespace QualaFen.Views
 {

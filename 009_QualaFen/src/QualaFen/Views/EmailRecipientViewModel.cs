@@ -53,6 +53,24 @@ namespace QualaFen.Views
 			}
 		}
 
+		private const string AlertTrigger = "Notifications.AlertPriceReached";
+
+		/// <summary>Whether alert e-mails go to this recipient: its AlertTriggers hold the alert notification.</summary>
+		public bool IsEnabledEmailNotification() => Model.AlertTriggers?.Contains(AlertTrigger) == true;
+
+		public bool AlertNotifications
+		{
+			get { return IsEnabledEmailNotification(); }
+			set
+			{
+				if (value == IsEnabledEmailNotification())
+					return;
+				Model.AlertTriggers ??= new System.Collections.Generic.List<string>();
+				if (value) Model.AlertTriggers.Add(AlertTrigger); else Model.AlertTriggers.Remove(AlertTrigger);
+				RaisePropertyChanged(null);
+			}
+		}
+
 		private static bool CheckIfEmailIsValid(string value)
 		{
 			// MailAddress throws on empty input, so empty counts as invalid here.

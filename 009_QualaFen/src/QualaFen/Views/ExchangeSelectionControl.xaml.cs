@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using EvtaRia.Controls;
-using EvtaRia.Common.Misc;
 using Ixvanix.Common.Misc;
 
 namespace QualaFen.Views

@@ -12,13 +12,10 @@ using System.Windows.Markup;
 
 namespace QualaFen.Views
 {
-	internal sealed class MarketSelectionView : UserControl, IComponentConnector, IStyleConnector
+	internal sealed partial class MarketSelectionView : UserControl
 	{
-		internal TextBox FilterTextBox;
 
-		private bool contentLoaded;
-
-		public MarketSelectionView(MarketSelectionViewModel viewModel)
+		public MarketSelectionView(MarketSelectorViewModel viewModel)
 		{
 			base.DataContext = viewModel;
 			this.InitializeComponent();
@@ -30,7 +27,7 @@ namespace QualaFen.Views
 			{
 				return;
 			}
-			MarketSelectionViewModel viewModel = this.DataContext as MarketSelectionViewModel;
+			MarketSelectorViewModel viewModel = this.DataContext as MarketSelectorViewModel;
 			if (viewModel == null)
 			{
 				return;
@@ -41,46 +38,6 @@ namespace QualaFen.Views
 				viewModel.SubmitSelectionCommand.Execute(null);
 			}
 			e.Handled = true;
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/markets/marketselectioncontrol.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId != 1)
-			{
-				this.contentLoaded = true;
-				return;
-			}
-			this.FilterTextBox = (TextBox)target;
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IStyleConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId == 2)
-			{
-				EventSetter eventSetter = new EventSetter();
-				eventSetter.Event = Control.MouseDoubleClickEvent;
-				eventSetter.Handler = new MouseButtonEventHandler(this.OnItemDoubleClick);
-				((Style)target).Setters.Add(eventSetter);
-			}
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Ixvanix.App.ViewModels.Mcp;
-using EvtaRia.Common.Misc;
 
 namespace QualaFen.Views
 {

@@ -9,11 +9,11 @@ namespace QualaFen.Views
 	/// </summary>
 	internal sealed class MinVolumeEntryViewModel : ViewModelBase
 	{
-		private readonly SettingsContext owner;
+		private readonly ScreenerSettingsViewModel owner;
 
 		private readonly MinVolumeEntry entry;
 
-		public MinVolumeEntryViewModel(SettingsContext owner, MinVolumeEntry entry)
+		public MinVolumeEntryViewModel(ScreenerSettingsViewModel owner, MinVolumeEntry entry)
 		{
 			this.owner = owner;
 			this.entry = entry;

@@ -11,10 +11,8 @@ using System.Windows.Markup;
 
 namespace QualaFen.Views
 {
-	internal sealed class NoticesDialogView : UserControl, IComponentConnector
+	internal sealed partial class NoticesDialogView : UserControl
 	{
-		private bool contentLoaded;
-
 		[SuppressMessage("Microsoft.Design", "CA1062", Justification = "<Pending>")]
 		public NoticesDialogView(NoticesDialogViewModel viewModel)
 		{
@@ -22,25 +20,5 @@ namespace QualaFen.Views
 			this.InitializeComponent();
 		}
 
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/other/noticesdialog.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			this.contentLoaded = true;
-		}
 	}
 }

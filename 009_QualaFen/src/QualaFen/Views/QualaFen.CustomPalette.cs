@@ -1,59 +1,6 @@
 namespace QualaFen.Views
 {
-	internal sealed class CommonSettingsView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
-	{
-		internal CommonSettingsView(CommonSettingsViewModel viewModel)
-		{
-			// The data context is set before the markup loads so bindings resolve against the view
-			// model on first evaluation.
-			this.DataContext = viewModel;
-			this.InitializeComponent();
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/settings/commonsettings.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			int num = connectionId;
-			if (num != 1)
-			{
-				if (num != 2)
-				{
-					this._contentLoaded = true;
-				}
-				else
-				{
-					this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				}
-			}
-			else
-			{
-				this.HeaderText = (global::System.Windows.Controls.TextBlock)target;
-			}
-		}
-
-		internal global::System.Windows.Controls.TextBlock HeaderText;
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
-	}
-
-	internal sealed class TradingTabView : global::System.Windows.Controls.UserControl, global::EvtaRia.Misc.ITabOverlay, global::System.Windows.Markup.IComponentConnector
+	internal sealed partial class TradingTabView : global::System.Windows.Controls.UserControl, global::EvtaRia.Misc.ITabOverlay
 	{
 		public TradingTabView(TradingPageViewModel viewModel)
 		{
@@ -71,201 +18,17 @@ namespace QualaFen.Views
 				return this.SubDialog;
 			}
 		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/trading/tradingtabview.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			int num = connectionId;
-			if (num != 1)
-			{
-				if (num != 2)
-				{
-					this._contentLoaded = true;
-				}
-				else
-				{
-					this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				}
-			}
-			else
-			{
-				this.RootGrid = (global::System.Windows.Controls.Grid)target;
-			}
-		}
-
-		internal global::System.Windows.Controls.Grid RootGrid;
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
 	}
 
-	internal sealed class TelegramSettingsView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
-	{
-		internal TelegramSettingsView(SoundSettingsViewModel viewModel)
-		{
-			this.DataContext = viewModel;
-			this.InitializeComponent();
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/settings/telegramsettings.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			// Any id other than the overlay marks the content as loaded.
-			if (connectionId == 1)
-			{
-				this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				return;
-			}
-			this._contentLoaded = true;
-		}
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
-	}
-
-	internal sealed class WebhooksSettingsView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
-	{
-		internal WebhooksSettingsView(WebhookSettingsViewModel viewModel)
-		{
-			this.DataContext = viewModel;
-			this.InitializeComponent();
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/settings/webhookssettings.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId == 1)
-			{
-				this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				return;
-			}
-			this._contentLoaded = true;
-		}
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
-	}
-
-	internal sealed class PopupNotificationSettingsView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
-	{
-		internal PopupNotificationSettingsView(PopupNotificationSettingsViewModel viewModel)
-		{
-			this.DataContext = viewModel;
-			this.InitializeComponent();
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/settings/popupnotificationsettings.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId == 1)
-			{
-				this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				return;
-			}
-			this._contentLoaded = true;
-		}
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
-	}
-
-	public sealed class TradingModeSelectorView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	public sealed partial class TradingModeSelectorView : global::System.Windows.Controls.UserControl
 	{
 		public TradingModeSelectorView()
 		{
 			this.InitializeComponent();
 		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.resource_load_completed)
-			{
-				return;
-			}
-			this.resource_load_completed = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/trading/tradingmodeselectorcontrol.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			// This view has no named elements, so every connection only sets the loaded flag.
-			this.resource_load_completed = true;
-		}
-
-		private bool resource_load_completed;
 	}
 
-	public sealed partial class ReorderChartsDialog : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	public sealed partial class ReorderChartsDialog : global::System.Windows.Controls.UserControl
 	{
 		public ReorderChartsDialog(ReorderChartsDialogViewModel viewModel)
 		{
@@ -454,32 +217,6 @@ namespace QualaFen.Views
 			return default(T);
 		}
 
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/multicharts/reorderchartsdialog.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId == 1)
-			{
-				this.ItemsListBox = (global::System.Windows.Controls.ListBox)target;
-				return;
-			}
-			this._contentLoaded = true;
-		}
-
 		private global::System.Windows.Point _dragStartPoint;
 
 		private bool _isDragging;
@@ -487,10 +224,6 @@ namespace QualaFen.Views
 		private object _draggedItem;
 
 		private ReorderChartsDialog.DragPreviewAdorner _dragAdorner;
-
-		internal global::System.Windows.Controls.ListBox ItemsListBox;
-
-		private bool _contentLoaded;
 
 		private sealed partial class DragPreviewAdorner : global::System.Windows.Documents.Adorner
 		{
@@ -535,46 +268,7 @@ namespace QualaFen.Views
 		}
 	}
 
-	internal sealed class LocalAppsSettingsView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
-	{
-		internal LocalAppsSettingsView(LocalAppsSettingsViewModel viewModel)
-		{
-			this.DataContext = viewModel;
-			this.InitializeComponent();
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/settings/localappssettings.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId == 1)
-			{
-				this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				return;
-			}
-			this._contentLoaded = true;
-		}
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
-	}
-
-	internal sealed partial class AlertsPageDialog : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	internal sealed partial class AlertsPageDialog : global::System.Windows.Controls.UserControl
 	{
 		public AlertsPageDialog(AlertsViewModel viewModel)
 		{
@@ -621,57 +315,7 @@ namespace QualaFen.Views
 			this.Focus();
 		}
 
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/alerts/alertspagedialog.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			int num = connectionId;
-			if (num != 1)
-			{
-				if (num != 2)
-				{
-					if (num != 3)
-					{
-						this._contentLoaded = true;
-					}
-					else
-					{
-						this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-					}
-				}
-				else
-				{
-					((global::System.Windows.Controls.TextBox)target).IsVisibleChanged += new global::System.Windows.DependencyPropertyChangedEventHandler(this.OnSearchBoxIsVisibleChanged);
-					((global::System.Windows.Controls.TextBox)target).PreviewKeyDown += new global::System.Windows.Input.KeyEventHandler(this.OnSearchBoxPreviewKeyDown);
-				}
-			}
-			else
-			{
-				this.Root = (AlertsPageDialog)target;
-			}
-		}
-
 		private CommandBindingsManager _commandBindings;
-
-		internal AlertsPageDialog Root;
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
 
 		private sealed partial class AlertsPageContext
 		{
@@ -733,85 +377,6 @@ namespace QualaFen.Views
 		}
 	}
 
-	internal sealed partial class McpSettingsView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
-	{
-		internal McpSettingsView(AssistantViewModel viewModel)
-		{
-			this.DataContext = viewModel;
-			this.InitializeComponent();
-			// The handlers are created once and cached in static fields, so every instance of this
-			// view shares the same delegates.
-			this.PasswordInput.PreviewTextInput += McpSettingsView.PasswordHandlerCache.PreviewTextInputHandler ?? (McpSettingsView.PasswordHandlerCache.PreviewTextInputHandler = new global::System.Windows.Input.TextCompositionEventHandler(McpSettingsView.PasswordHandlerCache.Instance.OnPreviewTextInput));
-			this.PasswordInput.PreviewKeyDown += new global::System.Windows.Input.KeyEventHandler(McpSettingsView.OnPasswordPreviewKeyDown);
-			// Pasting into the field is routed through the shared handler as well, so text typed
-			// and text pasted go through the same cache instance.
-			global::System.Windows.DataObject.AddPastingHandler(this.PasswordInput, McpSettingsView.PasswordHandlerCache.PasteHandler ?? (McpSettingsView.PasswordHandlerCache.PasteHandler = new global::System.Windows.DataObjectPastingEventHandler(McpSettingsView.PasswordHandlerCache.Instance.OnPasting)));
-		}
-
-		private static void OnPasswordPreviewKeyDown(object sender, global::System.Windows.Input.KeyEventArgs e)
-		{
-			global::System.Windows.Input.Key key = e.Key;
-			// Only navigation keys and Tab pass through; every other key, including Backspace and
-			// Delete, is swallowed so the field cannot be edited by keyboard.
-			if (key == global::System.Windows.Input.Key.Tab || key == global::System.Windows.Input.Key.End || key == global::System.Windows.Input.Key.Home || key == global::System.Windows.Input.Key.Left || key == global::System.Windows.Input.Key.Right)
-			{
-				return;
-			}
-			e.Handled = true;
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/settings/mcpsettings.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			int num = connectionId;
-			if (num != 1)
-			{
-				if (num != 2)
-				{
-					this._contentLoaded = true;
-				}
-				else
-				{
-					this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				}
-			}
-			else
-			{
-				this.PasswordInput = (global::System.Windows.Controls.PasswordBox)target;
-			}
-		}
-
-		internal global::System.Windows.Controls.PasswordBox PasswordInput;
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
-
-		private sealed partial class PasswordHandlerCache
-		{
-			public static global::System.Windows.Input.TextCompositionEventHandler PreviewTextInputHandler;
-
-			public static global::System.Windows.DataObjectPastingEventHandler PasteHandler;
-
-			public static readonly McpSettingsView.PasswordHandlerCache Instance = new McpSettingsView.PasswordHandlerCache();
-		}
-	}
-
 	public sealed class ChromeNotificationViewModel : global::GalaSoft.MvvmLight.ViewModelBase
 	{
 		public ChromeNotificationViewModel(global::Ixvanix.Models.Models.ChromeNotification notification)
@@ -865,7 +430,7 @@ namespace QualaFen.Views
 		private readonly global::Ixvanix.Models.Models.ChromeNotification _notification;
 	}
 
-	internal sealed partial class MultiChartsDialog : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	internal sealed partial class MultiChartsDialog : global::System.Windows.Controls.UserControl
 	{
 		internal MultiChartsDialog(MultiChartDialogViewModel viewModel)
 		{
@@ -882,54 +447,12 @@ namespace QualaFen.Views
 
 		[global::System.Diagnostics.DebuggerNonUserCode]
 		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			global::System.Uri resourceLocator = new global::System.Uri("/QualaFen;component/views/multicharts/multichartsdialog.xaml", global::System.UriKind.Relative);
-			global::System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
 		internal global::System.Delegate CreateBindingDelegate(global::System.Type delegateType, string handler)
 		{
 			return global::System.Delegate.CreateDelegate(delegateType, this, handler);
 		}
 
-		[global::System.Diagnostics.DebuggerNonUserCode]
-		[global::System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			int num = connectionId;
-			if (num != 1)
-			{
-				if (num != 2)
-				{
-					this._contentLoaded = true;
-				}
-				else
-				{
-					this.SubDialog = (global::EvtaRia.Controls.SubDialogOverlay)target;
-				}
-			}
-			else
-			{
-				this.chartsList = (BrowserContainer)target;
-			}
-		}
-
 		private CommandBindingsManager _commandBindings;
-
-		internal BrowserContainer chartsList;
-
-		internal global::EvtaRia.Controls.SubDialogOverlay SubDialog;
-
-		private bool _contentLoaded;
 
 		private sealed partial class MultiChartsDialogContext
 		{

@@ -12,12 +12,8 @@ using System.Windows.Markup;
 
 namespace QualaFen.Views
 {
-	public sealed class QuickChartStyleEditDialog : UserControl, IComponentConnector
+	public sealed partial class QuickChartStyleEditDialog : UserControl
 	{
-		internal SubDialogOverlay SubDialog;
-
-		private bool contentLoaded;
-
 		[SuppressMessage("Microsoft.Design", "CA1062", Justification = "<Pending>")]
 		public QuickChartStyleEditDialog(QuickChartStyleEditDialogViewModel viewModel)
 		{
@@ -25,30 +21,5 @@ namespace QualaFen.Views
 			this.InitializeComponent();
 		}
 
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/settings/dialogs/quickchartstyleeditdialog.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId != 1)
-			{
-				this.contentLoaded = true;
-				return;
-			}
-			this.SubDialog = (SubDialogOverlay)target;
-		}
 	}
 }

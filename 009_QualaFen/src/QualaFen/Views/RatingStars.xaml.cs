@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using EvtaRia.Common.Misc;
 using EvtaRia.Controls;
 
 namespace QualaFen.Views

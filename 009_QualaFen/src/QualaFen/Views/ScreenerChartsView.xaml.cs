@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using Ixvanix.Models.Models;
 using Ixvanix.Requests;
 using GalaSoft.MvvmLight.Messaging;
-using EvtaRia.Common.Data;
-using EvtaRia.Common.Misc;
 
 namespace QualaFen.Views
 {

@@ -85,7 +85,7 @@ namespace QualaFen.Views {
                 return;
             }
             this.isHighlighted = highlighted;
-            foreach (TickerTile tile in this.tiles.Where(tile => tile.dvf()))
+            foreach (TickerTile tile in this.tiles.Where(tile => tile.IsHighlighted()))
             {
                 tile.InvalidateVisual();
             }
@@ -127,7 +127,7 @@ namespace QualaFen.Views {
             {
                 // Any row whose update returns false marks the layout dirty; a batch of successful
                 // updates keeps the current rectangles.
-                if (!row.atj().UpdateItems(row.enb(), row.enc(), row.end(), utcNow))
+                if (!row.Tile.UpdateItems(row.Tokens, row.Direction, row.Price, utcNow))
                 {
                     flag = true;
                 }
@@ -188,9 +188,9 @@ namespace QualaFen.Views {
                     // Edges are rounded in device pixels, so neighbouring tiles share an exact
                     // edge. At 1.5 scale, 10.3 becomes 15 px and back to 10 DIP.
                     double num2 = Math.Round(bounds.MinX * dpiScaleX);
-                    double num3 = Math.Round(bounds.ctx * dpiScaleY);
+                    double num3 = Math.Round(bounds.MinY * dpiScaleY);
                     double num4 = Math.Round((bounds.MinX + bounds.MinZ) * dpiScaleX);
-                    double num5 = Math.Round((bounds.ctx + bounds.MaxX) * dpiScaleY);
+                    double num5 = Math.Round((bounds.MinY + bounds.MaxX) * dpiScaleY);
                     // One device pixel is removed unless the edge touches the panel's right or
                     // bottom, leaving a 1 px gap that shows the background brush as a grid line.
                     // Max(0, …) keeps tiny tiles from a negative size.
@@ -210,7 +210,7 @@ namespace QualaFen.Views {
             this.lastLayoutSize = size;
             int num = this.GetRecalcCount();
             this.SetRecalcCount(num + 1);
-            List<double> list = this.tiles.Select(tile => tile.ese()).ToList<double>();
+            List<double> list = this.tiles.Select(tile => TextMeasurer.MeasureTokens(tile.GetItems())).ToList<double>();
             List<double> list2 = this.tiles.Select<TickerTile, double>(this.GetTileFactor).ToList<double>();
             this.tileBounds = SegmentLayout.BuildLayout(list, list2, size.Width, size.Height);
             for (int i = 0; i < this.tiles.Count; i++)

@@ -11,10 +11,8 @@ using Ixvanix.App.ViewModels.Other;
 
 namespace QualaFen.Views
 {
-	public sealed class UpdateDetailsDialog : UserControl, IComponentConnector
+	public sealed partial class UpdateDetailsDialog : UserControl
 	{
-		private bool contentLoaded;
-
 		[SuppressMessage("Microsoft.Design", "CA1062", Justification = "<Pending>")]
 		public UpdateDetailsDialog(UpdateDetailsDialogViewModel viewModel)
 		{
@@ -22,25 +20,5 @@ namespace QualaFen.Views
 			this.InitializeComponent();
 		}
 
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/other/updatedetailsdialog.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			this.contentLoaded = true;
-		}
 	}
 }

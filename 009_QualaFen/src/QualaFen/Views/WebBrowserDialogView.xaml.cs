@@ -11,22 +11,12 @@ using System.Windows.Markup;
 
 namespace QualaFen.Views
 {
-	internal sealed class WebBrowserView : UserControl, IComponentConnector
+	internal sealed partial class WebBrowserView : UserControl
 	{
-		public readonly DialogContext viewModel;
-
-		internal Grid RootGrid;
-
-		internal Grid ContentGrid;
-
-		internal BrowserContainer WebBrowser;
-
-		internal Border FrameBorder;
-
-		private bool contentLoaded;
+		public readonly WebPageDialog viewModel;
 
 		[SuppressMessage("Microsoft.Design", "CA1062", Justification = "<Pending>")]
-		public WebBrowserView(DialogContext viewModel)
+		public WebBrowserView(WebPageDialog viewModel)
 		{
 			this.viewModel = viewModel;
 			base.DataContext = viewModel;
@@ -38,43 +28,5 @@ namespace QualaFen.Views
 			viewModel.CloseDialog(true);
 		}
 
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this.contentLoaded)
-			{
-				return;
-			}
-			this.contentLoaded = true;
-			Uri resourceLocator = new Uri("/QualaFen;component/views/other/webbrowserview.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-				case 1:
-					this.RootGrid = (Grid)target;
-					this.RootGrid.MouseDown += new MouseButtonEventHandler(OnBackgroundMouseDown);
-					break;
-				case 2:
-					this.ContentGrid = (Grid)target;
-					break;
-				case 3:
-					this.WebBrowser = (BrowserContainer)target;
-					break;
-				case 4:
-					this.FrameBorder = (Border)target;
-					break;
-				default:
-					this.contentLoaded = true;
-					break;
-			}
-		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Ixvanix.Common.Misc;
-using EvtaRia.Common.Misc;
 
 namespace QualaFen.Views
 {

@@ -205,7 +205,7 @@ namespace Ixvanix.App.ViewModels
                 {
                     var title = Loc.Get("Update.OutdatedShortcutTitle");
                     var body = Loc.Get("Update.OutdatedShortcutBody");
-                    ChromeNotificationService.Add(ChromeNotificationType.Danger, title, body);
+                    ChromeNotificationService.Add(ChromeNotificationType.Error, title, body);
                 }
 
                 // The local API start is not awaited; its faults are not caught by the surrounding

@@ -13,6 +13,7 @@ using EvtaRia.Misc;
 using RalroRel.HttpServer;
 using Newtonsoft.Json;
 using System;
+using QualaFen.Views;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -222,7 +223,7 @@ namespace Ixvanix.App.ViewModels
                 {
                     if (chartViewModel.CoinInfo?.MediumImageUrl != null)
                     {
-                        var fn = chartViewModel.CoinInfo.MediumImageUrl.GetSafeFilename();
+                        var fn = MiscExtensions.GetSafeFilename(chartViewModel.CoinInfo.MediumImageUrl);
                         var filePath = Path.Combine(AppDirectoriesConfigurationProvider.GetImageTempDirectory(), fn);
                         if (File.Exists(filePath))
                         {
@@ -273,8 +274,8 @@ namespace Ixvanix.App.ViewModels
             {
                 Item = t.Model,
                 Resolution = t.Resolution,
-                PricePrecision = t.CoinInfo?.MarketCap_Precision,
-                PriceMinMove = t.CoinInfo?.PriceMinMove
+                PricePrecision = t.Market?.Limits?.PricePrecision,
+                PriceMinMove = t.Market?.Limits?.PricePrecision is int p ? 1m / (decimal)Math.Pow(10, p) : (decimal?)null
             }).ToList();
 
             args.Response.WriteString(Utilities.Serialize(response), "application/json");
@@ -296,7 +297,7 @@ namespace Ixvanix.App.ViewModels
 
         protected override void OnCandleUpdated(Ixvanix.Requests.Notifications.Candles.CandleUpdated obj)
         {
-            var chartViewModel = _viewModelService.Items.FirstOrDefault(t => t.Model.TickerId == obj.TickerId);
+            var chartViewModel = _viewModelService.Items.FirstOrDefault(t => t.Model.MarketId == obj.Market?.Id && t.Resolution == obj.Resolution);
             if (chartViewModel == null) return;
 
             // Update last update time for stale detection
@@ -388,7 +389,7 @@ namespace Ixvanix.App.ViewModels
 
             try
             {
-                var marketVm = await MarketsVm.GetMarket(chartVm.Market.ExchangeId, chartVm.Market.Id);
+                var marketVm = await MarketsVm.FindMarketAsync(chartVm.Market.ExchangeId, chartVm.Market.Id);
 
                 TabsControlManager.Instance.Open(new TradingPageViewModel(marketVm, null).BuildUp(false), null, true);
             }

@@ -289,7 +289,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                 Symbol = alert.BaseSymbol + '/' + alert.QuoteSymbol,
                 CurrentPrice = alert.CurrentPrice ?? 0,
                 TriggerPrice = triggerPrice,
-                Direction = alert.AlertDirection?.ToString(),
+                Direction = alert.AlertDirection?.ToString().ToLowerInvariant(),
                 OptionalMessage = alert.OptionalMessage ?? string.Empty,
                 TriggeredAt = alert.TriggeredAt ?? DateTime.UtcNow
             };

@@ -200,10 +200,10 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                     else
                     {
                         // Keep looping only while a whole further bar plus one second still fits
-                        // before "to". For example, with a 60-second bar, a last candle at 1000
-                        // and to = 1061, another pass is made from 1001. With to = 1060 the loop
-                        // stops.
-                        loop = timeNow.Value + intervalSeconds + 1 <= to;
+                        // before "to" and the last pass added a candle. For example, with a
+                        // 60-second bar, a last candle at 1000 and to = 1061, another pass is made
+                        // from 1001. With to = 1060 the loop stops.
+                        loop = timeNow.Value + intervalSeconds + 1 <= to && timeNow.Value >= from;
                         if (loop)
                             from = timeNow.Value + 1;
                     }

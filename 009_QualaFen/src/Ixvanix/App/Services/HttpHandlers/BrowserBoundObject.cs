@@ -1,12 +1,10 @@
 using Ixvanix.App.ViewModels.ChartHandlers;
 using Ixvanix.Common;
 using Ixvanix.Common.Extensions;
-using CefSharp.DevTools.Network;
 using Notifications.Wpf;
 
 using System;
 using System.Threading.Tasks;
-using static Ixvanix.App.ViewModels.ChartOptionsViewModel;
 
 namespace Ixvanix.App.Services.HttpHandlers
 {

@@ -37,7 +37,7 @@ namespace Ixvanix.App.Services.RequestHandlers
                 : Loc.Get("Update.NewVersionBodyPleaseUpdate", notification.GetMessage());
 
             // The notice is shown first, so the user sees it even if the update later fails.
-            _notificationService.Add(ChromeNotificationType.Info, Loc.Get("Update.NewVersionTitle"), _body);
+            _notificationService.Add(ChromeNotificationType.Information, Loc.Get("Update.NewVersionTitle"), _body);
 
             if (_autoUpdate)
                 _updateService.ApplyUpdateAsync();
@@ -48,7 +48,7 @@ namespace Ixvanix.App.Services.RequestHandlers
         public Task Handle(AppNotification notification, CancellationToken cancellationToken)
         {
             // A fixed ready notice that does not use any content from the notification.
-            _notificationService.Add(ChromeNotificationType.Info, Loc.Get("Update.ReadyTitle"), Loc.Get("Update.ReadyBody"));
+            _notificationService.Add(ChromeNotificationType.Information, Loc.Get("Update.ReadyTitle"), Loc.Get("Update.ReadyBody"));
 
             return Task.CompletedTask;
         }

@@ -10,6 +10,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using EvtaRia.Misc;
 using System;
+using QualaFen.Views;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +18,7 @@ using System.Threading.Tasks;
 
 namespace Ixvanix.App.ViewModels.ChartHandlers
 {
-    internal abstract class BaseChartHandler : BaseHttpController
+    internal abstract partial class BaseChartHandler : BaseHttpController
     {
         public ITriggerService TriggerService { get; set; }
         public ISettingService SettingService { get; set; }

@@ -7,6 +7,7 @@ using Ixvanix.App.Services;
 using Ixvanix.Models.Models.Chart;
 using Ixvanix.Requests.Notifications.Candles;
 using System;
+using QualaFen.Views;
 using System.IO;
 using System.Threading.Tasks;
 using Ixvanix.Common.Extensions;
@@ -19,7 +20,6 @@ using CefSharp.Wpf;
 using System.ComponentModel;
 using Ixvanix.Models.Settings;
 using System.Windows.Media.Imaging;
-using Ixvanix.Common.MVVM;
 using Ixvanix.Common;
 using CefSharp;
 using EvtaRia.Misc;
@@ -452,7 +452,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                 {
                     var dialog = new Microsoft.Win32.SaveFileDialog
                     {
-                        Title = Loc.Tr("Dashboard.Save_chart_as"),
+                        Title = Loc.Get("Dashboard.Save_chart_as"),
                         FileName = name.ToSafeFileName(CommonExtensions.SanitizeReplacement) + ".png",
                         InitialDirectory = dir,
                         Filter = "Portable Network Graphics|*.png",
@@ -464,7 +464,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                 }
                 else if (File.Exists(path))
                 {
-                    var prefix = Loc.Tr("FolderBrowser.Copy");
+                    var prefix = Loc.Get("FolderBrowser.Copy");
                     var index = 0;
                     // Picks the first free name: "<Copy> name.png", then "<Copy> 2 name.png",
                     // "<Copy> 3 name.png", and so on, using the localised copy prefix.
@@ -481,7 +481,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                     File.WriteAllBytes(path, bytes);
                     if (action == "copy")
                     {
-                        MainWindowViewModel.NotificationService?.ShowNotification(Loc.Tr("ChartViewModel.Image_copied_to_clipboard"));
+                        MainWindowViewModel.NotificationService?.ShowNotification(Loc.Get("ChartViewModel.Image_copied_to_clipboard"));
                         var image = new BitmapImage();
                         var stream = new MemoryStream(bytes);
                         // The image is loaded from memory and frozen so the clipboard receives a
@@ -496,13 +496,13 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                     }
                     else
                     {
-                        MainWindowViewModel.NotificationService?.ShowNotification(Loc.Tr("DashboardViewModel.Chart_saved_to_folder", Path.GetFileName(path)), new AWUISimpleCommand {Command = () => ExplorerUtils.OpenFolder(path)});
+                        MainWindowViewModel.NotificationService?.ShowNotification(Loc.Get("DashboardViewModel.Chart_saved_to_folder", Path.GetFileName(path)), new AWUISimpleCommand {Command = () => ExplorerUtils.OpenFolder(path)});
                     }
                 }
                 catch (Exception ex)
                 {
                     Logger.LogError(ex, "Can't save chart screenshot");
-                    MainWindowViewModel.NotificationService?.ShowErrorNotification(Loc.Tr("DashboardViewModel.Can_not_save_chart_to_folder", Path.GetFileName(path), ex.GetMessage()));
+                    MainWindowViewModel.NotificationService?.ShowErrorNotification(Loc.Get("DashboardViewModel.Can_not_save_chart_to_folder", Path.GetFileName(path), ex.GetMessage()));
                 }
             }, true);
             return Task.CompletedTask;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Ixvanix.App.ViewModels.Markets;
 using Ixvanix.Models.Models;
@@ -90,7 +91,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                         ExchangeId = market.Model.ExchangeId,
                         Market = market.Model,
                         Resolution = string.IsNullOrEmpty(props?.ChartResolution)
-                            ? ChartResolutionFormatter.ToChartInterval(resolutions)?.Resolution
+                            ? resolutions.FirstOrDefault()?.Resolution
                             : props!.ChartResolution,
                         ChartState = props?.ChartState
                     };

@@ -147,7 +147,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 
             try
             {
-                var market = await MarketsVm.GetMarketById(item.Market.ExchangeId, item.Market.Id);
+                var market = await MarketsVm.FindMarketAsync(item.Market.ExchangeId, item.Market.Id);
 
                 // The new tab is opened on the UI thread, since the HTTP handler runs elsewhere.
                 GuiUtils.Invoke(() =>

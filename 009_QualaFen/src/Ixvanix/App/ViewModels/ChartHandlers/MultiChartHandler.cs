@@ -1,10 +1,7 @@
-using Ixvanix.App.Services.ChartsService;
 using Ixvanix.App.Services.HttpHandlers;
 using Ixvanix.App.ViewModels.Markets;
 using Ixvanix.Common.Helpers;
-using Ixvanix.Common.Models.Trading;
 using Ixvanix.Common.SDK;
-using Ixvanix.Common.SDK.Models.Charts;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.Chart;
 using Ixvanix.Models.Settings;
@@ -36,12 +33,12 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
     /// </summary>
     class MultiChartHandler : BaseChartHandler
     {
-        private readonly MultiChartViewModel _viewModel;
+        private readonly MultiChartDialogViewModel _viewModel;
         private readonly ChromiumWebBrowser _webBrowser;
 
         private string _layoutJson;
 
-        public MultiChartHandler(ChromiumWebBrowser webBrowser, MultiChartViewModel viewModel)
+        public MultiChartHandler(ChromiumWebBrowser webBrowser, MultiChartDialogViewModel viewModel)
         {
             _webBrowser = webBrowser;
             _viewModel = viewModel;
@@ -52,7 +49,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             // on the same browser reuses the existing binding.
             if (!webBrowser.JavascriptObjectRepository.IsBound("boundAsync"))
             {
-                var boundObject = new BrowserBoundObject();
+                var boundObject = new BrowserBoundObject(this);
                 webBrowser.JavascriptObjectRepository.Register("boundAsync", boundObject, isAsync: true);
             }
 
@@ -89,8 +86,8 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 
             try
             {
-                var marketVm = await MarketsVm.GetMarketAsync(item.Market.ExchangeId, item.Market.Id);
-                TabsControlManager.Instance.Open(new MarketChartDialog(marketVm, item).BuildUp(false), null, true);
+                var marketVm = await MarketsVm.FindMarketAsync(item.Market.ExchangeId, item.Market.Id);
+                TabsControlManager.Instance.Open(new TradingPageViewModel(marketVm, item).BuildUp(false), null, true);
             }
             catch (Exception ex)
             {

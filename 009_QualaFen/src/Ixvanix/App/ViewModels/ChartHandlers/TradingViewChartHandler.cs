@@ -1,13 +1,9 @@
 using Ixvanix.App.Models;
-using Ixvanix.App.Utils;
-using Ixvanix.App.ViewModels.Charts;
-using Ixvanix.App.ViewModels.Data;
 using Ixvanix.App.ViewModels.Markets;
-using Ixvanix.App.ViewModels.Trades;
 using Ixvanix.Common.SDK;
+using Ixvanix.Common.Helpers;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.Chart;
-using Ixvanix.Models.Models.Enums;
 using Ixvanix.Models.Models.Exchanges;
 using Ixvanix.Models.Settings;
 using Ixvanix.Requests.Models;
@@ -25,11 +21,11 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 {
     internal class TradingViewChartHandler : BaseChartHandler
     {
-        private readonly TradingViewModel _tradingViewModel;
+        private readonly TradingViewDialogViewModel _tradingViewModel;
 
         private ExchangeBase _currentExchange;
 
-        public TradingViewChartHandler(TradingViewModel tradingViewModel)
+        public TradingViewChartHandler(TradingViewDialogViewModel tradingViewModel)
         {
             _tradingViewModel = tradingViewModel;
         }
@@ -38,7 +34,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 
         public string CurrentInterval { get; private set; }
 
-        public MarketPropsProvider MarketPropsService { get; set; }
+        public IMarketProvider MarketPropsService { get; set; }
 
         public override string DialogId => _tradingViewModel.DialogId;
 
@@ -89,7 +85,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 
             BarsData barsData = candles.ToBarsData();
 
-            args.Response.WriteString(barsData.ToJson(), "application/json");
+            args.Response.WriteString(barsData.ToJsonString(), "application/json");
         }
 
         [HttpMethod("POST", "/saveInterval")]
@@ -107,7 +103,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             CurrentInterval = interval;
 
             // The interval is saved per market so the next page build starts on it.
-            await MarketPropsService.UpdateMarketProps(CurrentMarket.Id, interval);
+            await MarketPropsService.SetMarketTypeAsync(CurrentMarket.Id, interval);
         }
 
         [HttpMethod("GET", "/config")]
@@ -121,7 +117,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                 SupportsSearch = true
             };
 
-            args.Response.WriteString(settings.ToJson(), "application/json");
+            args.Response.WriteString(settings.ToJsonString(), "application/json");
         }
 
         [HttpMethod("GET", "/symbols")]
@@ -133,7 +129,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 
             var info = await GetSymbolInfo(CurrentMarket.Model);
 
-            args.Response.WriteString(info.ToJson(), "application/json");
+            args.Response.WriteString(info.ToJsonString(), "application/json");
         }
 
         [HttpMethod("GET", "/file/*")]
@@ -155,7 +151,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                 string template = ContentHelper.GetEmbeddedResource("Ixvanix.App.Resources.Pages.chart.html", null);
                 var resolutions = await ChartRequestsService.GetResolutions(_currentExchange.Id);
 
-                var marketProps = await MarketPropsService.GetMarketProps(CurrentMarket.Id);
+                var marketProps = await MarketPropsService.GetMarketAsync(CurrentMarket.Id);
                 var dlg = SettingService.GetSettings<SettingsCommon>();
                 var timeScaleTab = SettingService.GetSettings<SettingsCharts>();
                 // The saved chart resolution wins; when none is stored, the first resolution the

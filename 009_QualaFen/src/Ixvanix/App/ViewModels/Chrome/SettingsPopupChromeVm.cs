@@ -6,12 +6,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Ixvanix.App.Shared;
 using Ixvanix.Common;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Implementation;
 using Ixvanix.Common.Localization;
-using Ixvanix.Requests.Notifications.System;
 using GalaSoft.MvvmLight;
 using EvtaRia.Controls;
 using EvtaRia.Misc;
@@ -211,7 +209,7 @@ namespace Ixvanix.App.ViewModels.Chrome
             var message = new NavigateMessage();
             // A NavigateMessage with no page opens Settings at its default page; this one points
             // it to the assistant page.
-            message.SetPage(typeof(AssistantViewModel));
+            message.SetTargetType(typeof(AssistantViewModel));
             TriggerService.Push(message);
             IsOpen = false;
         }

@@ -2,7 +2,6 @@ using Ixvanix.Common;
 using Ixvanix.Common.Localization;
 using Ixvanix.App.Models;
 using Ixvanix.Models.Settings;
-using Ixvanix.Requests.UI;
 using GalaSoft.MvvmLight.Messaging;
 using EvtaRia.Controls;
 using EvtaRia.Misc;

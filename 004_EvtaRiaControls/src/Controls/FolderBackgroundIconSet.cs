@@ -1,0 +1,13 @@
+namespace EvtaRia.Controls
+{
+    /// <summary>The icon sets FolderBackground can tile.</summary>
+    public enum FolderBackgroundIconSet
+    {
+        FileManager,
+        RssReader,
+        SecureNotes,
+        ImagePlaceholder,
+        Trading,
+        Monitoring,
+    }
+}

@@ -1,0 +1,11 @@
+namespace QualaFen.Views
+{
+    internal sealed partial class WorkspaceNameDialog
+    {
+        internal WorkspaceNameDialog(WorkspaceNameDialogViewModel viewModel)
+        {
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,3 @@
+using Ixvanix.Common.SDK;
+
+[assembly: ExchangeName("Bybit")]
