@@ -4,9 +4,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
-#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 using Ixvanix.App.ViewModels.QuickCharts;
-#endif
 using Ixvanix.Common;
 using Ixvanix.Common.Helpers;
 using Ixvanix.Common.Localization;
@@ -127,7 +125,6 @@ sealed class ExpandableItem {
 public sealed class InitializeDebugSettingsRequest : IInitializeServiceRequest {
 }
 
-#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 sealed class NotificationTestDialogViewModel : DialogViewModel<InternalTestingToolDialog> {
 	protected override ICommand EscCommand { get { return CloseCommand; } }
 
@@ -186,7 +183,6 @@ sealed class NotificationTestDialogViewModel : DialogViewModel<InternalTestingTo
 
 	#endregion
 }
-#endif
 
 public sealed class SeqUserAccount {
 	[JsonProperty("first_name")]
@@ -196,7 +192,6 @@ public sealed class SeqUserAccount {
 	public string? UserName { get; set; }
 }
 
-#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 sealed class QuickChartsSettingsViewModel : DialogViewModel<QuickChartsSettingsView> {
 	private SettingsQuickCharts? settings;
 
@@ -302,4 +297,3 @@ sealed class QuickChartsSettingsViewModel : DialogViewModel<QuickChartsSettingsV
 
 	#endregion
 }
-#endif

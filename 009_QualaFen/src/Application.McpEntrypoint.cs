@@ -223,7 +223,6 @@ public static class OutdatedShortcutChecker
     }
 }
 
-#if SETTINGS_PAGES // the settings pages (their views and view models) are not in the build yet
 /// <summary>
 /// A titled group of hotkey rows. The entries are copied into a new collection, so later changes to
 /// the source are not reflected.
@@ -258,4 +257,3 @@ internal sealed class GroupViewModel : ViewModelBase
         }
     }
 }
-#endif
