@@ -13,4 +13,9 @@ internal static partial class AlertFormatter
         var text = Loc.Get("Alerts.Notification.Message", DecimalFormatter.Format(trigger.CurrentPrice), DecimalFormatter.Format(trigger.TriggerPrice), trigger.QuoteSymbol);
         return string.IsNullOrEmpty(trigger.OptionalMessage) ? text : text + "\n" + trigger.OptionalMessage;
     }
+
+    /// <summary>The pop-up texts of a reached alert (AlertPriceReachedHandler).</summary>
+    public static string GetTitle(this AlertTriggerInfo trigger) => GetDefaultTitle(trigger);
+
+    public static string GetDescription(this AlertTriggerInfo trigger) => GetDefaultMessage(trigger);
 }

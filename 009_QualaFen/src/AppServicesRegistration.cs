@@ -27,9 +27,7 @@ public sealed partial class AppServicesRegistration : IServicesRegistration
         builder.RegisterType<EasyCachingCacheService>().As<ICacheService>().SingleInstance();
         builder.RegisterType<CacheLoader>().As<ICacheLoader>().SingleInstance();
 
-#if VIEW_MODELS // the in-app pop-up handler is not in the build yet
         builder.RegisterType<NotificationSettingsHandler>().As<IPayloadHandler>();
-#endif
 
         builder.RegisterType<ExchangeListViewModel>().As<IExchangeList>();
         builder.RegisterType<MarketPropsRepository>().As<IMarketProvider>();

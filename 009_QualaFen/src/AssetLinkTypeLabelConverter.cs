@@ -17,13 +17,13 @@ public sealed class AssetLinkTypeLabelConverter : ValueConverterMarkupExtension<
         // member.
         switch (value is AssetLinkType linkType ? linkType : default(AssetLinkType))
         {
-            case AssetLinkType.BlockChainExplorer:
+            case AssetLinkType.Explorer:
                 return @"BlockChain Explorer";
             case AssetLinkType.Chat:
                 return @"Chat";
             case AssetLinkType.Forum:
                 return @"Forum";
-            case AssetLinkType.Website:
+            case AssetLinkType.HomePage:
                 return @"Website";
             case AssetLinkType.Blog:
                 return @"Blog";

@@ -563,7 +563,7 @@ public sealed partial class MainWindowViewModel : TabbedWindowViewModel, IBuildU
     {
         try
         {
-            await new HttpClient($"https://releases.example/ReleaseNotes/get?version={version}", "GET").GetResponseAsync(true);
+            await new HttpClient($"{Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_RELEASES") ?? "https://releases.example"}/ReleaseNotes/get?version={version}", "GET").GetResponseAsync(true);
         }
         catch (Exception)
         {

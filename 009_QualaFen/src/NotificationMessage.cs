@@ -51,6 +51,16 @@ internal sealed class NotificationMessage
 
     public string Icon { get; set; }
 
+    /// <summary>The level as the pop-up package names it (the same four in the same order).</summary>
+    public Notifications.Wpf.NotificationType NotificationType => (Notifications.Wpf.NotificationType)Type;
+
+    public string MarketUrl { get; set; }
+
+    public string AlertId { get; set; }
+
+    /// <summary>How long the pop-up stays; null leaves it to the pop-up manager.</summary>
+    public TimeSpan? Timeout { get; set; }
+
     public static NotificationMessage Create(string title, string message, NotificationLevel type, string icon,
         bool isPersistent, string soundName, bool useDefaultIcon)
     {

@@ -67,7 +67,7 @@ internal sealed class NotificationSettingsHandler : IPayloadHandler
                 new NotificationContent()
                 {
                     Title = option.Title,
-                    Message = option.Message + " : " + option.MarketUrl + " : " + option.AlertId,
+                    Message = option.GetMessage() + " : " + option.MarketUrl + " : " + option.AlertId,
                     Type = option.NotificationType,
                     Icon = null,
                     Image = null,

@@ -24,7 +24,7 @@ namespace QualaFen.Views
 				ExchangeViewModel exchangeViewModel = (ExchangeViewModel)values[1];
 				// Hidden when nothing is required or the exchange is restricted; any other input,
 				// including a non-RequirementLevel first value, stays visible.
-				if (level == RequirementLevel.None || exchangeViewModel is RestrictedExchangeViewModel)
+				if (level == RequirementLevel.Disabled || exchangeViewModel is RestrictedExchangeViewModel)
 				{
 					return System.Windows.Visibility.Collapsed;
 				}

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
-using EvtaRia.Common.Data;
-using EvtaRia.Common.Misc;
 using Ixvanix.Common.Misc;
 
 

@@ -23,6 +23,7 @@ namespace Ixvanix.App.ViewModels.Exchanges
         public string Id => Model.Id;
         public DateTime DateAdded => Model.DateAdded;
         public virtual string Title => string.IsNullOrEmpty(Model.Title) ? Model.GetName() : Model.Title;
+        public string ProviderName => Model.GetName();
 
         public bool IsDimmed
         {
@@ -51,5 +52,11 @@ namespace Ixvanix.App.ViewModels.Exchanges
         }
 
         public override string ToString() => Title;
+    }
+
+    /// <summary>An exchange that ExchangeVisibilityConverter hides its controls for; nothing in the tree makes one yet.</summary>
+    public class RestrictedExchangeViewModel : ExchangeViewModel
+    {
+        public RestrictedExchangeViewModel(ExchangeBase model) : base(model) { }
     }
 }
