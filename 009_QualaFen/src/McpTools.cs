@@ -69,7 +69,7 @@ internal static partial class McpTools
             "Run one of the user's screener lenses and get back the markets it picked. The presets are built in, but the THRESHOLDS behind them are the user's own (Settings > Screener) - so this returns their answer to 'what is moving', not a generic one. That is the part you cannot reproduce from outside. Use qualafen_presets for the codes.",
             Params(
                 Prop("exchangeId", "string", "Exchange id, from qualafen_exchanges."),
-                Prop("preset", "string", "Preset code: ActiveMovers, TopGainers, TopLosers, HighVolume, MostVolatile, NearHigh, NearLow, QuietLiquid or All."),
+                Prop("preset", "string", "Preset code: BIGGEST_GAINERS, BIGGEST_LOSERS, BIGGEST_MOVERS, MOST_VOLATILE_ASSETS, CLOSEST_TO_ZERO, CLOSEST_TO_ONE_HUNDRED, NARROWEST_RANGES_TARGET_BELOW, WIDEST_RANGES_TARGET_BELOW or 3_DAY."),
                 Prop("quote", "string", "Quote currency to screen within, e.g. 'USDT'.")),
             new[] { "exchangeId", "preset" }));
 
@@ -113,12 +113,12 @@ internal static partial class McpTools
 
         tools.Add(Def("qualafen_open_charts",
             "Put charts on the user's screen - the thing no headless tool can do. Give either marketIds (from qualafen_markets or qualafen_tickers) or a preset code, plus a resolution. QualaFen comes to the front so the user watches it happen.\n\n" +
-            "Note on presets: every single-timeframe preset honours your resolution, but 'BitcoinMultiTF' is a MULTI-timeframe preset and deliberately ignores it - a multi-timeframe layout that obeyed one resolution would not be one. " +
+            "Note on presets: every single-timeframe preset honours your resolution, but 'ten_biggest_markets' is a MULTI-timeframe preset and deliberately ignores it - a multi-timeframe layout that obeyed one resolution would not be one. " +
             "The response says so when that happens; do not report a resolution that was not used.",
             Params(
                 Prop("exchangeId", "string", "Exchange id, from qualafen_exchanges."),
                 Prop("marketIds", "string", "Comma-separated market ids to chart. Either this or preset."),
-                Prop("preset", "string", "Multi-chart preset code instead of explicit markets: BitcoinMultiTF, BitcoinPlusMajorAlts, MajorAlts, TopVolume, MostVolatile or QuietLiquid."),
+                Prop("preset", "string", "Multi-chart preset code instead of explicit markets: ten_biggest_markets, top_bitcoin_markets, ten_most_traded_coins, ten_most_traded_quote_coins, ten_most_popular_markets or biggest_movers."),
                 Prop("workspaceId", "string", "Workspace to open them in. Omit to use the first existing one."),
                 Prop("resolution", "string", "Chart resolution, e.g. '15'. Must be one the exchange supports - see qualafen_exchanges."),
                 Prop("clearFirst", "boolean", "Remove the workspace's existing charts first. Default false.")),

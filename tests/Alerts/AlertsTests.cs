@@ -146,7 +146,7 @@ namespace QualaFen.Tests.Alerts
 
             // Up 250 more: the moving alert is reached at the last step crossed; the triggered crossings stay quiet.
             reached = await Collect<AlertPriceReached>(C, 2, n => ids.Contains(n.AlertId), () => TickAt(p2));
-            Assert.Equal(new[] { (m.Id, "price_change_pct", (decimal?)(p2 - p2 % 100), "both"), (t.Id, "time_interval", null, null) }.OrderBy(x => x.Item1),
+            Assert.Equal(new[] { (m.Id, "price_change_pct", (decimal?)(p2 - p2 % 100), "up"), (t.Id, "time_interval", null, null) }.OrderBy(x => x.Item1),
                 reached.Select(n => (n.AlertId, n.Trigger.AlertType, n.Trigger.TriggerPrice, n.Trigger.Direction)).OrderBy(x => x.Item1));
             await Until(() => ((MovingAlert)alerts.Get(m.Id).Result).LastTriggerPrice == p2 - p2 % 100);
 
@@ -158,6 +158,35 @@ namespace QualaFen.Tests.Alerts
             Assert.Equal(new[] { a1.Id, m.Id }.OrderBy(x => x), (await alerts.GetAll(market.Id)).Select(a => a.Id).Where(ids.Contains).OrderBy(x => x));
             await alerts.Remove(a1.Id);
             await alerts.Remove(m.Id);
+        }
+
+        [Fact]
+        public async Task AMovingAlertSaysWhichWayThePriceMoved()
+        {
+            var (_, _, p0) = await Huobi.Value;
+            using var telegram = new TelegramStandIn();
+            Environment.SetEnvironmentVariable("QUALAFEN_ENDPOINT_TELEGRAM", telegram.BaseUrl);
+            var tg = C.Resolve<ISettingService>().GetSettings<SettingsTelegram>();
+            (tg.ApiKey, tg.ChatId, tg.Enabled) = ("123:abc", "42", true);
+            var m = await Create(new MovingAlert { TriggerEvery = 100, AlertDirection = AlertDirection.Both });
+            try
+            {
+                await TickAt(p0 + 1);
+                decimal up = p0 + 150, down = p0 - 150;
+                await TickAt(up);
+                await Until(() => telegram.Received.Count == 1);
+                Assert.StartsWith($"BTC crossed above {DecimalFormatter.Format(up - up % 100)} USDT.", telegram.Received[0].Text);
+                await TickAt(down);
+                await Until(() => telegram.Received.Count == 2);
+                Assert.StartsWith($"BTC dropped below {DecimalFormatter.Format(down - down % 100 + 100)} USDT.", telegram.Received[1].Text);
+            }
+            finally
+            {
+                tg.Enabled = false;
+                Environment.SetEnvironmentVariable("QUALAFEN_ENDPOINT_TELEGRAM", null);
+                await C.Resolve<IAlertRequestsService>().Remove(m.Id);
+                await TickAt(p0);
+            }
         }
 
         [Fact]

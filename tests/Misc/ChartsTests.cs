@@ -8,6 +8,7 @@ using Ixvanix.Misc.Models;
 using Ixvanix.Models.Constants;
 using Ixvanix.Models.Models;
 using Ixvanix.Models.Models.Exchanges;
+using Ixvanix.Models.Settings;
 using Ixvanix.Requests.Notifications.Markets;
 using Ixvanix.Requests.Notifications.MultiCharts;
 using Ixvanix.Requests.Notifications.Workspaces;
@@ -93,12 +94,17 @@ namespace QualaFen.Tests.Misc
         }
 
         [Fact]
-        public async Task PresetsAndResolutionsFollowTheExchange()
+        public async Task ChartsOpenedFromAPresetTakeAResolutionTheExchangeServes()
         {
             var kucoin = await KuCoin.Value;
-            Assert.Equal(new[] { "ten_biggest_markets", "top_bitcoin_markets", "ten_most_traded_coins", "ten_most_traded_quote_coins", "ten_most_popular_markets", "biggest_movers" },
-                (await Get<IMultiChartsRequestsService>().GetChartPresets(kucoin.Id)).Select(p => p.Code));
-            Assert.Equal("1 3 5 15 30 60 120 240 360 480 720 1D 1W".Split(' '), (await Get<IChartRequestsService>().GetResolutions(kucoin.Id)).Select(r => r.Resolution));
+            var charts = Get<IMultiChartsRequestsService>();
+            var ws = await Get<IWorkspaceRequestService>().Add("Presets");
+            Assert.Equal(3, await charts.AddFromPreset(kucoin.Id, "biggest_movers", ws));
+            var items = await charts.Get(ws);
+            // Stand-in data: BTC/USDT has the widest 24 h range, then ETH/USDT, then ETH/BTC.
+            Assert.Equal(new[] { "BTCUSDT", "ETHUSDT", "ETHBTC" }, items.Select(x => x.Market.Symbol));
+            var served = (await Get<IChartRequestsService>().GetResolutions(kucoin.Id)).Select(r => r.Resolution).ToList();
+            Assert.All(items, x => Assert.Contains(x.Resolution, served));
         }
 
         [Fact]
@@ -162,8 +168,7 @@ namespace QualaFen.Tests.Misc
             await KuCoin.Value;
             var kraken = await AddAndLoad("Ixvanix.Exchange.Kraken.Account", "Quick Kraken");
             Assert.DoesNotContain("biggest_movers", (await Get<IMultiChartsRequestsService>().GetChartPresets(kraken.Id)).Select(p => p.Code));
-            Assert.Equal(new[] { "MOST_VOLATILE_ASSETS", "CLOSEST_TO_ZERO", "CLOSEST_TO_ONE_HUNDRED", "NARROWEST_RANGES_TARGET_BELOW", "WIDEST_RANGES_TARGET_BELOW", "3_DAY" },
-                (await Get<IScreenerRequestService>().GetPresets(kraken.Id, "USDT")).Select(p => p.Code));
+            Assert.DoesNotContain(await Get<IScreenerRequestService>().GetPresets(kraken.Id, "USDT"), p => p.Requires24HrChange);
             var quick = Get<IWatchListRequestsService>();
             var btc = (await Markets(kraken)).First();
             await quick.AddTicker(kraken.Id, btc.Id, "60", null);
@@ -175,20 +180,31 @@ namespace QualaFen.Tests.Misc
         }
 
         [Fact]
-        public async Task ScreenerRanksTheMarketsOfAQuoteByPreset()
+        public async Task ScreenerPresetsRankTheMarketsAsTheirNamesSay()
         {
             var kucoin = await KuCoin.Value;
             var screener = Get<IScreenerRequestService>();
-            Assert.Equal(9, (await screener.GetPresets(kucoin.Id, "USDT")).Count);
-
-            // "Most volatile assets" ranks by 24 h volume; the USDT markets, largest first.
-            var tickers = await Get<ITickerRequestService>().GetAll(kucoin.Id);
-            var expected = (await Markets(kucoin)).Where(m => m.QuoteSymbol == "USDT")
-                .OrderByDescending(m => tickers.Single(t => t.MarketId == m.Id).Volume).Select(m => m.Symbol);
-            Assert.Equal(expected, (await screener.GetMarkets(kucoin.Id, "USDT", "MOST_VOLATILE_ASSETS")).Select(m => m.Symbol));
+            async Task<string[]> Run(string quote, string code) => (await screener.GetMarkets(kucoin.Id, quote, code)).Select(m => m.Symbol).ToArray();
             // The presets leave out markets of the home currency (USD unless set): ETH/BTC stays, the USDT ones go.
-            Assert.Equal(new[] { "ETHBTC" }, (await screener.GetMarkets(kucoin.Id, "BTC", "WIDEST_RANGES_TARGET_BELOW")).Select(m => m.Symbol));
-            Assert.Empty(await screener.GetMarkets(kucoin.Id, "USDT", "WIDEST_RANGES_TARGET_BELOW"));
+            Assert.Equal(new[] { "ETHBTC" }, await Run("BTC", "WIDEST_RANGES_TARGET_BELOW"));
+            Assert.Empty(await Run("USDT", "WIDEST_RANGES_TARGET_BELOW"));
+
+            var settings = Get<ISettingService>().GetSettings<SettingsScreener>();
+            settings.BaseCurrency = "EUR";
+            try
+            {
+                // Stand-in data over 24 h: ETH/BTC -6 %, ETH/USDT +3.5 % (range 9.9 % of its low, last at 90 % of it),
+                // BTC/USDT +1.9 % (range 3.4 % of its low, last at 77 % of it; the widest range in price).
+                Assert.Equal(new[] { "ETHUSDT", "BTCUSDT" }, await Run(null, "BIGGEST_GAINERS"));
+                Assert.Equal(new[] { "ETHBTC" }, await Run(null, "BIGGEST_LOSERS"));
+                Assert.Equal(new[] { "ETHBTC", "ETHUSDT", "BTCUSDT" }, await Run(null, "BIGGEST_MOVERS"));
+                Assert.Equal(new[] { "BTCUSDT", "ETHUSDT" }, await Run(null, "MOST_VOLATILE_ASSETS"));
+                Assert.Equal(new[] { "BTCUSDT", "ETHUSDT" }, await Run(null, "CLOSEST_TO_ZERO"));
+                Assert.Equal(new[] { "ETHUSDT", "BTCUSDT" }, await Run(null, "CLOSEST_TO_ONE_HUNDRED"));
+                Assert.Equal(new[] { "ETHBTC", "ETHUSDT", "BTCUSDT" }, await Run(null, "NARROWEST_RANGES_TARGET_BELOW"));
+                Assert.Equal(new[] { "BTCUSDT", "ETHUSDT", "ETHBTC" }, await Run(null, "WIDEST_RANGES_TARGET_BELOW"));
+            }
+            finally { settings.BaseCurrency = "USD"; }
         }
     }
 }

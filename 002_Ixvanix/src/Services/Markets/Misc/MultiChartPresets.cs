@@ -84,7 +84,7 @@ namespace Ixvanix.Services.Markets.Misc
             // Normalize resolution parameter (convert empty or whitespace to null for default)
             if (string.IsNullOrWhiteSpace(resolution))
             {
-                // Blank input such as "  " is treated as no resolution, so the "1d" defaults still
+                // Blank input such as "  " is treated as no resolution, so the "1D" defaults still
                 // apply.
                 resolution = null;
             }
@@ -129,7 +129,7 @@ namespace Ixvanix.Services.Markets.Misc
             }
 
             // The list order here is the order the charts appear in.
-            var resolutions = new[] { "1h", "4h", "1d", "1w", "1M", "15m" };
+            var resolutions = new[] { "60", "240", "1D", "1W", "1M", "15" };
             foreach (var chartResolution in resolutions)
             {
                 results.Add(new MultiChartItem
@@ -152,7 +152,7 @@ namespace Ixvanix.Services.Markets.Misc
             var results = new List<MultiChartItem>();
             
             // One resolution is shared by every chart in this preset.
-            var selectedResolution = resolution ?? "1d"; // Default to 1d
+            var selectedResolution = resolution ?? "1D"; // Default to 1D
             
             // Find BTC/BTC market
             var btcBtcMarket = markets.Where(IsChartMarket)
@@ -204,7 +204,7 @@ namespace Ixvanix.Services.Markets.Misc
             // Despite its name this array holds base coin symbols, not resolutions; a market
             // counts if its base is in it, whatever its quote.
             var presetResolutions = new[] { "ETH", "XRP", "LTC", "BCH", "ADA", "DOT" };
-            var defaultResolution = resolution ?? "1d";
+            var defaultResolution = resolution ?? "1D";
 
             return markets
                 .Where(IsChartMarket)
@@ -225,7 +225,7 @@ namespace Ixvanix.Services.Markets.Misc
         /// </summary>
         private static List<MultiChartItem> GetTenMostTradedQuoteCoins(List<Market> markets, string resolution)
         {
-            var defaultResolution = resolution ?? "1d";
+            var defaultResolution = resolution ?? "1D";
 
             // Markets with missing or zero volume are excluded, so fewer than 6 charts may come
             // back.
@@ -249,7 +249,7 @@ namespace Ixvanix.Services.Markets.Misc
         /// </summary>
         private static List<MultiChartItem> GetTenMostPopularMarkets(List<Market> markets, string resolution)
         {
-            var defaultResolution = resolution ?? "1d";
+            var defaultResolution = resolution ?? "1D";
 
             // Volatility is the 24h range as a percent of the high: high 200, low 150 gives (200 -
             // 150) / 200 * 100 = 25. A missing or zero high gives 0, which also guards the
@@ -280,15 +280,13 @@ namespace Ixvanix.Services.Markets.Misc
         /// <summary>
         /// Preset 6: Biggest Movers
         /// Maximum 6 charts with the following filters:
-        /// 1. Sort by lowest 24 hour range (difference between 24 hour high and 24 hour low)
-        /// 2. Then by 24 hour price change in absolute terms (positive or negative)
+        /// 1. Sort by highest 24 hour range (difference between 24 hour high and 24 hour low)
+        /// 2. Then by 24 hour price change in absolute terms (positive or negative), largest first
         /// 3. Then by highest 24 hour volume
         /// </summary>
         private static List<MultiChartItem> GetBiggestMovers(List<Market> markets, string resolution)
         {
-            // The ordering is ascending on range and on absolute change, so the smallest movers
-            // come first; only ties then go to higher volume.
-            var defaultResolution = resolution ?? "1d";
+            var defaultResolution = resolution ?? "1D";
 
             // Markets with 24hr change info
             var markersWithChange = markets
@@ -300,8 +298,8 @@ namespace Ixvanix.Services.Markets.Misc
                     AbsChange = Math.Abs(m.Ticker?.Change ?? 0),
                     Range = (m.Ticker?.High ?? 0) - (m.Ticker?.Low ?? 0)
                 })
-                .OrderBy(x => x.Range)
-                .ThenBy(x => x.AbsChange)
+                .OrderByDescending(x => x.Range)
+                .ThenByDescending(x => x.AbsChange)
                 .ThenByDescending(x => x.Market.Ticker?.Volume)
                 .Take(6)
                 .Select(x => x.Market)

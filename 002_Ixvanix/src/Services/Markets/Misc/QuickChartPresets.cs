@@ -119,19 +119,19 @@ namespace Ixvanix.Services.Markets.Misc
                     results = GetBiggestMovers(markets);
                     break;
                 case "MOST_VOLATILE_ASSETS":
-                    results = GetHighestVolume(markets);
-                    break;
-                case "CLOSEST_TO_ZERO":
                     results = GetMostVolatile(markets, settings);
                     break;
-                case "CLOSEST_TO_ONE_HUNDRED":
+                case "CLOSEST_TO_ZERO":
                     results = GetClosestToZero(markets, settings);
                     break;
-                case "NARROWEST_RANGES_TARGET_BELOW":
+                case "CLOSEST_TO_ONE_HUNDRED":
                     results = GetClosestToOneHundred(markets, settings);
                     break;
-                case "WIDEST_RANGES_TARGET_BELOW":
+                case "NARROWEST_RANGES_TARGET_BELOW":
                     results = GetNarrowestRangesTargetBelow(markets, settings);
+                    break;
+                case "WIDEST_RANGES_TARGET_BELOW":
+                    results = GetWidestRangesTargetBelow(markets, settings);
                     break;
                 // Falling through returns the caller's list itself, not a copy.
                 default:
@@ -164,20 +164,20 @@ namespace Ixvanix.Services.Markets.Misc
             return markets.Where(m =>
                 m.Base != settings.BaseCurrency &&
                 !m.Quote.Contains(settings.BaseCurrency) &&
-                m.Change24Hrs / 100 > (settings.BaseCurrency == "USD" ? 0.05m : 0.01m)
-            ).OrderByDescending(m => m.Change24Hrs).ToList();
+                m.Change24Hrs / 100 < -(settings.BaseCurrency == "USD" ? 0.05m : 0.01m)
+            ).OrderBy(m => m.Change24Hrs).ToList();
         }
 
         /// <summary>
-        /// Same filter as the gainers screen, but sorted ascending, so the smallest qualifying
-        /// change comes first.
+        /// Gainers' threshold applied to the absolute change, so rises and falls both qualify;
+        /// the largest move comes first.
         /// </summary>
         private static List<Market> GetBiggestMovers(List<Market> markets, SettingsScreener settings)
         {
             return markets.Where(m =>
                 m.Base != settings.BaseCurrency &&
                 !m.Quote.Contains(settings.BaseCurrency) &&
-                m.Change24Hrs / 100 > (settings.BaseCurrency == "USD" ? 0.05m : 0.01m)).OrderBy(m => m.Change24Hrs).ToList();
+                m.AbsoluteChg24Hrs / 100 > (settings.BaseCurrency == "USD" ? 0.05m : 0.01m)).OrderByDescending(m => m.AbsoluteChg24Hrs).ToList();
         }
 
         /// <summary>
@@ -293,6 +293,19 @@ namespace Ixvanix.Services.Markets.Misc
                 .OrderByDescending(m => m.AbsChange)
                 .ThenBy(m => m.Range)
                 .Select(m => m.Market)
+                .ToList();
+        }
+
+        /// <summary>
+        /// Same filter as the narrowest screen; widest High minus Low first.
+        /// </summary>
+        private static List<Market> GetWidestRangesTargetBelow(List<Market> markets, SettingsScreener settings)
+        {
+            return markets
+                .Where(m =>
+                m.Base != settings.BaseCurrency &&
+                !m.Quote.Contains(settings.BaseCurrency))
+                .OrderByDescending(m => m.High - m.Low)
                 .ToList();
         }
 

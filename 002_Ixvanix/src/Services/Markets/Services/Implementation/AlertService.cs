@@ -250,13 +250,16 @@ namespace Ixvanix.Services.Markets.Services.Implementation
 
             if (currentTrigger != null)
             {
+                // The direction handed on is the move that fired, not the alert's setting (Both).
+                var firedDirection = alert.CurrentPrice > alert.HighPrice ? AlertDirection.Up : AlertDirection.Down;
+
                 // Re-centres the band on the step just reported, two steps wide: after a trigger
                 // at 100 with step 10, the next fire needs a price above 110 or below 90.
                 alert.HighPrice = alert.LastTriggerPrice + alert.TriggerEvery;
                 alert.LowPrice = alert.LastTriggerPrice - alert.TriggerEvery;
 
                 await _triggerService.SendAlertPriceReached(alert,
-                    CreateAlertTriggeredInfo(alert, AlertTypes.MovingAlert, currentTrigger));
+                    CreateAlertTriggeredInfo(alert, AlertTypes.MovingAlert, currentTrigger, firedDirection));
             }
         }
         
@@ -279,7 +282,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             }
         }
         
-        private static AlertTriggerInfo CreateAlertTriggeredInfo(Alert alert, string alertType, decimal? triggerPrice)
+        private static AlertTriggerInfo CreateAlertTriggeredInfo(Alert alert, string alertType, decimal? triggerPrice, AlertDirection? direction = null)
         {
             return new AlertTriggerInfo
             {
@@ -289,7 +292,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                 Symbol = alert.BaseSymbol + '/' + alert.QuoteSymbol,
                 CurrentPrice = alert.CurrentPrice ?? 0,
                 TriggerPrice = triggerPrice,
-                Direction = alert.AlertDirection?.ToString().ToLowerInvariant(),
+                Direction = (direction ?? alert.AlertDirection)?.ToString().ToLowerInvariant(),
                 OptionalMessage = alert.OptionalMessage ?? string.Empty,
                 TriggeredAt = alert.TriggeredAt ?? DateTime.UtcNow
             };
