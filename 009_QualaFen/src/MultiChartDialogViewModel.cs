@@ -327,7 +327,10 @@ internal sealed partial class MultiChartDialogViewModel : DialogViewModel<MultiC
         {
             var remove = Items.FirstOrDefault(el => e.Id == el.Id);
             if (remove != null)
+            {
                 Items.Remove(remove);
+                _chartHandler.RemoveChart(e.Id);
+            }
         }, true);
     }
 
@@ -336,11 +339,13 @@ internal sealed partial class MultiChartDialogViewModel : DialogViewModel<MultiC
         GuiUtils.Invoke(() =>
         {
             // Skips an item already in the list, so the notification for a chart this dialog
-            // added, or one that a reload brought in, does not show it twice.
-            if (Items.FirstOrDefault(el => e.Item.Id == el.Id) != null)
+            // added, or one that a reload brought in, does not show it twice; a chart added to
+            // another workspace is not this page's.
+            if (e.Item.WorkspaceId != SelectedWorkspace?.Id || Items.FirstOrDefault(el => e.Item.Id == el.Id) != null)
                 return;
 
             Items.Add(e.Item);
+            _chartHandler.AddChart(e.Item.Id);
         }, true);
     }
 

@@ -17,6 +17,7 @@ function drawBars(canvas, bars, opts) {
   }
   const line = (vals, color) => { g.strokeStyle = color; g.beginPath(); vals.forEach((v, i) => v != null && (i ? g.lineTo(i * step + step / 2, y(v)) : g.moveTo(step / 2, y(v)))); g.stroke(); };
   if (opts.area) line(bars.c, '#2962ff');
+  if (opts.lines) opts.lines.forEach(p => line(bars.c.map(() => p), '#9e9e9e'));
   if (opts.sma) line(bars.c.map((_, i) => i + 1 < opts.sma ? null : bars.c.slice(i + 1 - opts.sma, i + 1).reduce((a, b) => a + b) / opts.sma), '#ff9800');
   g.fillStyle = '#888'; g.fillText(bars.c[n - 1], w - 60, 12);
 }

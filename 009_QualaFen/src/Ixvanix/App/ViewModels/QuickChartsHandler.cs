@@ -373,9 +373,8 @@ namespace Ixvanix.App.ViewModels
             var chartViewModel = _viewModelService.Items.FirstOrDefault(t => t.Model.TickerId == id);
             if (chartViewModel != null)
             {
-                GuiUtils.Invoke(() =>
-                {
-                }, true);
+                // The "add to multi-chart" dialog opens in the quick-charts overlay, on the UI thread.
+                GuiUtils.Invoke(() => _ = _quickChartsDialogViewModel.ShowChartDialog(chartViewModel), true);
             }
         }
 
