@@ -16,13 +16,16 @@ using Ixvanix.Common.Misc;
 public sealed partial class AppStartup
 {
     /// <summary>
-    /// Starts the browser of the chart pages, then opens the main window; with --settings-page, that settings page
-    /// alone in the start-up dialog, and the app ends when it is closed.
+    /// Starts the browser of the chart pages, then opens the main window, whose "WindowArea" holds the in-app pop-ups;
+    /// with --settings-page, that settings page alone in the start-up dialog, and the app ends when it or the window
+    /// is closed.
     /// </summary>
     partial void ShowWindow(BrowseVerb verb)
     {
         StartBrowser();
         var window = new TabbedWindow();
+        window.DialogsControl.Children.Add(new Notifications.Wpf.NotificationArea
+            { Name = "WindowArea", HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Bottom });
         Application.Current.MainWindow = window;
         if (Global.IsMainMode)
         {
@@ -33,6 +36,7 @@ public sealed partial class AppStartup
             verb.PageToOpen = SettingsPage(verb.SettingsPageToOpen);
             var dialog = new InitializationDialogViewModel(() => verb.PageToOpen);
             dialog.Closed += (_, _) => Application.Current.Shutdown();
+            window.Closed += (_, _) => Application.Current.Shutdown();
             window.Loaded += (_, _) => window.SubDialogOverlay.ShowStaticDialog(dialog, true);
         }
         window.Show();

@@ -47,6 +47,11 @@ internal sealed partial class MultiChartDialogViewModel : DialogViewModel<MultiC
         DialogId = Guid.NewGuid().ToString();
     }
 
+    /// <summary>For the main window's OpenTab (Activator.CreateInstance): the last opened workspace.</summary>
+    public MultiChartDialogViewModel() : this(null)
+    {
+    }
+
     public ClosedTab DescribeForReopen()
     {
         var workspaceId = SelectedWorkspace?.Id;

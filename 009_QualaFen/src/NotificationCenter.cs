@@ -5,6 +5,7 @@ using EvtaRia.Misc;
 using GalaSoft.MvvmLight;
 using Ixvanix.Common;
 using Ixvanix.Requests.Notifications.ChromeNotifications;
+using MediatR;
 using Notifications.Wpf;
 using QualaFen.Views;
 
@@ -55,7 +56,7 @@ internal static class ExplorerUtils
 }
 
 /// <summary>A message that opens the settings tab, at the page of TargetType when one is set.</summary>
-internal sealed class NavigateMessage
+internal sealed class NavigateMessage : INotification
 {
     private System.Type _targetType;
 

@@ -388,7 +388,8 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 
 	protected override async Task OnLoaded()
 	{
-		Dialog.filterOverlay.ShowStaticDialog(screenerDialog = new QuickChartsDialogViewModel(this, Dialog.resultOverlay).BuildUp());
+		// The quick-charts panel fills the screener's column (its browser has no size of its own to center in a box).
+		Dialog.filterOverlay.ShowStaticDialog(screenerDialog = new QuickChartsDialogViewModel(this, Dialog.resultOverlay).BuildUp(), true);
 
 		await TriggerService.Subscribe<TickersUpdated>(this, OnTickersUpdated);
 

@@ -26,7 +26,7 @@ internal sealed class SettingsTab : EvtaRia.ViewModels.SettingsPageViewModel, IR
             new ScreenerSettingsViewModel().BuildUp(),
             new QuickChartsSettingsViewModel().BuildUp(),
             new ParentSettingsDialogViewModel(
-                "Settings.Notifications.Title",
+                Loc.Get("Settings.Notifications.Title"),
                 new ObservableCollection<DialogViewModel>()
                 {
                     new PopupNotificationSettingsViewModel().BuildUp(),

@@ -140,6 +140,30 @@ namespace QualaFen.Tests.Common
         }
 
         [Fact]
+        public void HubCallsHandlersOnThePublishersThread()
+        {
+            object subscriber = new object();
+            int handlerThread = -1;
+            PubSub.Hub.Default.Subscribe<Ping>(subscriber, _ => handlerThread = Thread.CurrentThread.ManagedThreadId);
+            PubSub.Hub.Default.PublishAsync(new Ping());
+            PubSub.Hub.Default.Unsubscribe(subscriber);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, handlerThread);
+        }
+
+        [Fact]
+        public async Task PushedNavigateMessageReachesHubSubscriber()
+        {
+            // As the settings buttons send it (PushTypeAsync); the main window opens the settings tab on it.
+            var triggers = TestContainer.Container.Resolve<ITriggerService>();
+            object subscriber = new object();
+            NavigateMessage received = null;
+            await triggers.Subscribe<NavigateMessage>(subscriber, m => received = m);
+            await triggers.PushTypeAsync(typeof(SettingsTelegram));
+            triggers.UnsubscribeFromAll(subscriber);
+            Assert.Equal(typeof(SettingsTelegram), received?.TargetType());
+        }
+
+        [Fact]
         public void SettingsAreReadBackFromANewStorage()
         {
             Global.SimulateFirstLaunch = true; // AppInfoService then keeps its data in a new temp folder

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using EvtaRia.Misc;
 using EvtaRia.ViewModels;
 
 namespace EvtaRia.Controls
@@ -76,8 +77,11 @@ namespace EvtaRia.Controls.TabsControl
 
         internal void RaiseNewTabClicked(object sender) => NewTabClicked?.Invoke(sender, EventArgs.Empty);
 
-        /// <summary>Adds a tab for the dialog and selects it unless background is set; the tab goes when the dialog closes.</summary>
-        public void Open(DialogViewModel dialog, object context = null, bool background = false)
+        /// <summary>
+        /// Adds a tab for the dialog and selects it unless background is set; the tab goes when the dialog closes.
+        /// Runs on the UI thread whoever calls it (the HTTP server's handlers do).
+        /// </summary>
+        public void Open(DialogViewModel dialog, object context = null, bool background = false) => GuiUtils.Invoke(() =>
         {
             if (dialog == null || _tabControl == null) return;
             var tab = new ChromeTabItem(dialog);
@@ -91,7 +95,7 @@ namespace EvtaRia.Controls.TabsControl
             };
             dialog.CloseRequested += onClose;
             if (!background || _tabControl.SelectedItem == null) _tabControl.SelectedItem = tab;
-        }
+        });
 
         public bool IsOpen(Type type) => Find(type) != null;
 

@@ -37,7 +37,7 @@ namespace EvtaRia.ViewModels
         }
     }
 
-    /// <summary>A settings group: its pages shown one under the other under a title (key given by the caller).</summary>
+    /// <summary>A settings group: its pages shown one under the other under a title (text given by the caller, localized there).</summary>
     public class ParentSettingsDialogViewModel : DialogViewModel<ParentSettingsDialogView>
     {
         public ParentSettingsDialogViewModel(string titleKey, ObservableCollection<DialogViewModel> items)

@@ -40,14 +40,19 @@ namespace PubSub
             lock (_gate) _handlers.RemoveAll(h => Matches(h, subscriber, null, null));
         }
 
-        /// <summary>Calls, off the caller's thread and in subscription order, each handler that accepts the message.</summary>
+        /// <summary>
+        /// Calls, on the caller's thread and in subscription order, each handler that accepts the message; a handler's
+        /// exception ends the task, not the caller.
+        /// </summary>
         public Task PublishAsync<T>(T data)
         {
             var messageType = data?.GetType() ?? typeof(T);
             List<Delegate> targets;
             lock (_gate)
                 targets = _handlers.Where(h => h.MessageType.IsAssignableFrom(messageType)).Select(h => h.Handler).ToList();
-            return Task.Run(() => { foreach (var handler in targets) handler.DynamicInvoke(data); });
+            try { foreach (var handler in targets) handler.DynamicInvoke(data); }
+            catch (Exception e) { return Task.FromException(e); }
+            return Task.CompletedTask;
         }
 
         private static bool Matches((object Subscriber, Type MessageType, Delegate Handler) h, object subscriber, Type messageType, Delegate handler) =>
