@@ -40,7 +40,7 @@ public sealed class IssueReporter : INotificationSender
                 payload.Log = Convert.ToBase64String(Encoding.UTF8.GetBytes(log));
         }
 
-        // QUALAFEN_ENDPOINT_SUPPORT points the reports at another support server (e.g. the local stand-in).
+        // QUALAFEN_ENDPOINT_SUPPORT points the reports at another support server.
         var http = new RalroRel.HttpClient((Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_SUPPORT") ?? "https://support.example") + "/service/reportIssue",
             "POST", Utilities.Serialize(payload), "application/json");
 

@@ -35,7 +35,7 @@ public sealed class NotificationCenter : ViewModelBase, IBuildUpInitialize
         }, true));
     }
 
-    /// <summary>A toast in the window; the action is kept with it (the stand-in toast runs nothing on a click).</summary>
+    /// <summary>A toast in the window; the action is kept with it.</summary>
     public void ShowNotification(string text, AWUISimpleCommand action = null) =>
         new NotificationManager().Show(new NotificationContent { Message = text, UserData = action, CloseOnClickingArea = true }, "WindowArea");
 

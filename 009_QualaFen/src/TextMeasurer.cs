@@ -62,8 +62,8 @@ internal static class TextMeasurer
             case SegmentKind.Digit:
                 return MaxDigitWidth();
             case SegmentKind.Count:
-                // Letters are estimated, not measured: with a digit width of 0.5, "ABC" gives 0.5
-                // × 0.56 × 3 = 0.84.
+                // The count of leading zeros, drawn as subscript digits at 0.56 of the digit width: with
+                // a digit width of 0.5, "12" gives 0.5 × 0.56 × 2 = 0.56.
                 return MaxDigitWidth() * 0.56 * token.Text.Length;
             default:
                 // Only comma and period were measured; any other separator is taken as 0.25.

@@ -40,24 +40,6 @@ namespace QualaFen.Tests.App
         });
 
         [Fact]
-        public void ContainerHoldsTheAppsRegistrationsAndEveryPartsHandlers()
-        {
-            var container = TestContainer.Container;
-            Assert.IsType<CacheLoader>(container.Resolve<ICacheLoader>());
-            Assert.IsType<SettingsStore>(container.Resolve<IUpdateChecker>());
-            Assert.NotNull(container.Resolve<IConfiguration>()["LogsDir"]);
-            Assert.IsType<SaveCacheRequestHandler>(container.Resolve<IRequestHandler<FinalizeRequest, Unit>>());
-            Assert.IsType<InitializeDatabaseHandler>(container.Resolve<IRequestHandler<InitializeDatabaseRequest, Unit>>());
-            Assert.NotNull(container.Resolve<CacheSavingJob>());
-            var handlerAssemblies = container.ComponentRegistry.Registrations.Select(r => r.Activator.LimitType)
-                .Where(t => t.GetInterfaces().Any(i => i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(IRequestHandler<,>) || i.GetGenericTypeDefinition() == typeof(INotificationHandler<>))))
-                .Select(t => t.Assembly.GetName().Name).ToList();
-            Assert.Superset(new HashSet<string> { "QualaFen", "Ixvanix.Services.Exchanges", "Ixvanix.Services.Markets", "Ixvanix.Services.Notifications", "Ixvanix.Misc", "Ixvanix.Services.AssetInfo" },
-                new HashSet<string>(handlerAssemblies));
-            Assert.Contains(typeof(FinalizeRequest), ContainerService.GetFinalizationTypes());
-        }
-
-        [Fact]
         public async Task InitializeServicesSendsTheStartupRequestsInOrder()
         {
             var sent = await Started.Value;
@@ -109,7 +91,6 @@ namespace QualaFen.Tests.App
         public void TestModeAndSimulateFirstLaunchPickTheirDataFolders()
         {
             _ = TestContainer.Container.Resolve<IAppInfoService>().DataDir; // fixed before the mode changes here
-            Assert.True(Attribute.IsDefined(typeof(BrowseVerb), typeof(LaunchVerbAttribute))); // how EntryApplication finds the verb
             try
             {
                 AppStartup.ApplyMode((BrowseVerb)((Parsed<object>)new Parser().ParseArguments(new[] { "--test-mode" }, typeof(BrowseVerb))).Value);

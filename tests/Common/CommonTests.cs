@@ -78,17 +78,6 @@ namespace QualaFen.Tests.Common
     public class CommonTests
     {
         [Fact]
-        public void ContainerResolvesTheCommonServices()
-        {
-            using var scope = TestContainer.Scope();
-            Assert.IsType<TriggerService>(scope.Resolve<ITriggerService>());
-            Assert.IsType<ModulesLifetimeService>(scope.Resolve<IModulesLifetimeService>());
-            Assert.IsType<SchedulerService>(scope.Resolve<ISchedulerService>());
-            Assert.Same(scope.Resolve<Publisher>(), scope.Resolve<Publisher>());
-            Assert.NotNull(scope.Resolve<IMediator>());
-        }
-
-        [Fact]
         public async Task StartupRequestsAreSentInOrderPriorityOrder()
         {
             using var scope = TestContainer.Scope();

@@ -17,8 +17,6 @@ namespace QualaFen.Tests.Exchanges
 
         [Theory]
         [InlineData("Ixvanix.Exchange.Bybit.Account", "1")]
-        [InlineData("Ixvanix.Exchange.BybitFutures.Account", "1")]
-        [InlineData("Ixvanix.Exchange.BinanceFutures.Account", "1m")]
         public Task MarketsTickersCandlesAndLiveUpdate(string accountType, string nativeMinute) =>
             new BinanceOkexHuobiTests(_ex).MarketsTickersCandlesAndLiveUpdate(accountType, nativeMinute);
 

@@ -35,7 +35,7 @@ namespace QualaFen.Tests.Misc
 
         private static T Get<T>() => TestContainer.Container.Resolve<T>();
 
-        private static async Task<ExchangeBase> AddAndLoad(string typeName, string title)
+        internal static async Task<ExchangeBase> AddAndLoad(string typeName, string title)
         {
             var account = TestContainer.Container.ResolveKeyed<IEnumerable<ExchangeBase>>(RegistrationKey.Account).Single(a => a.GetType().FullName == typeName);
             account.Title = title;

@@ -157,7 +157,7 @@ namespace QualaFen.Tests.Services
 
             // Stored, all but the newest; changed in the store, the stored candle is what comes back.
             var sqlite = await Get<IRelationalDbStorageService>();
-            sqlite.ExecuteNonQuery($"UPDATE \"Binance_BTC_USDT_5\" SET Close = 12345 WHERE Time = {from}");
+            sqlite.ExecuteNonQueryWithParameters("UPDATE \"Binance_BTC_USDT_5\" SET Close = 12345 WHERE Time = ?", new[] { "Int64" }, new List<object[]> { new object[] { from } });
             var again = await markets.GetBars(btc, from, to, "5");
             Assert.Equal(candles.Select(c => c.Time), again.Select(c => c.Time));
             Assert.Equal(12345m, again[0].Close);

@@ -103,7 +103,9 @@ namespace Ixvanix.Common.Helpers
         {
             try
             {
-                return typeof(IDisposable).IsAssignableFrom(type) || true;
+                // Reading the type's interfaces loads it, or throws when a type it needs is missing.
+                typeof(IDisposable).IsAssignableFrom(type);
+                return true;
             }
             catch (TypeLoadException)
             {

@@ -3,7 +3,7 @@ using System;
 namespace Ixvanix.Services.AssetInfo.Models
 {
     /// <summary>
-    /// Coin data source. QUALAFEN_ENDPOINT_COINGECKO points ApiUrl elsewhere (e.g. the local stand-in).
+    /// Coin data source. QUALAFEN_ENDPOINT_COINGECKO points ApiUrl at another coin data server.
     /// The coin list is asked for with the timestamp of the last list received ({0}).
     /// </summary>
     public static class CoinGeckoConstants

@@ -41,8 +41,8 @@ static class StandIn
     static readonly ConcurrentDictionary<string, bool> Tokens = new();
     static readonly Dictionary<string, string> Prefixes = new()
     {
-        ["binance"] = "binance", ["binancefutures"] = "binance", ["okx"] = "okx", ["okex"] = "okx", ["huobi"] = "huobi",
-        ["htx"] = "huobi", ["kucoin"] = "kucoin", ["poloniex"] = "poloniex", ["kraken"] = "kraken", ["bybit"] = "bybit",
+        ["binance"] = "binance", ["binancefutures"] = "binance", ["okx"] = "okx", ["huobi"] = "huobi",
+        ["kucoin"] = "kucoin", ["poloniex"] = "poloniex", ["kraken"] = "kraken", ["bybit"] = "bybit",
         ["bybitfutures"] = "bybit",
     };
 
@@ -211,9 +211,9 @@ static class StandIn
                             ? (object)new { symbol = s.B + s.Q, pair = s.B + s.Q, contractType = "PERPETUAL", status = "TRADING", baseAsset = s.B, quoteAsset = s.Q, marginAsset = s.Q, pricePrecision = s.Ps, quantityPrecision = s.Qs,
                                 filters = new object[] { new { filterType = "PRICE_FILTER", minPrice = S(s.Tick), maxPrice = S(s.MaxPrice), tickSize = S(s.Tick) }, new { filterType = "LOT_SIZE", minQty = S(s.Step), maxQty = S(s.MaxQty), stepSize = S(s.Step) },
                                     new { filterType = "MARKET_LOT_SIZE", minQty = S(s.Step), maxQty = S(s.MaxQty), stepSize = S(s.Step) }, new { filterType = "MIN_NOTIONAL", notional = S(s.MinNotional) } } }
-                            : new { symbol = s.B + s.Q, status = "TRADING", baseAsset = s.B, baseAssetPrecision = 8, quoteAsset = s.Q, quotePrecision = 8, quoteAssetPrecision = 8, isSpotTradingAllowed = true, isMarginTradingAllowed = false, permissions = new[] { "SPOT" },
+                            : new { symbol = s.B + s.Q, status = "TRADING", baseAsset = s.B, quoteAsset = s.Q, isSpotTradingAllowed = true,
                                 filters = new object[] { new { filterType = "PRICE_FILTER", minPrice = S(s.Tick), maxPrice = S(s.MaxPrice), tickSize = S(s.Tick) }, new { filterType = "LOT_SIZE", minQty = S(s.Step), maxQty = S(s.MaxQty), stepSize = S(s.Step) },
-                                    new { filterType = "MIN_NOTIONAL", minNotional = S(s.MinNotional), applyToMarket = true, avgPriceMins = 5 }, new { filterType = "MARKET_LOT_SIZE", minQty = S(s.Step), maxQty = S(s.MaxQty), stepSize = S(s.Step) } } }) });
+                                    new { filterType = "MIN_NOTIONAL", minNotional = S(s.MinNotional) }, new { filterType = "MARKET_LOT_SIZE", minQty = S(s.Step), maxQty = S(s.MaxQty), stepSize = S(s.Step) } } }) });
                     case "ticker/24hr":
                         if (Q("symbol") == "") return (200, Syms.Select(Tk));
                         return Find(Q("symbol"), s => s.B + s.Q) is Sym one ? (200, Tk(one)) : (400, Err(-1121, "Invalid symbol."));
@@ -241,13 +241,12 @@ static class StandIn
                         if (Q("instType") == "") return (200, Err("50014", "Parameter instType can not be empty."));
                         return (200, Ok(Q("instType") != "SPOT" ? Array.Empty<object>() : Syms.Select(s => { var d = Day(s); return new { instType = "SPOT", instId = s.B + "-" + s.Q, last = S(d.Last), lastSz = S(s.Last.V), open24h = S(d.Open), high24h = S(d.High), low24h = S(d.Low), volCcy24h = S(d.QVol), vol24h = S(d.Vol), ts = (s.Last.E * 1000).ToString(), sodUtc0 = S(Today(s).Open), sodUtc8 = S(Today(s, 28800).Open) }; })));
                     case "api/v5/market/candles":
-                    case "api/v5/market/history-candles":
                     {
                         var s = Find(Q("instId"), x => x.B + "-" + x.Q);
                         if (s == null) return (200, Err("51001", "Instrument ID does not exist"));
                         if (!OkxIv.TryGetValue(Q("bar") == "" ? "1m" : Q("bar"), out var iv)) return (200, Err("51000", "Parameter bar error"));
                         long? after = L(Q("after")), before = L(Q("before"));
-                        var bars = Pick(Agg(s, iv), before + 1, after - 1, Lim(Q("limit"), 100, path.EndsWith("/candles") ? 300 : 100), false);
+                        var bars = Pick(Agg(s, iv), before + 1, after - 1, Lim(Q("limit"), 100, 300), false);
                         return (200, Ok(bars.AsEnumerable().Reverse().Select(b => new[] { (b.T * 1000).ToString(), S(b.O), S(b.H), S(b.L), S(b.C), S(b.V), S(b.Q), S(b.Q), Closed(s, b) ? "1" : "0" })));
                     }
                 }
@@ -279,7 +278,7 @@ static class StandIn
                 switch (path)
                 {
                     case "api/v2/symbols":
-                        return (200, Ok(Syms.Select(s => new { symbol = s.B + "-" + s.Q, name = s.B + "-" + s.Q, baseCurrency = s.B, quoteCurrency = s.Q, feeCurrency = s.Q, market = s.Q, baseMinSize = S(s.Step), quoteMinSize = S(s.MinNotional), baseMaxSize = S(s.MaxQty), quoteMaxSize = S(s.MaxQuote), baseIncrement = S(s.Step), quoteIncrement = S(s.Tick), priceIncrement = S(s.Tick), priceLimitRate = "0.1", minFunds = S(s.MinNotional), isMarginEnabled = false, enableTrading = true })));
+                        return (200, Ok(Syms.Select(s => new { baseCurrency = s.B, quoteCurrency = s.Q, baseMinSize = S(s.Step), quoteMinSize = S(s.MinNotional), baseMaxSize = S(s.MaxQty), quoteMaxSize = S(s.MaxQuote), baseIncrement = S(s.Step), priceIncrement = S(s.Tick), enableTrading = true })));
                     case "api/v1/market/allTickers":
                         return (200, Ok(new { time = Now, ticker = Syms.Select(s => { var d = Day(s); return new { symbol = s.B + "-" + s.Q, symbolName = s.B + "-" + s.Q, buy = S(d.Last), sell = S(d.Last), changeRate = Pct(d.Frac), changePrice = S(d.Last - d.Open), high = S(d.High), low = S(d.Low), vol = S(d.Vol), volValue = S(d.QVol), last = S(d.Last), averagePrice = S(d.Vwap(s.Ps)) }; }) }));
                     case "api/v1/market/candles":
@@ -292,7 +291,6 @@ static class StandIn
                         return (200, Ok(bars.AsEnumerable().Reverse().Select(b => new[] { b.T.ToString(), S(b.O), S(b.C), S(b.H), S(b.L), S(b.V), S(b.Q) })));
                     }
                     case "api/v1/bullet-public":
-                    case "api/v1/bullet-private":
                     {
                         if (ctx.Request.Method != "POST") return none;
                         var token = Guid.NewGuid().ToString("N"); Tokens[token] = true;
@@ -304,7 +302,7 @@ static class StandIn
             case "poloniex":
             {
                 object Err(int c, string m) => new { code = c, message = m };
-                object Mk(Sym s) => new { symbol = s.B + "_" + s.Q, baseCurrencyName = s.B, quoteCurrencyName = s.Q, displayName = s.B + "/" + s.Q, state = "NORMAL", visibleStartTime = s.M[0].T * 1000, tradableStartTime = s.M[0].T * 1000, symbolTradeLimit = new { symbol = s.B + "_" + s.Q, priceScale = s.Ps, quantityScale = s.Qs, amountScale = s.Ps, minQuantity = S(s.Step), minAmount = S(s.MinNotional), highestBid = "0", lowestAsk = "0" }, crossMargin = new { supportCrossMargin = false, maxLeverage = 1 } };
+                object Mk(Sym s) => new { symbol = s.B + "_" + s.Q, baseCurrencyName = s.B, quoteCurrencyName = s.Q, state = "NORMAL", visibleStartTime = s.M[0].T * 1000, symbolTradeLimit = new { priceScale = s.Ps, quantityScale = s.Qs, minQuantity = S(s.Step), minAmount = S(s.MinNotional) } };
                 if (path == "markets") return (200, Syms.Select(Mk));
                 if (path == "markets/ticker24h")
                     return (200, Syms.Select(s => { var d = Day(s); return new { symbol = s.B + "_" + s.Q, open = S(d.Open), low = S(d.Low), high = S(d.High), close = S(d.Last), quantity = S(d.Vol), amount = S(d.QVol), tradeCount = d.N, startTime = d.OpenT * 1000, closeTime = d.CloseT * 1000 - 1, displayName = s.B + "/" + s.Q, dailyChange = Pct(d.Frac), ts = Now, markPrice = S(d.Last) }; }));
@@ -332,7 +330,7 @@ static class StandIn
                         return (200, Ok(pairs.ToDictionary(s => s.B + s.Q, s =>
                         {
                             St d = Day(s), t = Today(s);
-                            return new { a = new[] { S(d.Last), "1", "1.000" }, b = new[] { S(d.Last), "1", "1.000" }, c = new[] { S(d.Last), S(s.Last.V) }, v = new[] { S(t.Vol), S(d.Vol) }, p = new[] { S(t.Vwap(s.Ps)), S(d.Vwap(s.Ps)) }, t = new[] { t.N, d.N }, l = new[] { S(t.Low), S(d.Low) }, h = new[] { S(t.High), S(d.High) }, o = S(t.Open) };
+                            return new { c = new[] { S(d.Last), S(s.Last.V) }, v = new[] { S(t.Vol), S(d.Vol) }, p = new[] { S(t.Vwap(s.Ps)), S(d.Vwap(s.Ps)) }, l = new[] { S(t.Low), S(d.Low) }, h = new[] { S(t.High), S(d.High) } };
                         })));
                     case "OHLC":
                     {

@@ -13,10 +13,7 @@ namespace Squirrel
     {
         public UpdateManager(string updateUrl)
         {
-            UpdateUrl = updateUrl;
         }
-
-        public string UpdateUrl { get; }
 
         /// <summary>Would download and install the release the server offers; the stand-in has no installer, so nothing changes.</summary>
         public Task UpdateApp() => Task.CompletedTask;
