@@ -184,6 +184,8 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                     else
                     {
                         var getCandlesBatch = await BackfillCandles(exchange, market, from, to, resolution);
+                        if (getCandlesBatch.Count == 0)
+                            break;
                         candles.AddRange(getCandlesBatch);
                         pendingCandles.AddRange(getCandlesBatch);
                         // The newest fetched candle may still be open, so it goes to the
