@@ -138,6 +138,11 @@ namespace QualaFen.Tests.Services
             var expected = tickers.Where(t => t.QuoteSymbol == "USDT").Max(t => t.Price.Value.ToString(CultureInfo.InvariantCulture).Split('.').ElementAtOrDefault(1)?.TrimEnd('0').Length ?? 0);
             Assert.Equal(expected, updated.Market.Limits.PricePrecision);
             Assert.Equal(expected, (await mediator.Send(new GetMarketQuery(btc.Id, binance.Id))).Limits.PricePrecision);
+
+            // One that has a price precision but no lot precision keeps the price precision it has.
+            (btc.Limits.PricePrecision, btc.Limits.LotPrecision) = (expected + 1, null);
+            await (await Get<IMarketLimitsRequestsService>()).UpdateFromTickers(binance.Id, tickers);
+            Assert.Equal(expected + 1, (await mediator.Send(new GetMarketQuery(btc.Id, binance.Id))).Limits.PricePrecision);
         }
 
         [Fact]

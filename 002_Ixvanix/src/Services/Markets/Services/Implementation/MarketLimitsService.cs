@@ -57,7 +57,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                         var info = allInfo.FirstOrDefault(i => i.QuoteSymbol == market.QuoteSymbol);
                         // Saving and announcing happen only when the value changes, so repeated
                         // ticker batches with the same precision send no further updates.
-                        if (info != null && limits.PricePrecision != info.Precision)
+                        if (info != null && !limits.PricePrecision.HasValue && limits.PricePrecision != info.Precision)
                         {
                             limits.PricePrecision = info.Precision;
                             // Reassigned because limits may be a new object when the market had
