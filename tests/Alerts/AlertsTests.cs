@@ -227,20 +227,21 @@ namespace QualaFen.Tests.Alerts
             {
                 Enable(true);
                 decimal p1 = p0 + 150;
-                var up = await Create(new CrossingAlert { TargetPrice = p0 + 100, AlertDirection = AlertDirection.Up, OptionalMessage = "Take profit" });
+                // The message goes into the GET webhook's query as it is, # included.
+                var up = await Create(new CrossingAlert { TargetPrice = p0 + 100, AlertDirection = AlertDirection.Up, OptionalMessage = "Take profit #2" });
                 await TickAt(p1);
                 await Until(() => smtp.Received.Count == 1 && telegram.Received.Count == 1 && hooks.Calls.Count == 2 && File.Exists(argsFile) && File.ReadAllText(argsFile).Contains("--extra"));
                 await Task.Delay(500);
                 var sentence = $"BTC crossed above {DecimalFormatter.Format(p0 + 100)} USDT. Currently: {DecimalFormatter.Format(p1)} USDT";
                 Assert.Equal(new[] { "me@qualafen.test" }, smtp.Received.Single().To);
                 Assert.Contains(sentence, smtp.Received[0].Body);
-                Assert.Contains("Take profit", smtp.Received[0].Body);
-                Assert.Equal(("123:abc", "42", sentence + "\nTake profit"), (telegram.Received.Single().Key, telegram.Received[0].ChatId, telegram.Received[0].Text));
+                Assert.Contains("Take profit #2", smtp.Received[0].Body);
+                Assert.Equal(("123:abc", "42", sentence + "\nTake profit #2"), (telegram.Received.Single().Key, telegram.Received[0].ChatId, telegram.Received[0].Text));
                 var get = hooks.Calls.Single(c => c.Method == "GET");
                 var post = hooks.Calls.Single(c => c.Method == "POST");
                 Assert.Equal("/hook/post", post.Path);
                 var payload = JsonConvert.DeserializeObject<Dictionary<string, string>>(post.Body);
-                Assert.Equal(("price", "BTC/USDT", p1.ToString(CultureInfo.InvariantCulture), (p0 + 100).ToString(CultureInfo.InvariantCulture), "up", "Take profit"),
+                Assert.Equal(("price", "BTC/USDT", p1.ToString(CultureInfo.InvariantCulture), (p0 + 100).ToString(CultureInfo.InvariantCulture), "up", "Take profit #2"),
                     (payload["type"], payload["symbol"], payload["price"], payload["triggerPrice"], payload["direction"], payload["message"]));
                 var query = get.Query.TrimStart('?').Split('&').Select(kv => kv.Split(new[] { '=' }, 2)).ToDictionary(kv => kv[0], kv => Uri.UnescapeDataString(kv[1]));
                 Assert.Equal(("/hook/get", "1"), (get.Path, query["x"]));
@@ -248,7 +249,7 @@ namespace QualaFen.Tests.Alerts
                 var args = File.ReadAllLines(argsFile);
                 Assert.Equal("--AlertTriggerInfo=AlertTriggerInfo", args[0]);
                 Assert.Equal("--extra", args.Last());
-                Assert.Subset(new HashSet<string>(args), new HashSet<string> { "--type=price", "--price=" + payload["price"], "--message=Take profit" });
+                Assert.Subset(new HashSet<string>(args), new HashSet<string> { "--type=price", "--price=" + payload["price"], "--message=Take profit #2" });
 
                 // Channels off: a reached alert sends nothing.
                 Enable(false);

@@ -81,8 +81,8 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
         {
             if (entry.Method == "GET")
             {
-                // Keys and values are joined without URL encoding.
-                var parameters = string.Join("&", payload.Select(x => $"{x.Key}={x.Value}"));
+                // Keys and values are URL encoded before being joined.
+                var parameters = string.Join("&", payload.Select(x => $"{Uri.EscapeDataString(x.Key)}={Uri.EscapeDataString(x.Value ?? string.Empty)}"));
                 // Appends with '&' when the URL already has a query string, e.g. "a?x=1" becomes
                 // "a?x=1&k=v".
                 var url = entry.Url.Contains('?') ? (entry.Url + "&" + parameters) : (entry.Url + "?" + parameters);
