@@ -435,7 +435,7 @@ namespace RalroRel
 		}
 
 		/// <summary>
-		/// Uses the last two numbers split on space or dash, so "bytes=0-99" and "bytes 0-99" both
+		/// Uses the last two numbers split on space, equals or dash, so "bytes=0-99" and "bytes 0-99" both
 		/// give 0 to 99; a malformed number throws FormatException.
 		/// </summary>
 		private void addRequestContentRangeHeaders(HttpRequestMessage httpRequestMessage, string rangeHeaderValue)
@@ -443,6 +443,7 @@ namespace RalroRel
 			string[] array = rangeHeaderValue.Split(new char[]
 			{
 				' ',
+				'=',
 				'-'
 			});
 			if (array.Length < 2)
