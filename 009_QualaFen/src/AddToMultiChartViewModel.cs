@@ -34,6 +34,7 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
     private string _newWorkspaceName;
     private readonly Market _market;
     private string _resolution;
+    private readonly TaskCompletionSource<bool> _builtUp = new TaskCompletionSource<bool>();
 
     #endregion Fields
 
@@ -67,14 +68,14 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
             // Falls back to the bare base currency until coin info has loaded, or if loading it
             // failed.
             if (CoinInfo == null)
-                return _marketVm.BaseCurrency;
+                return _marketVm?.BaseCurrency;
 
             var name = $"{CoinInfo.Name} ({CoinInfo.Symbol}) : {ChartResolutionFormatter.ToChartInterval(_resolution)}";
             return name;
         }
     }
 
-    public string ExchangeName => _marketVm.Exchange.Model.GetName();
+    public string ExchangeName => _marketVm?.Exchange.Model.GetName();
 
     #region Workspaces
 
@@ -135,8 +136,11 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
             Workspaces.Add(new Workspace { Name = "Create new" });
             RaisePropertyChanged(nameof(Workspaces));
 
-            // This uses _marketVm from OnBuiltUp. If that call failed or has not finished yet,
+            // This waits for OnBuiltUp, which sets _marketVm. If that call failed,
             // this throws, and the catch logs it.
+            await _builtUp.Task;
+            RaisePropertyChanged(nameof(ExchangeName));
+            RaisePropertyChanged(nameof(AssetName));
             var coinInfo = await CoinInfoRequestsService.GetBasicAssetInfo(_marketVm.BaseCurrency);
             CoinInfo = coinInfo;
             RaisePropertyChanged(nameof(AssetName));
@@ -246,6 +250,10 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
         catch (Exception ex)
         {
             Logger.LogError(ex, "Add to multi charts dialog on built up");
+        }
+        finally
+        {
+            _builtUp.TrySetResult(true);
         }
     }
 }
