@@ -163,7 +163,10 @@ internal sealed class AlertListViewModel : TriggerViewModelBase, IItemsPanel, ID
             if (item != null)
             {
                 var alert = await _alertRequestsService.Get(@event.AlertId);
-                item.UpdateModel(alert);
+                if (alert != null)
+                {
+                    item.UpdateModel(alert);
+                }
             }
         }
         catch (Exception ex)
