@@ -49,7 +49,7 @@ public sealed class ShortcutGesture : InputGesture, IEquatable<ShortcutGesture>
             {"`", Key.Oem3},
             {"[", Key.Oem4},
             {"]", Key.Oem6},
-            {"\\", Key.Oem102},
+            {"\\", Key.Oem5},
             {"'", Key.Oem7},
             {",", Key.OemComma},
             {".", Key.OemPeriod},
@@ -284,7 +284,7 @@ public sealed class ShortcutGesture : InputGesture, IEquatable<ShortcutGesture>
                 return "[";
             case Key.Oem6:
                 return "]";
-            case Key.Oem102:
+            case Key.Oem5:
                 return "\\";
             case Key.Oem7:
                 return "'";
