@@ -258,8 +258,8 @@ internal sealed class CommonSettingsViewModel : DialogViewModel<CommonSettingsVi
     }
 
     private void OnNotAvailableUpdateTrigger(ValueChangedNotification args) {
-        // A "no update" notification hides the whole dialog, not only the update section.
-        GuiUtils.Invoke(() => { Dialog.Visibility = Visibility.Hidden; }, true);
+        // A "no update" notification hides only the update section, not the whole dialog.
+        GuiUtils.Invoke(() => { Dialog.HeaderText.Visibility = Visibility.Hidden; }, true);
     }
 
     private void OnAvailableUpdateTrigger(TextNotification args) {
