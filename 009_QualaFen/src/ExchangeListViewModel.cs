@@ -116,15 +116,25 @@ internal sealed class ExchangeListViewModel : TriggerViewModelBase, IExchangeLis
 
     private async void _onExchangeUpdated(ExchangeUpdated e)
     {
-        ExchangeBase? value = await _exchangeRequests.Get(e.ExchangeId);
-        if (value is not null)
+        try
         {
-            ExchangeViewModel? exchange = _items?.FirstOrDefault(x => x.Id == value.Id);
-            if (exchange is not null)
+            ExchangeBase? value = await _exchangeRequests.Get(e.ExchangeId);
+            if (value is not null)
             {
-                // Updates the existing view model in place; ids not in the list are ignored.
-                exchange.UpdateModel(value);
+                GuiUtils.Invoke(() =>
+                {
+                    ExchangeViewModel? exchange = _items?.FirstOrDefault(x => x.Id == value.Id);
+                    if (exchange is not null)
+                    {
+                        // Updates the existing view model in place; ids not in the list are ignored.
+                        exchange.UpdateModel(value);
+                    }
+                });
             }
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Exchanges vm exchange updated", []);
         }
     }
 
