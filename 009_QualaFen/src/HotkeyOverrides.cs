@@ -130,7 +130,7 @@ public static class HotkeyOverrides
             return null;
         }
 
-        return HotKeyRegistry.bindings.FirstOrDefault((EntryGroup group) => MatchesDefault(group, hotKey));
+        return HotKeyRegistry.bindings.FirstOrDefault((EntryGroup group) => group.Id != definition && GetBindings(group.Id).Any((ShortcutGesture g) => g.Equals(hotKey)));
     }
 
     /// <summary>
