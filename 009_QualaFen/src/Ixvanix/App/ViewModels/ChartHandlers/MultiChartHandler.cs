@@ -142,7 +142,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                         return;
                     }
 
-                    stream = new FileStream(filePath, FileMode.Open);
+                    stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 }
 
                 var ext = Path.GetExtension(filePath);
