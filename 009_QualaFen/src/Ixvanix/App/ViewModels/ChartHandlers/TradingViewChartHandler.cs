@@ -198,7 +198,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                     throw new FileNotFoundException("File not found.", path);
                 }
 
-                file = new FileStream(physicalPath, FileMode.Open);
+                file = new FileStream(physicalPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             }
 
             // The extension comes from the requested path even for the generated index page, so it
