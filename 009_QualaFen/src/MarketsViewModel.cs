@@ -72,7 +72,7 @@ internal sealed class MarketsViewModel : TriggerViewModelBase, IMarketCatalog, I
         private set { _view = value; }
     }
 
-    private ObservableCollection<string> _marketTypes;
+    private ObservableCollection<string> _marketTypes = new ObservableCollection<string>();
     public ObservableCollection<string> MarketTypes
     {
         get => _marketTypes;
@@ -165,14 +165,9 @@ internal sealed class MarketsViewModel : TriggerViewModelBase, IMarketCatalog, I
                 // fills in later.
                 _ = LoadCoinInfos(items);
 
-                var symbols = items.Select(x => x.Model.Symbol).Distinct().ToList();
-
-                foreach (var symbol in symbols)
+                if (await _screenerService.HasItems(_exchange.Id))
                 {
-                    if (await _screenerService.HasItems(symbol))
-                    {
-                        await UpdateTickers(symbol);
-                    }
+                    await UpdateTickers(_exchange.Id);
                 }
             }
             catch (Exception ex)
