@@ -141,6 +141,27 @@ internal static partial class AutomationBridge
         });
     }
 
+    /// <summary>Closes the tab named by view model type, '#index' or title; the selected tab when no target is given.</summary>
+    public static Task<JObject> CloseTab(string target)
+    {
+        return McpBridge.RunOnDispatcher(async () =>
+        {
+            var dialogs = AllOpenDialogs();
+            var match = string.IsNullOrWhiteSpace(target)
+                ? DialogViewModelState()
+                : target.StartsWith("#") && int.TryParse(target.Substring(1), out int index)
+                    ? dialogs.ElementAtOrDefault(index)
+                    : dialogs.FirstOrDefault(vm => vm.GetType().Name == target);
+            if (match == null && !string.IsNullOrWhiteSpace(target) && (await FindTab(target))["index"] is JToken found)
+                match = dialogs[found.Value<int>()];
+            if (match == null)
+                return Fail("NOT_FOUND", "No open tab matches '" + target + "'.");
+
+            await match.Close();
+            return new JObject { ["ok"] = true, ["title"] = match.DisplayName, ["closed"] = !AllOpenDialogs().Contains(match) };
+        });
+    }
+
     public static Task<JObject> GetWindowTree()
     {
         return Marshal(() =>

@@ -379,7 +379,7 @@ internal static partial class McpTools
                 return await AutomationBridge.Screenshot(McpEnvelope.Str(args, "mode"), McpEnvelope.Int(args, "scale", 1));
             case "qualafen_ui_key": return await AutomationBridge.PressKey(McpEnvelope.Str(args, "key"), McpEnvelope.Str(args, "element"));
             case "qualafen_ui_focus": return await AutomationBridge.GetWindowTree();
-            case "qualafen_ui_close_tab": return await AutomationBridge.FindTab(McpEnvelope.Str(args, "target"));
+            case "qualafen_ui_close_tab": return await AutomationBridge.CloseTab(McpEnvelope.Str(args, "target"));
             // Lines default to 0 here. The 1-500 range and the default of 50 are left to the
             // bridge.
             case "qualafen_logs": return await AutomationBridge.GetTailLog(McpEnvelope.Int(args, "lines", 0));
