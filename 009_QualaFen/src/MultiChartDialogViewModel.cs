@@ -261,13 +261,15 @@ internal sealed partial class MultiChartDialogViewModel : DialogViewModel<MultiC
         if (e.WorkspaceId != SelectedWorkspace.Id)
             return;
 
-        LoadItems();
+        GuiUtils.Invoke(() => LoadItems(), true);
     }
 
     private void OnWorkspaceUpdated(WorkspaceUpdated e)
     {
         if (SelectedWorkspace.Id != e.Id)
             return;
+
+        SelectedWorkspace = new WorkspaceViewModel(e.Workspace);
 
         // The layout is resolved from the incoming workspace values, so the HasLayout check
         // compares against what the update sent, not against the old fields.
