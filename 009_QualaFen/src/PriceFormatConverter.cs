@@ -21,7 +21,7 @@ internal sealed class PriceFormatConverter : MultiValueConverterMarkupExtension<
             {
                 if (string.IsNullOrEmpty(symbol))
                 {
-                    return values[1];
+                    return value;
                 }
                 else
                 {
