@@ -21,7 +21,7 @@ namespace QualaFen.Views
 			if (obj is RequirementLevel)
 			{
 				RequirementLevel level = (RequirementLevel)obj;
-				ExchangeViewModel exchangeViewModel = (ExchangeViewModel)values[1];
+				ExchangeViewModel exchangeViewModel = values[1] as ExchangeViewModel;
 				// Hidden when nothing is required or the exchange is restricted; any other input,
 				// including a non-RequirementLevel first value, stays visible.
 				if (level == RequirementLevel.Disabled || exchangeViewModel is RestrictedExchangeViewModel)
