@@ -152,12 +152,15 @@ internal sealed class QuickChartsDialogViewModel : DialogViewModel<ScreenerChart
             }
         }
 
-        //Remove the quick charts handler.
-        ViewModelService.RemoveHandlerAsync(_quickChartsHandler!);
+        if (_quickChartsHandler != null)
+        {
+            //Remove the quick charts handler.
+            ViewModelService.RemoveHandlerAsync(_quickChartsHandler);
 
-        // The handler is disposed right after, so settings events must stop reaching it first.
-        Settings.PropertyChanged -= SettingsOnPropertyChanged;
-        _quickChartsHandler!.Dispose();
+            // The handler is disposed right after, so settings events must stop reaching it first.
+            Settings.PropertyChanged -= SettingsOnPropertyChanged;
+            _quickChartsHandler.Dispose();
+        }
         Dialog.BrowserView?.Dispose();
         return Task.CompletedTask;
     }
