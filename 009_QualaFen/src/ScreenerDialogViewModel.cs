@@ -45,6 +45,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 	private string filterText;
 	private string noticeText;
 	private int noticeCounter;
+	private int marketsLoadVersion;
 	private readonly object syncLock = new object();
 
 	public ScreenerDialogViewModel()
@@ -516,6 +517,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 	{
 		// The list is cleared before the request, so the previous exchange's markets are not shown
 		// while the new selection loads.
+		var loadVersion = System.Threading.Interlocked.Increment(ref marketsLoadVersion);
 		IsBusy = true;
 		Items = null;
 		View = null;
@@ -542,6 +544,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 			// through Task.Run, and the default view has to be created where it is bound.
 			GuiUtils.Invoke(() =>
 			                {
+				                if (loadVersion != System.Threading.Volatile.Read(ref marketsLoadVersion)) return;
 				                Items = new ObservableCollection<MarketViewModel>(viewModels);
 				                View = CollectionViewSource.GetDefaultView(Items);
 				                // The filter is set again on every reload because each reload
@@ -555,7 +558,10 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 		}
 		finally
 		{
-			IsBusy = false;
+			if (loadVersion == System.Threading.Volatile.Read(ref marketsLoadVersion))
+			{
+				IsBusy = false;
+			}
 		}
 	}
 
