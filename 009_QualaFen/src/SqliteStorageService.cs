@@ -80,6 +80,7 @@ public sealed class SqliteStorageService : IRelationalDbStorageService
                     transaction = _connection.BeginTransaction();
                 }
 
+                using (transaction)
                 using (var sqLiteCommand = _connection.CreateCommand())
                 {
                     sqLiteCommand.CommandText = query;
@@ -144,6 +145,8 @@ public sealed class SqliteStorageService : IRelationalDbStorageService
                     {
                         command.Dispose();
                     }
+
+                    dbTransaction?.Dispose();
                 }
             }
         }

@@ -186,6 +186,13 @@ namespace QualaFen.Tests.Common
             sqlite.ExecuteNonQueryWithParameters("INSERT OR REPLACE INTO \"X_BTC_USDT_60\" VALUES (?, ?, ?, ?, ?, ?, ?)",
                 new[] { "long", "decimal", "decimal", "decimal", "decimal", "decimal", "long" },
                 new List<object[]> { new object[] { 60L, 1.5m, 2m, 1m, 1.75m, 10m, 120L }, new object[] { 120L, 1.75m, 3m, 1.5m, 2.5m, 20m, 180L } });
+            // A statement that fails in its transaction leaves none open, so the next one is stored for other connections too.
+            Assert.ThrowsAny<Exception>(() => sqlite.ExecuteNonQuery("INSERT INTO \"X_BTC_USDT_60\" (Time) VALUES (60)", true));
+            sqlite.ExecuteNonQuery("CREATE TABLE \"X_ETH_USDT_60\" (Time INTEGER PRIMARY KEY)", true);
+            var other = new SqliteStorageService(config, NullLogger<SqliteStorageService>.Instance);
+            other.Connect();
+            using (var tables = other.ExecuteQuery("SELECT name FROM sqlite_master WHERE name = 'X_ETH_USDT_60'"))
+                Assert.True(tables.ReadNext());
 
             using var reader = sqlite.ExecuteQuery("SELECT Time, Open, High, Low, Close, Volume, NextTime FROM \"X_BTC_USDT_60\" ORDER BY Time");
             var rows = new List<decimal[]>();
