@@ -13,8 +13,7 @@ using QualaFen.Views;
 public static class TabbedWindowFocusHelper
 {
   /// <summary>
-  /// Set once and never cleared in the shown code, so only the first trigger queues a focus attempt
-  /// and later events return early.
+  /// Set while a focus attempt is queued, so triggers arriving before it runs return early.
   /// </summary>
   private static bool _initQueued;
 
@@ -60,6 +59,7 @@ public static class TabbedWindowFocusHelper
     _initQueued = true;
     window.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
     {
+      _initQueued = false;
       InitActualFocus(window, forceFocus, attempt);
     }));
   }
