@@ -254,7 +254,8 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
                 StreamStartedAt = DateTime.UtcNow;
             }
 
-            _timer.Start();
+            if (!_closed)
+                _timer.Start();
         }
         catch (Exception e)
         {
