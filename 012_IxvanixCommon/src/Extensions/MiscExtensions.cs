@@ -7,8 +7,8 @@ namespace Ixvanix.Common.Extensions
     public static class MiscExtensions
     {
         /// <summary>
-        /// The dictionary is not synchronized, so concurrent callers can race while the semaphore
-        /// for a key is created.
+        /// Access to the dictionary is synchronized while the semaphore for a key is looked up
+        /// or created.
         /// </summary>
         public static Task Lock(this Dictionary<string, SemaphoreSlim> collection, string key)
         {
@@ -30,12 +30,15 @@ namespace Ixvanix.Common.Extensions
         /// </summary>
         private static SemaphoreSlim GetSemaphore(this IDictionary<string, SemaphoreSlim> collection, string key)
         {
-            if (!collection.ContainsKey(key))
+            lock (collection)
             {
-                collection[key] = new SemaphoreSlim(1);
-            }
+                if (!collection.ContainsKey(key))
+                {
+                    collection[key] = new SemaphoreSlim(1);
+                }
 
-            return collection[key];
+                return collection[key];
+            }
         }
     }
 }
