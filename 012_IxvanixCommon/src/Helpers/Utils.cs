@@ -83,8 +83,8 @@ public static class Utils
     }
 
     /// <summary>
-    /// Type names are written but the read side uses default settings, so the clone is built as
-    /// obj's runtime type and nested members as their declared types.
+    /// Type names are written and read back, so the clone and its nested members keep their
+    /// runtime types.
     /// </summary>
     public static T DeepClone<T>(this T obj) where T : class
     {
@@ -102,7 +102,7 @@ public static class Utils
         var str = newObj.ToString();
 
         // And now, finally, deserialize the clone of the original thing.
-        return JsonConvert.DeserializeObject(str, obj.GetType()) as T;
+        return JsonConvert.DeserializeObject(str, obj.GetType(), settings) as T;
     }
 
     /// <summary>
@@ -201,8 +201,16 @@ public static class Utils
         if (num == null)
             return null;
 
-        return (num.ToString().Split(
+        return GetFractionDigits(num.ToString());
+    }
+
+    private static int GetFractionDigits(string text)
+    {
+        var parts = text.Split('E', 'e');
+        var fraction = (parts[0].Split(
             Convert.ToChar(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)).ElementAtOrDefault(1) ?? string.Empty).TrimEnd('0').Length;
+        var exponent = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+        return Math.Max(0, fraction - exponent);
     }
 
     public static async Task IgnoreAllErrors(this Task task)
