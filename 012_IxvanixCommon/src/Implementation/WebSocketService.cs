@@ -61,6 +61,7 @@ namespace Ixvanix.Common.Implementation
                 // Opening an account whose client is already running is a no-op, so Open can be
                 // called repeatedly.
                 if (GetClient(account)?.IsRunning ?? false) return;
+                GetClient(account)?.Dispose();
                 
                 var client = new WebsocketClient(new Uri(url)) {ReconnectTimeout = TimeSpan.FromSeconds(90)};
                 // After each reconnect the stored subscription commands are sent again, because
@@ -76,7 +77,7 @@ namespace Ixvanix.Common.Implementation
                     _options[account.Id] = options;
                 }
 
-                client.Start();
+                await client.StartOrFail();
 
                 // Polls every 100 ms until the client reports running; the client is only
                 // registered after that, so GetClient never returns one that is still starting.
@@ -276,6 +277,8 @@ namespace Ixvanix.Common.Implementation
                 if (!_subscriptions[id].Any())
                 {
                     client.Dispose();
+                    var key = $"{nameof(WebSocketService)}_{id}";
+                    if (_clients.TryGetValue(key, out var current) && current == client) _clients.Remove(key);
                 }
             }
         }
