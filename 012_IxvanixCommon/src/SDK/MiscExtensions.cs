@@ -212,7 +212,7 @@ namespace Ixvanix.Common.SDK
         {
             // GetOrAdd keeps the first timestamp, so later calls do not refresh an existing
             // marker.
-            cacheService.GetOrAdd(Resolutions.UpdatedPostfix + prefix, () => DateTime.Now);
+            cacheService.GetOrAdd(prefix + Resolutions.UpdatedPostfix, () => DateTime.Now);
             return Task.CompletedTask;
         }
         /// <summary>

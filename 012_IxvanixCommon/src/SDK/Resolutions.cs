@@ -1,7 +1,7 @@
 namespace Ixvanix.Common.SDK
 {
     /// <summary>
-    /// Resolution suffixes (no suffix means minutes) and the cache-key prefix of update markers.
+    /// Resolution suffixes (no suffix means minutes) and the cache-key suffix of update markers.
     /// </summary>
     public static class Resolutions
     {
