@@ -51,12 +51,14 @@ namespace Ixvanix.Services.AssetInfo.Services.Implementation
             // rather than a parse exception here.
             var coinGeckoInfo = Utils.ParseJsonObjectWithIgnoringError<CoinGeckoAssetInfo>(ralroRel.ResponseText);
             var nfoTask = new ExtendedAssetInfo();
-            nfoTask.TotalSupply = coinGeckoInfo.MarketData.TotalSupply;
+            if (coinGeckoInfo.MarketData != null)
+                nfoTask.TotalSupply = coinGeckoInfo.MarketData.TotalSupply;
             // A total supply of zero is stored as null, meaning unknown rather than none.
             if (nfoTask.TotalSupply == 0)
                 nfoTask.TotalSupply = null;
             nfoTask.Rank = coinGeckoInfo.MarketCapRank;
-            nfoTask.CirculatingSupply = coinGeckoInfo.MarketData.CirculatingSupply;
+            if (coinGeckoInfo.MarketData != null)
+                nfoTask.CirculatingSupply = coinGeckoInfo.MarketData.CirculatingSupply;
             nfoTask.GenesisDate = coinGeckoInfo.GenesisDate;
             // Uses null-conditional access, so a missing market cap or USD value gives null.
             nfoTask.MarketCap = coinGeckoInfo.MarketData?.MarketCap?.Usd;
