@@ -176,7 +176,7 @@ namespace Ixvanix.App.ViewModels
                         return;
                     }
 
-                    stream = new FileStream(file, FileMode.Open);
+                    stream = new FileStream(file, FileMode.Open, FileAccess.Read);
                 }
 
                 // The MIME type comes from the requested file's extension, including the generated
