@@ -35,7 +35,7 @@ using Xunit;
 namespace QualaFen.Tests.Alerts
 {
     /// <summary>
-    /// Alerts (002) and their notifications (003) in the tests' container, on a Huobi account whose tickers come from
+    /// Alerts (Ixvanix.Services.Markets) and their notifications (Ixvanix.Services.Notifications) in the tests' container, on a Huobi account whose tickers come from
     /// stand-in exchanges started with a chosen BTC/USDT price (its tickers job is stopped: each update is explicit).
     /// E-mail and Telegram go to stubs/NotificationStandIns, webhooks to a local listener, the local app is a script.
     /// </summary>

@@ -33,7 +33,7 @@ namespace QualaFen.Tests.Common
             // registrations and handlers, and the exchange plug-ins of its Modules folder; the data go to a new temp
             // folder (--simulate-first-launch). Every test uses this one container.
             AppStartup.ApplyMode(new Ixvanix.App.Models.BrowseVerb { SimulateFirstLaunch = true });
-            AppStartup.InitializeContainer(Path.Combine(QualaFen.Tests.Exchanges.StandInExchange.Root, "009_QualaFen/bin/Debug/net48"));
+            AppStartup.InitializeContainer(Path.Combine(QualaFen.Tests.Exchanges.StandInExchange.Root, "QualaFen/bin/Debug/net48"));
             return ContainerService.GetContainer();
         });
 

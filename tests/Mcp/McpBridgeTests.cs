@@ -174,7 +174,7 @@ namespace QualaFen.Tests.Mcp
 
         private static async Task<List<JObject>> RunStdio(string workingDirectory, params string[] lines)
         {
-            string exe = Path.Combine(StandInExchange.Root, "009_QualaFen/bin/Debug/net48/QualaFen.exe");
+            string exe = Path.Combine(StandInExchange.Root, "QualaFen/bin/Debug/net48/QualaFen.exe");
             var start = new ProcessStartInfo("mono", "\"" + exe + "\" --mcp-stdio --test-mode")
             {
                 WorkingDirectory = workingDirectory, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true

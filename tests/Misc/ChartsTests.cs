@@ -20,7 +20,7 @@ using Xunit;
 namespace QualaFen.Tests.Misc
 {
     /// <summary>
-    /// Multi-chart items, presets, resolutions, workspaces, quick charts and the screener (002, 016) through the request
+    /// Multi-chart items, presets, resolutions, workspaces, quick charts and the screener (Ixvanix.Services.Markets, Ixvanix.Misc) through the request
     /// facades of the test container, on a KuCoin exchange served by the stand-in exchange.
     /// </summary>
     [Collection("StandInExchange")]

@@ -19,7 +19,7 @@ using Xunit;
 namespace QualaFen.Tests.Misc
 {
     /// <summary>
-    /// Coin info (021) from the CoinGecko stand-in, the data clean-up (016) and the issue report (009 IssueReporter)
+    /// Coin info (Ixvanix.Services.AssetInfo) from the CoinGecko stand-in, the data clean-up (Ixvanix.Misc) and the issue report (IssueReporter)
     /// reaching the support stand-in.
     /// </summary>
     public class CoinInfoAndReportsTests

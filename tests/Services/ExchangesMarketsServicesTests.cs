@@ -27,7 +27,7 @@ using Xunit;
 namespace QualaFen.Tests.Services
 {
     /// <summary>
-    /// The exchanges, tickers, markets and candles services (001, 002) in the container ContainerService builds with
+    /// The exchanges, tickers, markets and candles services (Ixvanix.Services.Exchanges, Ixvanix.Services.Markets) in the container ContainerService builds with
     /// the exchange plug-ins, against the stand-in exchange; data in a temp folder (TestContainer).
     /// </summary>
     [Collection("StandInExchange")]

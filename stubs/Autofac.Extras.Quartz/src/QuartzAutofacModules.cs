@@ -1,5 +1,5 @@
 // Stand-in for the Autofac.Extras.Quartz package (not served by the registry at a version for Autofac 6 /
-// Quartz 3): working Autofac modules written from their callers in 012_IxvanixCommon (ContainerService,
+// Quartz 3): working Autofac modules written from their callers in Ixvanix.Common (ContainerService,
 // ContainerExtensions, SchedulerService).
 using System;
 using System.Collections.Concurrent;

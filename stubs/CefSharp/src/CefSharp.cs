@@ -1,5 +1,5 @@
 // Stand-in for CefSharp and CefSharp.Wpf (the Chromium renderer; not served by the registry, and a browser engine is
-// not rebuilt here), written from its callers in 009_QualaFen (BrowserContainer, WebPageDialog, the chart handlers,
+// not rebuilt here), written from its callers in QualaFen (BrowserContainer, WebPageDialog, the chart handlers,
 // SuppressContextMenuHandler, AppStartup.Window). ChromiumWebBrowser is a plain control: it keeps the address it is
 // given, loads nothing, runs no script and raises no events of its own, so the chart pages stay blank.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for the EasyCaching.InMemory package (not served by the registry): a working in-memory provider
 // over the served EasyCaching.Core abstractions, plus the UseInMemory option extension, written from the
-// callers in 009_QualaFen (EasyCachingCacheService).
+// callers in QualaFen (EasyCachingCacheService).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Notifications.Wpf package (toast pop-ups; not served by the registry), written from its caller,
-// NotificationSettingsHandler (009_QualaFen). A working WPF toast: NotificationManager.Show puts a card with the
+// NotificationSettingsHandler (QualaFen). A working WPF toast: NotificationManager.Show puts a card with the
 // title and message into the NotificationArea of that name, or, when no such area is on screen, into a small
 // topmost window at the bottom right of the desktop; the card goes after its time (or on a click when asked).
 using System;

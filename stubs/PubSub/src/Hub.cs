@@ -1,5 +1,5 @@
 // Stand-in for the PubSub package's Hub (not served by the registry): a working in-process publish/subscribe
-// hub, written from its one caller, Ixvanix.Common.Implementation.TriggerService (012_IxvanixCommon).
+// hub, written from its one caller, Ixvanix.Common.Implementation.TriggerService (Ixvanix.Common).
 using System;
 using System.Collections.Generic;
 using System.Linq;

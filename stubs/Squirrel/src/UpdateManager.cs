@@ -1,5 +1,5 @@
 // Stand-in for Squirrel's UpdateManager (the installer/update framework and its release server; not served by the
-// registry and not rebuilt), written from its callers in 009_QualaFen: SettingsStore (the update checker) and
+// registry and not rebuilt), written from its callers in QualaFen: SettingsStore (the update checker) and
 // CommonSettingsViewModel. There is no installer here: UpdateApp applies nothing; RestartAppWhenExited is real.
 using System;
 using System.Diagnostics;
