@@ -23,8 +23,8 @@ namespace Ixvanix.Exchange.Binance.APIs
 
         public async Task<List<Market>> GetMarkets()
         {
-            var limitUrl = $"{Endpoint}{BinanceConstants.EXCHANGE_INFO_URL}";
-            var http = new HttpClient(limitUrl, HttpMethod.GET);
+            var exchangeInfoUrl = $"{Endpoint}{BinanceConstants.EXCHANGE_INFO_URL}";
+            var http = new HttpClient(exchangeInfoUrl, HttpMethod.GET);
 
             await this.SendUnsignedRequest(http);
 
