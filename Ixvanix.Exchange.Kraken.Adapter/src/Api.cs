@@ -49,8 +49,8 @@ namespace Ixvanix.Exchange.Kraken
 
             // The secret must be valid Base64, or FromBase64String throws before any header is
             // added.
-            var hmaccHash = new HMACSHA512(System.Convert.FromBase64String(Account.Secret));
-            var signBytes = hmaccHash.ComputeHash(inArray);
+            var hmac = new HMACSHA512(System.Convert.FromBase64String(Account.Secret));
+            var signBytes = hmac.ComputeHash(inArray);
 
             client.AddRequestHeader("API-Key", Account.Key);
             client.AddRequestHeader("API-Sign", System.Convert.ToBase64String(signBytes));

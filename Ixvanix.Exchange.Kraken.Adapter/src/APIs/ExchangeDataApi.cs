@@ -33,8 +33,8 @@ namespace Ixvanix.Exchange.Kraken.APIs
             {
                 // Each child is a property keyed by pair id; First is its value object holding the
                 // pair details.
-                var mjp = property.First;
-                var info = Utils.ParseJsonObject<TradePairInfo>(mjp.ToString());
+                var pairJson = property.First;
+                var info = Utils.ParseJsonObject<TradePairInfo>(pairJson.ToString());
                 // Pairs whose altname ends in ".d" are skipped, so they never appear as markets.
                 if (info.Altname.EndsWith(".d"))
                 {

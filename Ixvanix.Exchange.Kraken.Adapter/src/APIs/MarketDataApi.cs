@@ -41,9 +41,9 @@ namespace Ixvanix.Exchange.Kraken.APIs
             var data = new BarsData();
             var bars = Utils.ParseJsonArray<List<object>>(rawBars);
 
-            foreach (var propr in bars)
+            foreach (var rawBar in bars)
             {
-                var bar = new BarInfo(propr);
+                var bar = new BarInfo(rawBar);
                 // Bars before 'from' are skipped and bars after 'to' stop the loop, which relies
                 // on the response being in ascending time order.
                 if (bar.Time < from)

@@ -11,7 +11,7 @@ namespace Ixvanix.Exchange.Kraken.Misc
         /// <summary>
         /// The account type's full name is the name under which all API services are looked up.
         /// </summary>
-        private readonly string _apiKey = typeof(Account).FullName;
+        private readonly string _typeName = typeof(Account).FullName;
 
         public ServicesRegistration()
         {
@@ -22,9 +22,9 @@ namespace Ixvanix.Exchange.Kraken.Misc
             // The account is keyed by RegistrationKey.Account, while the APIs are named by account
             // type, so each exchange's APIs stay separate.
             builder.RegisterType<Account>().Keyed<ExchangeBase>(RegistrationKey.Account);
-            builder.RegisterType<APIs.AccountApi>().Named<IAccountApi>(_apiKey);
-            builder.RegisterType<APIs.ExchangeDataApi>().Named<IExchangeDataApi>(_apiKey);
-            builder.RegisterType<APIs.MarketDataApi>().Named<IMarketDataApi>(_apiKey);
+            builder.RegisterType<APIs.AccountApi>().Named<IAccountApi>(_typeName);
+            builder.RegisterType<APIs.ExchangeDataApi>().Named<IExchangeDataApi>(_typeName);
+            builder.RegisterType<APIs.MarketDataApi>().Named<IMarketDataApi>(_typeName);
         }
     }
 }

@@ -41,11 +41,11 @@ namespace Ixvanix.Exchange.Kraken.Misc
                 // Takes the part after the first hyphen of the channel name as the bar length in
                 // minutes.
                 res.OriginalResolution = d[2].ToString().Split('-')[1];
-                long t = (long)double.Parse(candle[1].ToString()), tt = long.Parse(res.OriginalResolution);
+                long barEndSeconds = (long)double.Parse(candle[1].ToString()), intervalMinutes = long.Parse(res.OriginalResolution);
                 // candle[1] is read as the bar end in seconds; subtracting the length gives the
                 // start, in milliseconds. Example: end 1200, length 5 gives (1200 - 300) * 1000 =
                 // 900000.
-                res.TimeStamp = (t - tt * 60) * 1000;
+                res.TimeStamp = (barEndSeconds - intervalMinutes * 60) * 1000;
                 res.Open = decimal.Parse(candle[2].ToString());
                 res.High = decimal.Parse(candle[3].ToString());
                 res.Low = decimal.Parse(candle[4].ToString());
