@@ -13,7 +13,7 @@ namespace Ixvanix.Exchange.BybitFutures.Misc
         /// The APIs below are named by this account's full type name. This keeps them from
         /// colliding with the base connector's registrations.
         /// </summary>
-        private readonly string raw = typeof(Account).FullName;
+        private readonly string key = typeof(Account).FullName;
 
         public ServicesRegistration()
         {
@@ -25,9 +25,9 @@ namespace Ixvanix.Exchange.BybitFutures.Misc
             // exchange accounts.
             builder.RegisterType<Account>().Keyed<ExchangeBase>(RegistrationKey.Account);
 
-            builder.RegisterType<AccountApi>().Named<IAccountApi>(raw);
-            builder.RegisterType<ExchangeDataApi>().Named<IExchangeDataApi>(raw);
-            builder.RegisterType<MarketDataApi>().Named<IMarketDataApi>(raw);
+            builder.RegisterType<AccountApi>().Named<IAccountApi>(key);
+            builder.RegisterType<ExchangeDataApi>().Named<IExchangeDataApi>(key);
+            builder.RegisterType<MarketDataApi>().Named<IMarketDataApi>(key);
         }
     }
 }
