@@ -25,7 +25,7 @@ namespace Ixvanix.Exchange.Huobi.APIs
             await SendUnsignedRequest(client);
 
             var response = client.ResponseText.ParseJsonObject<SymbolsInfoResponse>();
-            var symbols = new List<Market>();
+            var markets = new List<Market>();
 
             foreach (var symbol in response.Data)
             {
@@ -48,10 +48,10 @@ namespace Ixvanix.Exchange.Huobi.APIs
                 };
 
                 market.Limits = limitsInfo;
-                symbols.Add(market);
+                markets.Add(market);
             }
 
-            return symbols;
+            return markets;
         }
 
         public async Task<ExchangeProps> GetProps()

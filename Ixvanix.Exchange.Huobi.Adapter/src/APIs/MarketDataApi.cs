@@ -28,10 +28,10 @@ namespace Ixvanix.Exchange.Huobi.APIs
         public async Task<BarsData> GetBars(Market pair, long from, long to, string resolution)
         {
             string nativeResolution = this.GetCandlesProps().GetNativeResolution(resolution);
-            long resOffset = resolution.GetSingleBarSeconds();
+            long barSeconds = resolution.GetSingleBarSeconds();
             // Bars from 'from' to now, plus one. Example: from one hour ago at 60 second bars
             // gives 3600 / 60 + 1 = 61.
-            int limit = (int)((DateUtils.GetTimestampInSeconds() - from) / resOffset) + 1;
+            int limit = (int)((DateUtils.GetTimestampInSeconds() - from) / barSeconds) + 1;
             // Capped at 2000 bars per request, so older bars in a long range are not returned.
             limit = limit > 2000 ? 2000 : limit;
 

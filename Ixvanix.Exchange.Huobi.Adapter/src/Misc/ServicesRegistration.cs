@@ -14,7 +14,7 @@ namespace Ixvanix.Exchange.Huobi.Misc
         /// Every API is registered under the Account type's full name, which links them to this
         /// exchange.
         /// </summary>
-        readonly string _type = typeof(Account).FullName;
+        readonly string _typeName = typeof(Account).FullName;
 
         public void Register(ContainerBuilder builder)
         {
@@ -23,13 +23,13 @@ namespace Ixvanix.Exchange.Huobi.Misc
                 .Keyed<ExchangeBase>(RegistrationKey.Account);
 
             builder.RegisterType<AccountApi>()
-                .Named<IAccountApi>(_type);
+                .Named<IAccountApi>(_typeName);
 
             builder.RegisterType<ExchangeDataApi>()
-                .Named<IExchangeDataApi>(_type);
+                .Named<IExchangeDataApi>(_typeName);
 
             builder.RegisterType<MarketDataApi>()
-                .Named<IMarketDataApi>(_type);
+                .Named<IMarketDataApi>(_typeName);
         }
     }
 }
