@@ -11,7 +11,7 @@ namespace Ixvanix.Exchange.BinanceFutures.Misc;
 
 public class ServicesRegistration:IServicesRegistration
 {
-    private readonly string _exchangeName = typeof(Account).FullName;
+    private readonly string _typeName = typeof(Account).FullName;
     
     public ServicesRegistration()
     {
@@ -23,14 +23,14 @@ public class ServicesRegistration:IServicesRegistration
             .Keyed<Ixvanix.Models.Models.Exchanges.ExchangeBase>(RegistrationKey.Account);
 
         builder.RegisterType<AccountApi>()
-            .Named<IAccountApi>(_exchangeName);
+            .Named<IAccountApi>(_typeName);
 
         builder
             .RegisterType<ExchangeDataApi>()
-            .Named<IExchangeDataApi>(_exchangeName);
+            .Named<IExchangeDataApi>(_typeName);
 
         builder
             .RegisterType<Ixvanix.Exchange.BinanceFutures.APIs.MarketDataApi>()
-            .Named<IMarketDataApi>(_exchangeName);
+            .Named<IMarketDataApi>(_typeName);
     }
 }
