@@ -82,7 +82,7 @@ namespace Ixvanix.Exchange.KuCoin
         {
             // A token and a server list are requested over REST first; the socket URL is built
             // from their answer.
-            var url = Endpoint + Paths.PrivateWebsocketParameters;
+            var url = Endpoint + Paths.PublicWebsocketParameters;
             var client = new HttpClient(url, Constant.HttpMethod.POST);
 
             await SendUnsignedRequest(client);

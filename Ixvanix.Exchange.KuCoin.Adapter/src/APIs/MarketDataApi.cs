@@ -32,12 +32,12 @@ namespace Ixvanix.Exchange.KuCoin.APIs
 
             await SendUnsignedRequest(client);
 
-            var output = Utils.ParseJsonObject<CandlesResponse>(client.ResponseText);
+            var response = Utils.ParseJsonObject<CandlesResponse>(client.ResponseText);
             var barsData = new BarsData();
 
             // Rows are sorted by their first field, the open time, so the bar lists run in
             // ascending time whatever order the response uses.
-            foreach (var kLine in output.Data.OrderBy(x => long.Parse(x[0].ToString())))
+            foreach (var kLine in response.Data.OrderBy(x => long.Parse(x[0].ToString())))
             {
                 barsData.Time.Add(long.Parse(kLine[0].ToString()));
                 // Each row is read by position: time, open, close, high, low, then volume at index

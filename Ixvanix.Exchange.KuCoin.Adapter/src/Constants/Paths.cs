@@ -8,9 +8,9 @@ namespace Ixvanix.Exchange.KuCoin.Constants
         public const string Candles = "/api/v1/market/candles?type={0}&symbol={1}-{2}&startAt={3}&endAt={4}";
 
         /// <summary>
-        /// Token and server list for the websocket; requested unsigned, so the public one.
+        /// Token and server list for the websocket.
         /// </summary>
-        public const string PrivateWebsocketParameters = "/api/v1/bullet-public";
+        public const string PublicWebsocketParameters = "/api/v1/bullet-public";
     }
 
     public static class DataStreams
