@@ -65,9 +65,7 @@ namespace Ixvanix.Exchange.KuCoin.APIs
         /// </summary>
         public async Task<ExchangeProps> GetProps()
         {
-            var exchangeProps = ExchangeProps.Create();
-
-            return await Task.FromResult(exchangeProps);
+            return await Task.FromResult(ExchangeProps.Create());
         }
 
         /// <summary>

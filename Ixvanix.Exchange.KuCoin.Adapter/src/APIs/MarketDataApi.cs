@@ -94,7 +94,7 @@ namespace Ixvanix.Exchange.KuCoin.APIs
         /// </summary>
         public CandlesProps GetCandlesProps()
         {
-            var props = new CandlesProps
+            return new CandlesProps
             {
                 Resolutions =
                 {
@@ -113,8 +113,6 @@ namespace Ixvanix.Exchange.KuCoin.APIs
                     new ChartResolution("1W", "1week")
                 }
             };
-
-            return props;
         }
     }
 }
