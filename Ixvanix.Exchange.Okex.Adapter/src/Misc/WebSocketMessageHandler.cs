@@ -38,7 +38,7 @@ public static class WebSocketMessageHandler
 
         // Only the first row is read. The timestamp is kept in milliseconds, unlike GetBars, which
         // converts to seconds. Volume comes from column 7, not column 6 as in GetBars.
-        var data = new CandlesWebsocketUpdate
+        return new CandlesWebsocketUpdate
         {
             MarketSymbol = response.Arg.InstId.Replace("-", string.Empty),
             OriginalResolution = response.Arg.Channel.Replace("candle", string.Empty),
@@ -49,7 +49,5 @@ public static class WebSocketMessageHandler
             Close = decimal.Parse(response.Data[0][4]),
             Volume = decimal.Parse(response.Data[0][7]),
         };
-
-        return data;
     }
 }
