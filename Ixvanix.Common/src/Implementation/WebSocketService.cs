@@ -37,7 +37,7 @@ namespace Ixvanix.Common.Implementation
         /// Static, so Open and Close are serialized across every instance of this service, not just
         /// per account.
         /// </summary>
-        private static readonly SemaphoreSlim SemaphoreSlim = new SemaphoreSlim(1);
+        private static readonly SemaphoreSlim OpenCloseLock = new SemaphoreSlim(1);
         private static readonly object _lock = new object();
         
         public WebSocketService(ILogger<WebSocketService> logger, ITriggerService triggerService)
@@ -54,7 +54,7 @@ namespace Ixvanix.Common.Implementation
 
         public async Task Open(ExchangeBase account, string url, WebsocketOptions options)
         {
-            await SemaphoreSlim.WaitAsync();
+            await OpenCloseLock.WaitAsync();
             
             try
             {
@@ -93,7 +93,7 @@ namespace Ixvanix.Common.Implementation
             }
             finally
             {
-                SemaphoreSlim.Release();
+                OpenCloseLock.Release();
             }
         }
 
@@ -112,8 +112,8 @@ namespace Ixvanix.Common.Implementation
                 {
                     // Sends go through the paced Send, so a burst of re-subscriptions respects
                     // MinSendInterval.
-                    foreach (var key in subscriptions)
-                        await Send(id, client, key.ToJsonString());
+                    foreach (var command in subscriptions)
+                        await Send(id, client, command.ToJsonString());
                 }
             }
             catch (Exception e)
@@ -237,17 +237,17 @@ namespace Ixvanix.Common.Implementation
             }
         }
 
-        private async Task Send(string name, WebsocketClient client, string command)
+        private async Task Send(string accountId, WebsocketClient client, string command)
         {
             // Accounts without options, or with no MinSendInterval, are paced at 0 ms, meaning
             // sends are only serialized.
-            var minInterval = _options.TryGetValue(name, out var options) ? (options.MinSendInterval ?? 0) : 0;
-            var sendLock = _sendLocks.GetOrAdd(name, key => new SemaphoreSlim(1, 1));
+            var minInterval = _options.TryGetValue(accountId, out var options) ? (options.MinSendInterval ?? 0) : 0;
+            var sendLock = _sendLocks.GetOrAdd(accountId, key => new SemaphoreSlim(1, 1));
             
             await sendLock.WaitAsync();
             try
             {
-                if (_lastSendTimes.TryGetValue(name, out var lastSendTime))
+                if (_lastSendTimes.TryGetValue(accountId, out var lastSendTime))
                 {
                     // Waits out the rest of the gap: with MinSendInterval 500 and 200 ms since the
                     // last send, the delay is 300 ms.
@@ -258,7 +258,7 @@ namespace Ixvanix.Common.Implementation
                 client.Send(command);
                 // Stamped after sending, inside the lock, so the next sender measures from this
                 // send.
-                _lastSendTimes[name] = DateTime.UtcNow;
+                _lastSendTimes[accountId] = DateTime.UtcNow;
             }
             finally
             {
@@ -324,7 +324,7 @@ namespace Ixvanix.Common.Implementation
 
         public async Task Close(ExchangeBase account)
         {
-            await SemaphoreSlim.WaitAsync();
+            await OpenCloseLock.WaitAsync();
     
             try
             {
@@ -341,7 +341,7 @@ namespace Ixvanix.Common.Implementation
             }
             finally
             {
-                SemaphoreSlim.Release();
+                OpenCloseLock.Release();
             }
         }
         

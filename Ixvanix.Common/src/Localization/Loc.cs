@@ -201,20 +201,20 @@ public static partial class Loc
     {
         // This uses the culture captured before any language switch, because SetLanguage changes
         // CurrentUICulture.
-        System.Globalization.CultureInfo current = s_osCulture;
-        if (current is null) return null;   // CaptureOsCulture was not called
-        if (current is null || string.IsNullOrEmpty(current.Name)) return null;
+        System.Globalization.CultureInfo osCulture = s_osCulture;
+        if (osCulture is null) return null;   // CaptureOsCulture was not called
+        if (osCulture is null || string.IsNullOrEmpty(osCulture.Name)) return null;
         // An English OS returns null even when a regional English file such as en-US is loaded.
-        if (current.TwoLetterISOLanguageName == "en") return null;   // English OS — stay on the default
+        if (osCulture.TwoLetterISOLanguageName == "en") return null;   // English OS — stay on the default
 
         System.Collections.Generic.IReadOnlyList<LanguageInfo> available = Active.AvailableLanguages;
 
         // 1. Exact culture code.
-        LanguageInfo exact = available.FirstOrDefault(l => l.Code == current.Name);
+        LanguageInfo exact = available.FirstOrDefault(l => l.Code == osCulture.Name);
         if (exact != null) return exact.Code;
 
         // 2. Parent culture: en-US, en-GB → en.
-        string parent = current.TwoLetterISOLanguageName;
+        string parent = osCulture.TwoLetterISOLanguageName;
         LanguageInfo byParent = available.FirstOrDefault(l => l.Code == parent);
         if (byParent != null) return byParent.Code;
 

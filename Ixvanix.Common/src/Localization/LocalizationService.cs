@@ -69,7 +69,7 @@ public class LocalizationService : ILocalizationService, INotifyPropertyChanged
     /// Country codes by language code. Keyed by code so a language's
     /// regional variants can fall back to the bare language's entry.
     /// </summary>
-    static readonly Dictionary<string, string> _emojiByCode =
+    static readonly Dictionary<string, string> _countryCodeByLanguage =
         new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             ["en"] = "gb",
@@ -148,9 +148,9 @@ public class LocalizationService : ILocalizationService, INotifyPropertyChanged
 
         // Keys come only from English, so a key that exists only in another language never
         // appears. The values are still translated.
-        if (!_byLanguage.TryGetValue("en", out var current)) return result;
+        if (!_byLanguage.TryGetValue("en", out var english)) return result;
 
-        foreach (var key in current.Keys.Where(k => k.StartsWith(prefix, StringComparison.Ordinal)))
+        foreach (var key in english.Keys.Where(k => k.StartsWith(prefix, StringComparison.Ordinal)))
             result[key.Substring(prefix.Length)] = ResolveKey(key);
 
         return result;
@@ -266,13 +266,13 @@ public class LocalizationService : ILocalizationService, INotifyPropertyChanged
     /// </summary>
     private static string CountryCodeFor(string code)
     {
-        if (_emojiByCode.TryGetValue(code, out string countryCode)) return countryCode;
+        if (_countryCodeByLanguage.TryGetValue(code, out string countryCode)) return countryCode;
 
         // e.g. "nl-BE" → "nl" if only the bare language is listed.
         int dash = code.IndexOf('-');
         // dash > 0 skips codes that start with a dash. Example: "sv-FI" falls back to "sv" and
         // gives "se".
-        if (dash > 0 && _emojiByCode.TryGetValue(code.Substring(0, dash), out countryCode)) return countryCode;
+        if (dash > 0 && _countryCodeByLanguage.TryGetValue(code.Substring(0, dash), out countryCode)) return countryCode;
 
         // A language not in the table falls back to its code, for example "es" gives "es" and
         // "pt-BR" gives "pt-br".

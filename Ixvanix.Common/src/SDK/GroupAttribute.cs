@@ -15,7 +15,7 @@ namespace Ixvanix.Common.SDK
         public GroupAttribute(string groupName)
         {
             // Only one group per class, since AllowMultiple is false.
-            SetNote(groupName);
+            SetName(groupName);
         }
 
         /// <summary>
@@ -29,10 +29,10 @@ namespace Ixvanix.Common.SDK
         /// <summary>
         /// Sets the group name.
         /// </summary>
-        /// <param name="n">The n.</param>
-        private void SetNote(string n)
+        /// <param name="name">The name.</param>
+        private void SetName(string name)
         {
-            Name = n;
+            Name = name;
         }
     }
 }
