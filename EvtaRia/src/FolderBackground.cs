@@ -492,13 +492,13 @@ namespace EvtaRia.Controls
             // A fresh generator from the same seed replays the same sequence, so the same size and
             // settings give the same layout on every rebuild.
             var random = new Random(Seed >= 0 ? Seed : _seed);
-            double icon = IconSize;
+            double iconSize = IconSize;
             double variation = SizeVariation;
             double maxAngle = MaxRotation;
 
             // The largest icon size after size variation, plus a jitter allowance.
-            double maxSize = icon * (1 + variation * 0.5);
-            double maxJitter = icon * 0.2;
+            double maxSize = iconSize * (1 + variation * 0.5);
+            double maxJitter = iconSize * 0.2;
 
             // Grid pitch, used for both columns and rows, so neighbours keep a gap.
             double step = (maxSize + maxJitter) / 0.64;
@@ -514,14 +514,14 @@ namespace EvtaRia.Controls
             int iteration = 0;
             // The loop starts one icon size before the edge and runs one past it, so tilted and
             // jittered icons also cover the borders. ClipToBounds trims the overflow.
-            for (double cursorY = -icon; cursorY < ActualHeight + icon; cursorY += step)
+            for (double cursorY = -iconSize; cursorY < ActualHeight + iconSize; cursorY += step)
             {
                 // A half-step cursor offset on alternating rows, so icons stagger
                 // rather than forming straight columns.
                 double offsetX = (iteration++ & 1) == 1 ? step * 0.5 : 0;
                 var currentRow = new List<(double x, int icon)>();
 
-                for (double cursorX = -icon + offsetX; cursorX < ActualWidth + icon; cursorX += step)
+                for (double cursorX = -iconSize + offsetX; cursorX < ActualWidth + iconSize; cursorX += step)
                 {
                     // The random draw happens before the bounds check, so a skipped empty icon
                     // still consumes the sequence and the layout stays deterministic.
@@ -544,7 +544,7 @@ namespace EvtaRia.Controls
                     double drawSize = Math.Max(bounds.Width, bounds.Height);
                     // The longer side of the path bounds is fitted to the target size, so the
                     // aspect ratio is kept.
-                    double scale = icon * iconScale / drawSize;
+                    double scale = iconSize * iconScale / drawSize;
                     var shapeCenter = new Point(
                         bounds.X + bounds.Width * 0.5,
                         bounds.Y + bounds.Height * 0.5);
@@ -560,9 +560,9 @@ namespace EvtaRia.Controls
 
                     var transform = new MatrixTransform(matrix);
                     transform.Freeze();
-                    // icon / ReferenceExtent / scale equals ReferenceExtent... compensation
+                    // iconSize / ReferenceExtent / scale equals ReferenceExtent... compensation
                     // factor, which in turn equals drawSize / (ReferenceExtent * iconScale).
-                    placements.Add((transform, index, icon / ReferenceExtent / scale));
+                    placements.Add((transform, index, iconSize / ReferenceExtent / scale));
                     // The unjittered cursor x is stored, so the next row's distance test uses grid
                     // positions.
                     currentRow.Add((cursorX, index));
