@@ -310,24 +310,24 @@ namespace RalroRel
 		{
 			HttpRequestMessage httpRequestMessage = new HttpRequestMessage(new HttpMethod(this.Method), this.Url);
 			this.addRequestHeaders(httpRequestMessage, true);
-			long num = 0L;
+			long totalRead = 0L;
 			int blockSize = TransferBlockSize;
 			StreamContent streamContent = new StreamContent(new ProgressStream(s, x =>
 			{
-				num += x;
-				progress?.Invoke(num);
+				totalRead += x;
+				progress?.Invoke(totalRead);
 			}), blockSize);
-			string text = this.resolveRequestContentType();
-			if (!string.IsNullOrEmpty(text))
+			string contentType = this.resolveRequestContentType();
+			if (!string.IsNullOrEmpty(contentType))
 			{
-				streamContent.Headers.ContentType = MediaTypeHeaderValue.Parse(text);
+				streamContent.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
 			}
-			string text2;
+			string contentRange;
 			// Content-Range is a content header, so it is taken from RequestHeaders here rather
 			// than in addRequestHeaders.
-			if (this.RequestHeaders.TryGetValue("Content-Range", out text2))
+			if (this.RequestHeaders.TryGetValue("Content-Range", out contentRange))
 			{
-				streamContent.Headers.ContentRange = ContentRangeHeaderValue.Parse(text2);
+				streamContent.Headers.ContentRange = ContentRangeHeaderValue.Parse(contentRange);
 			}
 			// Some seekable streams still throw from Length; the length is then left unset.
 			if (s.CanSeek == true)
@@ -390,16 +390,16 @@ namespace RalroRel
 
 		private void addRequestContent(HttpRequestMessage httpRequestMessage)
 		{
-			string text = this.resolveRequestContentType();
+			string contentType = this.resolveRequestContentType();
 			// A body is attached even when Content is empty if a content type is given, so the
 			// Content-Type header can be sent.
-			if (!string.IsNullOrEmpty(this.Content) || !string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(this.Content) || !string.IsNullOrEmpty(contentType))
 			{
 				byte[] bytes = string.IsNullOrEmpty(this.Content) ? Array.Empty<byte>() : this.getEncoding().GetBytes(this.Content);
 				httpRequestMessage.Content = new ByteArrayContent(bytes);
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(contentType))
 				{
-					httpRequestMessage.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(text);
+					httpRequestMessage.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
 				}
 			}
 		}
@@ -440,18 +440,18 @@ namespace RalroRel
 		/// </summary>
 		private void addRequestContentRangeHeaders(HttpRequestMessage httpRequestMessage, string rangeHeaderValue)
 		{
-			string[] array = rangeHeaderValue.Split(new char[]
+			string[] parts = rangeHeaderValue.Split(new char[]
 			{
 				' ',
 				'=',
 				'-'
 			});
-			if (array.Length < 2)
+			if (parts.Length < 2)
 			{
 				return;
 			}
-			long from = long.Parse(array[array.Length - 2]);
-			long to = long.Parse(array[array.Length - 1]);
+			long from = long.Parse(parts[parts.Length - 2]);
+			long to = long.Parse(parts[parts.Length - 1]);
 			httpRequestMessage.Headers.Range = new RangeHeaderValue(new long?(from), new long?(to));
 		}
 
