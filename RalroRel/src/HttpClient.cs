@@ -208,8 +208,7 @@ namespace RalroRel
 			{
 				// The attempt counter grows on every call, so a retried instance reports how many
 				// sends it made.
-				int attemptsCount = RequestAttemptsCount;
-				SetRequestAttemptsCount(attemptsCount + 1);
+				SetRequestAttemptsCount(RequestAttemptsCount + 1);
 				var httpClient = NoTimeout == true ? getHttpClientNoTimeout() : getHttpClient();
 				var message = createHttpRequestMessage();
 				// With readResponse false only headers are awaited, and the body must be read
@@ -217,8 +216,7 @@ namespace RalroRel
 				_ResponseMessage = await httpClient.SendAsync(message, readResponse ? HttpCompletionOption.ResponseContentRead : HttpCompletionOption.ResponseHeadersRead);
 				if (readResponse == true)
 				{
-					string responseText = await GetResponseText();
-					SetResponseText(responseText);
+					SetResponseText(await GetResponseText());
 				}
 				// Failure is checked after the body is read so the error carries the server's
 				// response text.
@@ -249,13 +247,11 @@ namespace RalroRel
 			if (sourceStream == null) throw new ArgumentNullException(nameof(sourceStream));
 			try
 			{
-				int attemptsCount = RequestAttemptsCount;
-				SetRequestAttemptsCount(attemptsCount + 1);
+				SetRequestAttemptsCount(RequestAttemptsCount + 1);
 				var httpClient = NoTimeout == true ? getHttpClientNoTimeout() : getHttpClient();
 				var message = createHttpRequestMessage(sourceStream, progressUpdate);
 				_ResponseMessage = await httpClient.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
-				string responseText = await _ResponseMessage.Content.ReadAsStringAsync();
-				SetResponseText(responseText);
+				SetResponseText(await _ResponseMessage.Content.ReadAsStringAsync());
 				if (_ResponseMessage.IsSuccessStatusCode == false)
 				{
 					throw new HttpRequestExceptionEx(_ResponseMessage.ReasonPhrase, (int)_ResponseMessage.StatusCode, ResponseText, _ResponseMessage.Headers, _ResponseMessage.Content?.Headers);
@@ -459,8 +455,7 @@ namespace RalroRel
 		{
 			try
 			{
-				string? s = await this._ResponseMessage.Content.ReadAsStringAsync();
-				return s;
+				return await this._ResponseMessage.Content.ReadAsStringAsync();
 			}
 			catch (InvalidOperationException)
 			{
