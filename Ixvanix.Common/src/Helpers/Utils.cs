@@ -117,9 +117,7 @@ public static class Utils
         var str = obj.ToString();
 
         // And now, finally, deserialize the clone of the original thing.
-        var result = JsonConvert.DeserializeObject<List<T>>(str);
-
-        return result;
+        return JsonConvert.DeserializeObject<List<T>>(str);
     }
 
     public static T Instantiate<T>(Type type, params object[] par)
