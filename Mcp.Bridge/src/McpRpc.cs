@@ -80,7 +80,7 @@ namespace Mcp.Bridge
                     }
                     // Unknown methods are answered only when an id is present; the message names
                     // the method, which may be empty when absent.
-                    return isNotification ? (string)null : Error(idTok, -32601, "method not found: " + method);
+                    return isNotification ? null : Error(idTok, -32601, "method not found: " + method);
             }
         }
 
