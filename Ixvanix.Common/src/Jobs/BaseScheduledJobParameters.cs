@@ -15,5 +15,5 @@ public abstract class BaseScheduledJobParameters
     /// <summary>
     /// Defaults to 100 when the stored settings carry no priority.
     /// </summary>
-    public int Priority { get; set; } = 100;
+    public int Priority { get; set; } = JobPriority.Default;
 }
