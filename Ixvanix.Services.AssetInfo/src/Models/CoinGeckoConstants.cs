@@ -12,7 +12,7 @@ namespace Ixvanix.Services.AssetInfo.Models
         public static string ApiUrl => Environment.GetEnvironmentVariable("QUALAFEN_ENDPOINT_COINGECKO") ?? "https://api.coingecko.com/api/v3";
         public const string GetCoinsUrl = "/coins/list?since={0}";
         public const string GetCoinUrl = "/coins/";
-        public const string GetCoinUrl2 = "?localization=false&tickers=false&market_data=true&community_data=false&developer_data=false&sparkline=false";
+        public const string GetCoinQuery = "?localization=false&tickers=false&market_data=true&community_data=false&developer_data=false&sparkline=false";
         public const string MethodGet = "GET";
     }
 }

@@ -19,7 +19,7 @@ namespace Ixvanix.Services.AssetInfo.Models
     /// </summary>
     public static class CoinListCacheExtensions
     {
-        public static long GetDict(this ICacheService cache) => cache.Get<long>(CacheKey.CoinInfoTimeStamp.ToString());
-        public static void SetDict(this ICacheService cache, long timestamp) => cache.Set(CacheKey.CoinInfoTimeStamp.ToString(), timestamp);
+        public static long GetCoinListTimestamp(this ICacheService cache) => cache.Get<long>(CacheKey.CoinInfoTimeStamp.ToString());
+        public static void SetCoinListTimestamp(this ICacheService cache, long timestamp) => cache.Set(CacheKey.CoinInfoTimeStamp.ToString(), timestamp);
     }
 }

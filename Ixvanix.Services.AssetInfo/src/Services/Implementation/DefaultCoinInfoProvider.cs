@@ -25,18 +25,18 @@ namespace Ixvanix.Services.AssetInfo.Services.Implementation
 
         public async Task<List<CoinInfo>> GetAllCoinsInfo()
         {
-            // The value from GetDict is formatted into the coin list request, and a successful
-            // response stores the returned timestamp back with SetDict.
-            var apiUrl = CoinGeckoConstants.ApiUrl + string.Format(CoinGeckoConstants.GetCoinsUrl, _cacheService.GetDict());
-            var ralroRel = new HttpClient(apiUrl, CoinGeckoConstants.MethodGet);
-            await ralroRel.GetResponseAsync(true);
+            // The value from GetCoinListTimestamp is formatted into the coin list request, and a successful
+            // response stores the returned timestamp back with SetCoinListTimestamp.
+            var apiUrl = CoinGeckoConstants.ApiUrl + string.Format(CoinGeckoConstants.GetCoinsUrl, _cacheService.GetCoinListTimestamp());
+            var httpClient = new HttpClient(apiUrl, CoinGeckoConstants.MethodGet);
+            await httpClient.GetResponseAsync(true);
 
-            var response = Utils.ParseJsonObject<GetCoinListResponse>(ralroRel.ResponseText);
+            var response = Utils.ParseJsonObject<GetCoinListResponse>(httpClient.ResponseText);
             if (response.Items != null)
             {
                 // The stored value is only advanced when the response carried items, so an empty
                 // result repeats the same query next time.
-                _cacheService.SetDict(response.Timestamp);
+                _cacheService.SetCoinListTimestamp(response.Timestamp);
             }
 
             return response.Items;
@@ -44,27 +44,27 @@ namespace Ixvanix.Services.AssetInfo.Services.Implementation
 
         public async Task<ExtendedAssetInfo> GetAssetInfo(string id)
         {
-            var ralroRel = new HttpClient(CoinGeckoConstants.ApiUrl + CoinGeckoConstants.GetCoinUrl + id + CoinGeckoConstants.GetCoinUrl2, CoinGeckoConstants.MethodGet);
-            await ralroRel.GetResponseAsync(true);
+            var httpClient = new HttpClient(CoinGeckoConstants.ApiUrl + CoinGeckoConstants.GetCoinUrl + id + CoinGeckoConstants.GetCoinQuery, CoinGeckoConstants.MethodGet);
+            await httpClient.GetResponseAsync(true);
 
             // Parsed with the error-ignoring helper, so a bad response surfaces as missing fields
             // rather than a parse exception here.
-            var coinGeckoInfo = Utils.ParseJsonObjectWithIgnoringError<CoinGeckoAssetInfo>(ralroRel.ResponseText);
-            var nfoTask = new ExtendedAssetInfo();
+            var coinGeckoInfo = Utils.ParseJsonObjectWithIgnoringError<CoinGeckoAssetInfo>(httpClient.ResponseText);
+            var assetInfo = new ExtendedAssetInfo();
             if (coinGeckoInfo.MarketData != null)
-                nfoTask.TotalSupply = coinGeckoInfo.MarketData.TotalSupply;
+                assetInfo.TotalSupply = coinGeckoInfo.MarketData.TotalSupply;
             // A total supply of zero is stored as null, meaning unknown rather than none.
-            if (nfoTask.TotalSupply == 0)
-                nfoTask.TotalSupply = null;
-            nfoTask.Rank = coinGeckoInfo.MarketCapRank;
+            if (assetInfo.TotalSupply == 0)
+                assetInfo.TotalSupply = null;
+            assetInfo.Rank = coinGeckoInfo.MarketCapRank;
             if (coinGeckoInfo.MarketData != null)
-                nfoTask.CirculatingSupply = coinGeckoInfo.MarketData.CirculatingSupply;
-            nfoTask.GenesisDate = coinGeckoInfo.GenesisDate;
+                assetInfo.CirculatingSupply = coinGeckoInfo.MarketData.CirculatingSupply;
+            assetInfo.GenesisDate = coinGeckoInfo.GenesisDate;
             // Uses null-conditional access, so a missing market cap or USD value gives null.
-            nfoTask.MarketCap = coinGeckoInfo.MarketData?.MarketCap?.Usd;
-            nfoTask.Links = new List<AssetLink>();            
+            assetInfo.MarketCap = coinGeckoInfo.MarketData?.MarketCap?.Usd;
+            assetInfo.Links = new List<AssetLink>();            
 
-            return nfoTask;
+            return assetInfo;
         }
     }
 }
