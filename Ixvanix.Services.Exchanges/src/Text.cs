@@ -6,7 +6,7 @@ namespace Ixvanix.Services.Exchanges
     internal static class Text
     {
         // One store for the program's own data (Ixvanix.Common.Constants.ApplicationDatabase).
-        public const string Name = Ixvanix.Common.Constants.ApplicationDatabase;
+        public const string DatabaseName = Ixvanix.Common.Constants.ApplicationDatabase;
         public const string AccountTitleCantBeEmpty = "The exchange name can't be empty.";
         public const string ExchangeNameAlreadyExists = "An exchange with this name already exists.";
         public const string ExchangeWithSameKeyAlreadyExists = "This exchange has already been added.";

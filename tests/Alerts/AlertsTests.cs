@@ -56,7 +56,7 @@ namespace QualaFen.Tests.Alerts
             var mediator = c.Resolve<IMediator>();
             string id = null;
             await Collect<TickersUpdated>(c, 1, t => t.ExchangeId == id, async () => id = await mediator.Send(new AddExchangeQuery(account)));
-            await c.Resolve<ISchedulerService>().CancelUpdateTriggersJob(id);
+            await c.Resolve<ISchedulerService>().CancelUpdateTickersJob(id);
             var market = (await mediator.Send(new GetMarketsQuery(id))).Single(m => m.BaseSymbol == "BTC" && m.QuoteSymbol == "USDT");
             var ticker = (await mediator.Send(new GetTickersQuery(id))).Single(t => t.MarketId == market.Id);
             return (await mediator.Send(new GetExchangeQuery(id)), market, ticker.Price.Value);

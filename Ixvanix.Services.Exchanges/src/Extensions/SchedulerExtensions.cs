@@ -12,13 +12,13 @@ namespace Ixvanix.Services.Exchanges.Extensions
         /// The job id is the job name prefix plus the exchange id, giving one ticker job per
         /// exchange.
         /// </summary>
-        public static async Task CreateUpdateTickersJob(this ISchedulerService scheduler, string exhangeId)
+        public static async Task CreateUpdateTickersJob(this ISchedulerService scheduler, string exchangeId)
         {
             var jobParameters = new UpdateTickersJobParameters
             {
                 IntervalInSeconds = 15,
-                ExchangeId = exhangeId,
-                JobId = Constants.UpdateTickersJobName + exhangeId
+                ExchangeId = exchangeId,
+                JobId = Constants.UpdateTickersJobName + exchangeId
             };
             // Scheduling repeats every 15 seconds for this exchange.
             await scheduler.ScheduleJob(typeof(UpdateTickersJob), jobParameters);
@@ -28,7 +28,7 @@ namespace Ixvanix.Services.Exchanges.Extensions
         /// Must build the same id as CreateUpdateTickersJob, or the delete will not find the
         /// scheduled job.
         /// </summary>
-        public static async Task CancelUpdateTriggersJob(this ISchedulerService scheduler, string exchangeId)
+        public static async Task CancelUpdateTickersJob(this ISchedulerService scheduler, string exchangeId)
         {
             await scheduler.DeleteJob(Constants.UpdateTickersJobName + exchangeId);
         }

@@ -46,7 +46,7 @@ namespace Ixvanix.Services.Exchanges.Handlers
         {
             // The scheduled update is cancelled before the caches are cleared, so a job run cannot
             // refill tickers for an exchange that has been removed.
-            await schedulerService.CancelUpdateTriggersJob(notification.ExchangeId);
+            await schedulerService.CancelUpdateTickersJob(notification.ExchangeId);
             ExchangeHolders.ClearTickerRelatedCaches(cacheService, notification.ExchangeId);
         }
         

@@ -44,7 +44,7 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
             // The cache is filled before the database insert. If the insert throws, the account
             // stays in the cache and no ExchangeAdded notification is pushed.
             _cacheService.AddExchange(exchange);
-            _storageService.GetDatabase(Text.Name)
+            _storageService.GetDatabase(Text.DatabaseName)
                 .GetCollection<ExchangeBase>()
                 .Insert(exchange);
 
@@ -56,7 +56,7 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
         {
             // Storage is written first, then the cache, then ExchangeUpdated is pushed. A failed
             // storage update leaves the cache untouched.
-            _storageService.GetDatabase(Text.Name)
+            _storageService.GetDatabase(Text.DatabaseName)
                 .GetCollection<ExchangeBase>()
                 .Update(account);
             _cacheService.UpdateExchange(account);
@@ -100,7 +100,7 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
             // The account leaves the cache before it is deleted from storage, and the removal is
             // announced only after both steps finish.
             _cacheService.RemoveExchange(exchange.Id);
-            _storageService.GetDatabase(Text.Name)
+            _storageService.GetDatabase(Text.DatabaseName)
                 .GetCollection<ExchangeBase>()
                 .Delete(exchange.Id);
             await _triggerService.Push(new ExchangeRemoved { ExchangeId = exchange.Id});
@@ -110,7 +110,7 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
         {
             // Every stored account is added to the cache. Calling this twice depends on how
             // AddExchange handles an id that is already cached.
-            var exchanges = _storageService.GetDatabase(Text.Name).GetCollection<ExchangeBase>().FindAll();
+            var exchanges = _storageService.GetDatabase(Text.DatabaseName).GetCollection<ExchangeBase>().FindAll();
             foreach (var exchange in exchanges)
             {
                 _cacheService.AddExchange(exchange);
@@ -151,8 +151,8 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
 
         public async Task<ExchangeInfo> GetInfo(string exchangeId)
         {
-            var user = await Get(exchangeId);
-            var account = await _apiProvider.Get<IAccountApi>(user).GetPublicInfo();
+            var exchange = await Get(exchangeId);
+            var account = await _apiProvider.Get<IAccountApi>(exchange).GetPublicInfo();
             return account;
         }
 
