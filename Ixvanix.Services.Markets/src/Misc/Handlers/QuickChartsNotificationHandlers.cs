@@ -18,9 +18,9 @@ namespace Ixvanix.Misc.Handlers
     {
         private readonly IQuickChartsService _quickChartsService;
 
-        public QuickChartsNotificationHandlers(IQuickChartsService screenerService, ILogger<QuickChartsNotificationHandlers> logger) : base(logger)
+        public QuickChartsNotificationHandlers(IQuickChartsService quickChartsService, ILogger<QuickChartsNotificationHandlers> logger) : base(logger)
         {
-            _quickChartsService = screenerService;
+            _quickChartsService = quickChartsService;
         }
 
         public Task Handle(TickersUpdated notification, CancellationToken cancellationToken)

@@ -25,15 +25,11 @@ namespace Ixvanix.Misc.Handlers
         IRequestHandler<AddToQuickChartsCommand>,
         IRequestHandler<RemoveFromQuickChartsCommand>
     {
-        /// <summary>
-        /// Holds the quick-chart service even though the field is named screenerService; it is not
-        /// the screener.
-        /// </summary>
-        private readonly IQuickChartsService screenerService;
+        private readonly IQuickChartsService quickChartsService;
 
-        public QuickChartsRequestHandler(IQuickChartsService screenerService, ILogger<QuickChartsRequestHandler> logger) : base(logger)
+        public QuickChartsRequestHandler(IQuickChartsService quickChartsService, ILogger<QuickChartsRequestHandler> logger) : base(logger)
         {
-            this.screenerService = screenerService;
+            this.quickChartsService = quickChartsService;
         }
 
         /// <summary>
@@ -42,18 +38,18 @@ namespace Ixvanix.Misc.Handlers
         /// </summary>
         public async Task<Unit> Handle(InitializeWatchListService request, CancellationToken cancellationToken)
         {
-            await screenerService.LoadToCache();
+            await quickChartsService.LoadToCache();
             return Unit.Value;
         }
 
         public Task<List<QuickChartItem>> Handle(GetAllQuickChartsQuery request, CancellationToken cancellationToken)
         {
-            return screenerService.GetAll(request.DialogId);
+            return quickChartsService.GetAll(request.DialogId);
         }
 
         public Task<QuickChartItem> Handle(GetQuickChartQuery request, CancellationToken cancellationToken)
         {
-            return screenerService.Get(request.MarketId, request.Id);
+            return quickChartsService.Get(request.MarketId, request.Id);
         }
         
         /// <summary>
@@ -62,7 +58,7 @@ namespace Ixvanix.Misc.Handlers
         /// </summary>
         public async Task<Unit> Handle(AddToQuickChartsCommand request, CancellationToken cancellationToken)
         {
-            await screenerService.Add(request.ExchangeId, request.MarketId, request.Resolution, request.DialogId);
+            await quickChartsService.Add(request.ExchangeId, request.MarketId, request.Resolution, request.DialogId);
             return Unit.Value;
         }
 
@@ -72,7 +68,7 @@ namespace Ixvanix.Misc.Handlers
         /// </summary>
         public async Task<Unit> Handle(RemoveFromQuickChartsCommand request, CancellationToken cancellationToken)
         {
-            await screenerService.Remove(request.TickerId);
+            await quickChartsService.Remove(request.TickerId);
             return Unit.Value;
         }
     }

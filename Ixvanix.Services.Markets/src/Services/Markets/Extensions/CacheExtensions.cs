@@ -55,13 +55,13 @@ namespace Ixvanix.Services.Markets
             cache.Set(Key(CacheKey.CandleUpdateTime, marketId, resolution), DateTime.Now);
         }
 
-        public static DateTime GetLastCacheCandlesSetResolution(this ICacheService cache, string marketId, string resolution) =>
+        public static DateTime GetLiveCandleUpdateTime(this ICacheService cache, string marketId, string resolution) =>
             cache.Exists(Key(CacheKey.CandleUpdateTime, marketId, resolution)) ? cache.Get<DateTime>(Key(CacheKey.CandleUpdateTime, marketId, resolution)) : DateTime.MinValue;
 
         /// <summary>
         /// The live candle if it is the one opened at the given time, else null.
         /// </summary>
-        public static CandleInfo SetCandle(this ICacheService cache, string marketId, string resolution, long time)
+        public static CandleInfo GetLiveCandle(this ICacheService cache, string marketId, string resolution, long time)
         {
             var candle = cache.Get<CandleInfo>(Key(CacheKey.CandleUpdate, marketId, resolution));
             return candle?.Time == time ? candle : null;

@@ -12,12 +12,12 @@ namespace Ixvanix.Services.Markets.Extensions
         /// </summary>
         public static async Task CreateUpdateMarketsJob(this ISchedulerService scheduler, string exchangeId)
         {
-            var params1 = new UpdateMarketsJobParameters
+            var jobParameters = new UpdateMarketsJobParameters
             {
                 ExchangeId = exchangeId,
                 JobId = "UpdateMarketsJob-" + exchangeId,
             };
-            await scheduler.RunJob(typeof(UpdateMarketsJob), params1);
+            await scheduler.RunJob(typeof(UpdateMarketsJob), jobParameters);
 
         }
     }

@@ -172,14 +172,14 @@ namespace Ixvanix.Services.Markets.Misc
             }
 
             // Markets where Bitcoin is quote (max 5 additional)
-            var symbolResolutions = new[] { "ETH", "XRP", "LTC", "BCH", "ADA" };
+            var baseSymbols = new[] { "ETH", "XRP", "LTC", "BCH", "ADA" };
             // Take keeps the first 5 in input order, not by volume, so the order of markets
             // decides which appear.
             var topMarkets = markets.Where(IsChartMarket)
                 .Where(m => 
                     !IsStableCoinChartMarket(m) &&
                     m.QuoteSymbol == "BTC" &&
-                    symbolResolutions.Contains(m.BaseSymbol))
+                    baseSymbols.Contains(m.BaseSymbol))
                 .Take(5);
 
             foreach (var market in topMarkets)
@@ -201,14 +201,13 @@ namespace Ixvanix.Services.Markets.Misc
         /// </summary>
         private static List<MultiChartItem> GetTenMostTradedCoins(List<Market> markets, string resolution)
         {
-            // Despite its name this array holds base coin symbols, not resolutions; a market
-            // counts if its base is in it, whatever its quote.
-            var presetResolutions = new[] { "ETH", "XRP", "LTC", "BCH", "ADA", "DOT" };
+            // A market counts if its base is in it, whatever its quote.
+            var presetBaseSymbols = new[] { "ETH", "XRP", "LTC", "BCH", "ADA", "DOT" };
             var defaultResolution = resolution ?? "1D";
 
             return markets
                 .Where(IsChartMarket)
-                .Where(m => !IsStableCoinChartMarket(m) && presetResolutions.Contains(m.BaseSymbol))
+                .Where(m => !IsStableCoinChartMarket(m) && presetBaseSymbols.Contains(m.BaseSymbol))
                 .Take(6)
                 .Select(m => new MultiChartItem
                 {

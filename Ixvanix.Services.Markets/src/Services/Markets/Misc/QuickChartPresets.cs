@@ -113,10 +113,10 @@ namespace Ixvanix.Services.Markets.Misc
                 case "BIGGEST_MOVERS":
                     results = GetBiggestMovers(markets, settings);
                     break;
-                // Uses the one-argument overload, which ignores settings and base-currency
+                // Uses GetThreeXLeveragedMarkets, which ignores settings and base-currency
                 // filtering.
                 case "3_DAY":
-                    results = GetBiggestMovers(markets);
+                    results = GetThreeXLeveragedMarkets(markets);
                     break;
                 case "MOST_VOLATILE_ASSETS":
                     results = GetMostVolatile(markets, settings);
@@ -184,7 +184,7 @@ namespace Ixvanix.Services.Markets.Misc
         /// Keeps only markets quoted in "3x" whose Id lacks "3x_", ordered by 24h change
         /// descending. No threshold applies here.
         /// </summary>
-        private static List<Market> GetBiggestMovers(List<Market> markets)
+        private static List<Market> GetThreeXLeveragedMarkets(List<Market> markets)
         {
             return markets.Where(m => m.Quote == "3x" && !m.Id.Contains("3x_")).OrderByDescending(m => m.Change24Hrs).ToList();
         }

@@ -40,7 +40,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             .WaitAndRetryAsync(5, _ => TimeSpan.FromSeconds(1));
 
         public CandlesService(
-                    IRelationalDbStorageService relativeDbStorageService,
+                    IRelationalDbStorageService relationalDbStorageService,
                     IExchangeRequestsService exchangeRequests,
                     IApiProvider apiProvider,
                     ICacheService cacheService,
@@ -49,7 +49,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                     IMarketService marketService,
                     ILogger<CandlesService> logger)
         {
-            this.dbStorageService = relativeDbStorageService;
+            this.dbStorageService = relationalDbStorageService;
             this.exchangeRequests = exchangeRequests;
             this.apiProvider = apiProvider;
             this.cacheService = cacheService;
@@ -183,19 +183,19 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                     }
                     else
                     {
-                        var getCandlesBatch = await BackfillCandles(exchange, market, from, to, resolution);
-                        if (getCandlesBatch.Count == 0)
+                        var fetchedCandles = await BackfillCandles(exchange, market, from, to, resolution);
+                        if (fetchedCandles.Count == 0)
                             break;
-                        candles.AddRange(getCandlesBatch);
-                        pendingCandles.AddRange(getCandlesBatch);
+                        candles.AddRange(fetchedCandles);
+                        pendingCandles.AddRange(fetchedCandles);
                         // The newest fetched candle may still be open, so it goes to the
                         // live-candle cache rather than only to the table.
-                        UpdateCandlesCacheInfo(getCandlesBatch.LastOrDefault(), market, resolution);
+                        UpdateCandlesCacheInfo(fetchedCandles.LastOrDefault(), market, resolution);
                     }
 
                     // The time of last candle.
-                    long? timeNow = candles.LastOrDefault()?.Time;
-                    if (!timeNow.HasValue)
+                    long? lastCandleTime = candles.LastOrDefault()?.Time;
+                    if (!lastCandleTime.HasValue)
                     {
                         loop = false;
                     }
@@ -205,9 +205,9 @@ namespace Ixvanix.Services.Markets.Services.Implementation
                         // before "to" and the last pass added a candle. For example, with a
                         // 60-second bar, a last candle at 1000 and to = 1061, another pass is made
                         // from 1001. With to = 1060 the loop stops.
-                        loop = timeNow.Value + intervalSeconds + 1 <= to && timeNow.Value >= from;
+                        loop = lastCandleTime.Value + intervalSeconds + 1 <= to && lastCandleTime.Value >= from;
                         if (loop)
-                            from = timeNow.Value + 1;
+                            from = lastCandleTime.Value + 1;
                     }
                 }
             }
@@ -338,10 +338,10 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             if (endTime + barSeconds <= to && endTime + 2 * barSeconds > to)
             {
                 // Use the cached candle only if the cache was updated in the recent 10s.
-                if ((DateTime.Now - cacheService.GetLastCacheCandlesSetResolution(market.Id, resolution)).TotalSeconds > 10)
+                if ((DateTime.Now - cacheService.GetLiveCandleUpdateTime(market.Id, resolution)).TotalSeconds > 10)
                     return;
 
-                var nextCandle = cacheService.SetCandle(market.Id, resolution, endTime + barSeconds);
+                var nextCandle = cacheService.GetLiveCandle(market.Id, resolution, endTime + barSeconds);
                 if (nextCandle != null)
                 {
                     candles.Add(nextCandle);

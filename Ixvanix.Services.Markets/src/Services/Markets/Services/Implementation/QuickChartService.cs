@@ -103,11 +103,11 @@ namespace Ixvanix.Services.Markets.Services.Implementation
         {
             // The stored item supplies the market id needed to remove the cache entry keyed by
             // market and ticker.
-            var userTicker = _storageService.GetWatchListItem(tickerId);
+            var quickChartItem = _storageService.GetWatchListItem(tickerId);
             
-            _storageService.RemoveFromWatchList(userTicker.TickerId);
+            _storageService.RemoveFromWatchList(quickChartItem.TickerId);
             
-            _cacheService.Remove(userTicker.MarketId, userTicker.TickerId);
+            _cacheService.Remove(quickChartItem.MarketId, quickChartItem.TickerId);
             
             await _triggerService.SendWatchListItemRemoved(tickerId);
         }
@@ -142,31 +142,31 @@ namespace Ixvanix.Services.Markets.Services.Implementation
 
             if (filteredCharts.Any())
             {
-                var markets = await _tickerRequestService.GetAll(exchangeId);
+                var tickers = await _tickerRequestService.GetAll(exchangeId);
 
                 // Join is an inner join on MarketId: charts whose market has no ticker are
                 // skipped, and a market with several tickers produces one update per ticker.
-                var joinedList = filteredCharts.Join(markets, m => m.MarketId, m => m.MarketId, (items, market) => new TickerPair
+                var joinedList = filteredCharts.Join(tickers, m => m.MarketId, m => m.MarketId, (chart, ticker) => new TickerPair
                     {
-                        UserTicker = items, Ticker = market
+                        Chart = chart, Ticker = ticker
                     });
 
                 foreach (var joined in joinedList)
                 {
                     // The price is written onto the cached item itself, so later GetAll calls
                     // return the updated price.
-                    joined.UserTicker.Price = joined.Ticker.Price;
+                    joined.Chart.Price = joined.Ticker.Price;
                     
                     // Listeners are notified one at a time in join order; a failing send stops the
                     // remaining updates.
-                    await _triggerService.SendWatchListItemUpdated(joined.UserTicker);
+                    await _triggerService.SendWatchListItemUpdated(joined.Chart);
                 }
             }
         }
 
         private class TickerPair
         {
-            public QuickChartItem UserTicker { get; set; }
+            public QuickChartItem Chart { get; set; }
             
             public MarketTicker Ticker { get; set; }
         }
