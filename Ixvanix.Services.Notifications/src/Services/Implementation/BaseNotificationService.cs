@@ -36,7 +36,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
         /// <summary>
         /// Maps a notification to its key name; any type other than AlertPriceReached yields null.
         /// </summary>
-        protected string ToString(INotification notification)
+        protected string GetAlertTriggerName(INotification notification)
         {
             return notification switch
                    {

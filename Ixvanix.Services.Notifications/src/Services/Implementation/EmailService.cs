@@ -26,7 +26,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
         public async Task<string> SendTestNotification()
         {
             // The test goes to the first recipient that receives alert e-mails.
-            var recipient = GetRecipients(ToString(new AlertPriceReached()))
+            var recipient = GetRecipients(GetAlertTriggerName(new AlertPriceReached()))
                 .FirstOrDefault();
             if (recipient == null)
                 throw new Exception("Unable to send test email - No recipient of that type configured");
@@ -44,7 +44,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
             if (!SettingService.GetSettings<SettingsEmail>().Enabled)
                 return;
 
-            var recipients = GetRecipients(ToString(notification));
+            var recipients = GetRecipients(GetAlertTriggerName(notification));
 
             if (!recipients.Any())
                 return;

@@ -42,7 +42,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
         {
             // Disabled or incomplete settings make the alert a no-op rather than an error, so
             // other channels can still run.
-            if (!IsConfigured(ToString(notification)))
+            if (!IsConfigured(GetAlertTriggerName(notification)))
                 return;
 
             await Handle(notification.Trigger);

@@ -27,7 +27,7 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
         /// </summary>
         public async Task SendTestNotification()
         {
-            var entries = GetSettings();
+            var entries = GetEnabledWebhooks();
             if (!entries.Any())
                 throw new Exception("No API endpoints configured");
 
@@ -41,14 +41,14 @@ namespace Ixvanix.Services.Notifications.Services.Implementation
             if (!settings.Enabled)
                 return;
 
-            var entries = GetSettings();
+            var entries = GetEnabledWebhooks();
             if (!entries.Any())
                 return;
 
             await Handle(entries, notification.Trigger.ToPayload());
         }
 
-        private List<WebhookEntry> GetSettings()
+        private List<WebhookEntry> GetEnabledWebhooks()
         {
             return SettingService.GetSettings<SettingsWebhooks>().Webhooks
                 .Where(x => x.Enabled).ToList();
