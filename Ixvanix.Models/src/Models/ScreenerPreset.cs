@@ -4,7 +4,7 @@ namespace Ixvanix.Models.Models
     {
         private string _name;
         private string _code;
-        private string _description;
+        private string _iconName;
         private bool _requiresChange24Hr;
 
         public string Name
@@ -19,13 +19,10 @@ namespace Ixvanix.Models.Models
             set => _code = value;
         }
 
-        /// <summary>
-        /// Stored in the field named _description; only the name differs.
-        /// </summary>
         public string IconName
         {
-            get => _description;
-            set => _description = value;
+            get => _iconName;
+            set => _iconName = value;
         }
 
         public bool Requires24HrChange
