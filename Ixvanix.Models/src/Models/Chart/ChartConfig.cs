@@ -45,9 +45,9 @@ namespace Ixvanix.Models.Models.Chart
 
         /// <summary>
         /// If present, it’s an information about timescale marks (vertical lines with events) availability. 
-        /// If present and true, then Trading Platform asks the UDF risozerver for data using getTimescaleMarks 
+        /// If present and true, then Trading Platform asks the UDF server for data using getTimescaleMarks 
         /// method call. See /timescale_marks method below. This is an optional method. Therefore, you can omit 
-        /// supports_marks and supports_timescale_marks properties for your risozerver 
+        /// supports_marks and supports_timescale_marks properties for your server 
         /// if you do not want to provide any timescale or historical marks.
         /// If you provide this method please doublecheck that the time argument is being processed 
         /// correctly, as it is very likely to be a part of your potential error list.
