@@ -1,7 +1,7 @@
 namespace Ixvanix.Constants
 {
     /// <summary>
-    /// Store names of this part. Multi-chart items are written by the markets part (002) into its store, so
+    /// Store names of this part. Multi-chart items are written by the markets part (Ixvanix.Services.Markets) into its store, so
     /// they are read and removed from that same one.
     /// </summary>
     public static class StorageDatabases
