@@ -28,12 +28,10 @@ namespace Ixvanix.Requests.Requests.Implementation
         {
             // A query without MarketId is what GetAll() sends; setting it narrows the result to
             // one market.
-            var alertsQuery = new GetAllAlertsQuery
+            return Mediator.Send(new GetAllAlertsQuery
             {
                 MarketId = marketId
-            };
-
-            return Mediator.Send(alertsQuery);
+            });
         }
 
         public Task<Alert> Get(string alertId)

@@ -18,16 +18,12 @@ namespace Ixvanix.Requests.Requests.Implementation
         /// </summary>
         public async Task<List<CoinInfo>> GetAllAssetsBasicInfo()
         {
-            List<CoinInfo> result = await Mediator.Send(new GetAllAssetsBasicInfoQuery());
-
-            return result;
+            return await Mediator.Send(new GetAllAssetsBasicInfoQuery());
         }
 
         public async Task<CoinInfo> GetBasicAssetInfo(string symbol)
         {
-            CoinInfo result = await Mediator.Send(new GetAssetInfoQuery(symbol));
-
-            return result;
+            return await Mediator.Send(new GetAssetInfoQuery(symbol));
         }
 
         /// <summary>
@@ -36,9 +32,7 @@ namespace Ixvanix.Requests.Requests.Implementation
         /// </summary>
         public async Task<ExtendedAssetInfo> GetExtendedAssetInfo(string symbol)
         {
-            ExtendedAssetInfo result = await Mediator.Send(new GetExtendedAssetInfoQuery(symbol));
-
-            return result;
+            return await Mediator.Send(new GetExtendedAssetInfoQuery(symbol));
         }
     }
 }

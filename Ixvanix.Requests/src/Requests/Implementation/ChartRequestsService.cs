@@ -19,9 +19,7 @@ namespace Ixvanix.Requests.Requests.Implementation
         /// </summary>
         public async Task<List<ChartResolution>> GetResolutions(string exchangeId)
         {
-            List<ChartResolution> resolutions = await Mediator.Send(new GetChartResolutionsQuery(exchangeId));
-
-            return resolutions;
+            return await Mediator.Send(new GetChartResolutionsQuery(exchangeId));
         }
     }
 }
