@@ -51,9 +51,7 @@ namespace Ixvanix.Misc.Handlers
         /// </summary>
         public async Task<string> Handle(AddWorkspaceCommand request, CancellationToken cancellationToken)
         {
-            var id = await workspaceService.Add(request.Name);
-
-            return id;
+            return await workspaceService.Add(request.Name);
         }
 
         public async Task<Unit> Handle(RenameWorkspaceCommand request, CancellationToken cancellationToken)
