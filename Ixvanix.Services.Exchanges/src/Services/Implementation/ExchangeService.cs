@@ -66,16 +66,14 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
         public async Task<ExchangeProps> GetProps(string exchangeId)
         {
             var exchange = await Get(exchangeId);
-            var props = await _apiProvider.Get<IExchangeDataApi>(exchange).GetProps();
-            return props;
+            return await _apiProvider.Get<IExchangeDataApi>(exchange).GetProps();
         }
 
         public async Task<ExchangeBase> Get(string id)
         {
             // The result comes only from the cache, so LoadToCache must run before stored accounts
             // can be found.
-            var account = await Task.FromResult(_cacheService.GetExchange(id));
-            return account;
+            return await Task.FromResult(_cacheService.GetExchange(id));
         }
 
         public async Task<List<ExchangeBase>> GetExchanges()
@@ -152,8 +150,7 @@ namespace Ixvanix.Services.Exchanges.Services.Implementation
         public async Task<ExchangeInfo> GetInfo(string exchangeId)
         {
             var exchange = await Get(exchangeId);
-            var account = await _apiProvider.Get<IAccountApi>(exchange).GetPublicInfo();
-            return account;
+            return await _apiProvider.Get<IAccountApi>(exchange).GetPublicInfo();
         }
 
         public async Task Rename(string exchangeId, string newName)
