@@ -253,7 +253,7 @@ namespace Ixvanix.Services.Markets.Misc
             // Volatility is the 24h range as a percent of the high: high 200, low 150 gives (200 -
             // 150) / 200 * 100 = 25. A missing or zero high gives 0, which also guards the
             // division.
-            var volatilityInfo = markets
+            return markets
                 .Where(IsChartMarket)
                 .Where(m => !IsStableCoinChartMarket(m))
                 .Select(m => new MarketVolatility
@@ -272,8 +272,6 @@ namespace Ixvanix.Services.Markets.Misc
                     Resolution = defaultResolution
                 })
                 .ToList();
-
-            return volatilityInfo;
         }
 
         /// <summary>
@@ -288,7 +286,7 @@ namespace Ixvanix.Services.Markets.Misc
             var defaultResolution = resolution ?? "1D";
 
             // Markets with 24hr change info
-            var markersWithChange = markets
+            return markets
                 .Where(IsChartMarket)
                 .Where(m => !IsStableCoinChartMarket(m) && m.Ticker?.Change != null)
                 .Select(m => new MarketRangeInfo
@@ -309,8 +307,6 @@ namespace Ixvanix.Services.Markets.Misc
                     Resolution = defaultResolution
                 })
                 .ToList();
-
-            return markersWithChange;
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace Ixvanix.Services.Markets.Misc
         /// </summary>
         public static List<ScreenerPreset> GetPresets()
         {
-            List<ScreenerPreset> presets = new List<ScreenerPreset>
+            return new List<ScreenerPreset>
             {
                 new ScreenerPreset
                 {
@@ -90,8 +90,6 @@ namespace Ixvanix.Services.Markets.Misc
                     Requires24HrChange = false
                 }
             };
-
-            return presets;
         }
 
         /// <summary>

@@ -61,8 +61,7 @@ namespace Ixvanix.Services.Markets.Services.Implementation
             var result = new List<MultiChartItem>();
             foreach (var chart in charts)
             {
-                var market = await this.marketRequests.GetMarket(chart.MarketId, chart.ExchangeId);
-                chart.Market = market;
+                chart.Market = await this.marketRequests.GetMarket(chart.MarketId, chart.ExchangeId);
                 // Charts whose market can no longer be resolved are skipped but stay in storage,
                 // so they come back once the market lookup succeeds again.
                 if (chart.Market == null)
