@@ -25,7 +25,7 @@ internal sealed class AddToQuickChartsViewModel : DialogViewModel<AddToChartsDia
     public ILogger<AddToQuickChartsViewModel> Logger { get; set; }
 
     readonly MarketViewModel ViewModel;
-    readonly string Souce;
+    readonly string _source;
     CoinInfo _coinInfo;
     double? _currentPrice;
     string _selectedResolution;
@@ -37,7 +37,7 @@ internal sealed class AddToQuickChartsViewModel : DialogViewModel<AddToChartsDia
     )
     {
         ViewModel = viewModel;
-        Souce = source;
+        _source = source;
     }
 
     /// <summary>
@@ -147,7 +147,7 @@ internal sealed class AddToQuickChartsViewModel : DialogViewModel<AddToChartsDia
         {
             // The dialog closes with true only after the server accepts the ticker; on failure it
             // stays open for a retry.
-            await QuickChartsRequestsService.AddTicker(ViewModel.ExchangeId, ViewModel.Model.Id, SelectedResolution, Souce);
+            await QuickChartsRequestsService.AddTicker(ViewModel.ExchangeId, ViewModel.Model.Id, SelectedResolution, _source);
             CloseDialog(true);
         }
         catch (System.Exception ex)

@@ -4,13 +4,13 @@ using EvtaRia.ViewModels;
 
 internal sealed class AlertCreatorViewModel : DialogViewModel<QualaFen.Views.CrossingAlertDialog>, IAlertProvider
 {
-    private readonly CreateAlertDialogViewModel _alert;
+    private readonly CreateAlertDialogViewModel _dialog;
 
     private string _price;
 
-    public AlertCreatorViewModel(CreateAlertDialogViewModel alert)
+    public AlertCreatorViewModel(CreateAlertDialogViewModel dialog)
     {
-        _alert = alert;
+        _dialog = dialog;
     }
 
     public string Price
@@ -25,7 +25,7 @@ internal sealed class AlertCreatorViewModel : DialogViewModel<QualaFen.Views.Cro
         }
     }
 
-    public string PriceWatermark => Ixvanix.Common.Localization.Loc.Get("Alerts.Creator.PriceWatermark", _alert.Market.Model.QuoteSymbol);
+    public string PriceWatermark => Ixvanix.Common.Localization.Loc.Get("Alerts.Creator.PriceWatermark", _dialog.Market.Model.QuoteSymbol);
 
     /// <summary>
     /// Any non-empty text counts as pending, even text that will not parse.

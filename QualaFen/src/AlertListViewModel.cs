@@ -58,19 +58,19 @@ internal sealed class AlertListViewModel : TriggerViewModelBase, IItemsPanel, ID
         return LoadAlertsAsync(null);
     }
 
-    public Task SearchAsync(string marketAlias)
+    public Task SearchAsync(string marketId)
     {
         // Stored so AlertCreated keeps applying this market filter to newly created alerts.
-        _marketId = marketAlias;
-        return LoadAlertsAsync(marketAlias);
+        _marketId = marketId;
+        return LoadAlertsAsync(marketId);
     }
 
-    public async Task AddAsync(AlertViewModelBase item)
+    public async Task RemoveAsync(AlertViewModelBase item)
     {
         await _alertRequestsService.Remove(item.Model.Id);
     }
 
-    public async Task RemoveAsync(AlertViewModelBase item)
+    public async Task ReactivateAsync(AlertViewModelBase item)
     {
         await _alertRequestsService.Reactivate(item.Model.Id);
     }
@@ -86,7 +86,7 @@ internal sealed class AlertListViewModel : TriggerViewModelBase, IItemsPanel, ID
         }
     }
 
-    public async Task SaveAsync()
+    public async Task ClearTriggeredAsync()
     {
         await _alertRequestsService.ClearTriggered();
     }

@@ -117,7 +117,7 @@ internal sealed class AlertsViewModel : DialogViewModel<AlertsPageDialog>, IReop
     {
         try
         {
-            await AlertViewModelService.AddAsync(alert);
+            await AlertViewModelService.RemoveAsync(alert);
         }
         catch (System.Exception ex)
         {
@@ -129,7 +129,7 @@ internal sealed class AlertsViewModel : DialogViewModel<AlertsPageDialog>, IReop
     {
         try
         {
-            await AlertViewModelService.RemoveAsync(alert);
+            await AlertViewModelService.ReactivateAsync(alert);
         }
         catch (System.Exception ex)
         {
@@ -185,7 +185,7 @@ internal sealed class AlertsViewModel : DialogViewModel<AlertsPageDialog>, IReop
     {
         try
         {
-            await AlertViewModelService.SaveAsync();
+            await AlertViewModelService.ClearTriggeredAsync();
         }
         catch (System.Exception ex)
         {
@@ -225,13 +225,13 @@ internal sealed class AlertsViewModel : DialogViewModel<AlertsPageDialog>, IReop
 
     private bool FilterCoin(object o)
     {
-        var filterOrderReportItemId = o as AlertViewModelBase;
+        var alert = o as AlertViewModelBase;
         // Items that are not alert view models are always hidden.
-        if (filterOrderReportItemId == null) return false;
+        if (alert == null) return false;
         // A null or empty exchange id lets every exchange through. The symbol test is a
         // case-insensitive substring match, so "btc" matches "BTC/USDT".
-        if (!string.IsNullOrEmpty(_selectedExchangeId) && filterOrderReportItemId.Model.ExchangeId != _selectedExchangeId) return false;
-        return string.IsNullOrEmpty(_filterText) || filterOrderReportItemId.SymbolInfo.IndexOf(_filterText, System.StringComparison.OrdinalIgnoreCase) >= 0;
+        if (!string.IsNullOrEmpty(_selectedExchangeId) && alert.Model.ExchangeId != _selectedExchangeId) return false;
+        return string.IsNullOrEmpty(_filterText) || alert.SymbolInfo.IndexOf(_filterText, System.StringComparison.OrdinalIgnoreCase) >= 0;
     }
 
     public ITriggerService TriggerService { get; set; }

@@ -38,7 +38,7 @@ public sealed class AppInfoService : IAppInfoService
             if (_dataDir != null)
                 return _dataDir;
 
-            string testDataDir;
+            string dataDir;
             if (Global.IsTestMode)
             {
                 //Determine the folder which contains unit tests if in CI/CD mode.
@@ -50,31 +50,31 @@ public sealed class AppInfoService : IAppInfoService
                     path = path.Substring(0, path.IndexOf(@"\Tests", StringComparison.Ordinal));
                 }
                 // Example: "C:\a\b\c" becomes "C:\a\TestData".
-                testDataDir = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(path)!)!, "TestData");
+                dataDir = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(path)!)!, "TestData");
             }
             else if (Global.SimulateFirstLaunch)
             {
                 // In Simulate-First-Launch mode, redirect user data into a
                 // new throwaway directory so the app boots as on its first launch.
-                testDataDir = Path.Combine(Path.GetTempPath(),
+                dataDir = Path.Combine(Path.GetTempPath(),
                     "QualaFenData-" + Utilities.RandomLetters(10));
             }
             else
             {
-                testDataDir = Path.Combine(
+                dataDir = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                     "QualaFenData");
             }
 
-            if (!Directory.Exists(testDataDir))
+            if (!Directory.Exists(dataDir))
             {
-                Directory.CreateDirectory(testDataDir);
+                Directory.CreateDirectory(dataDir);
                 // The first launch is inferred from the data folder not existing, so it is only
                 // set during the first DataDir read.
                 SetIsFirstLaunch(true);
             }
 
-            return _dataDir = testDataDir;
+            return _dataDir = dataDir;
         }
     }
 
@@ -106,13 +106,13 @@ public sealed class AppInfoService : IAppInfoService
             if (_tempDir != null)
                 return _tempDir;
 
-            var testDataDir = Path.Combine(Path.GetTempPath(), "QualaFen");
-            if (!Directory.Exists(testDataDir))
+            var tempDir = Path.Combine(Path.GetTempPath(), "QualaFen");
+            if (!Directory.Exists(tempDir))
             {
-                Directory.CreateDirectory(testDataDir);
+                Directory.CreateDirectory(tempDir);
             }
 
-            return _tempDir = testDataDir;
+            return _tempDir = tempDir;
         }
     }
 

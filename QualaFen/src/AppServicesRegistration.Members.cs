@@ -9,11 +9,11 @@ public sealed partial class AppServicesRegistration
     /// Loggers write to a file per day in the logs folder (log-yyyyMMdd.txt), the newest of which an issue report
     /// carries.
     /// </summary>
-    private static ILoggerFactory arg(IComponentContext context) =>
+    private static ILoggerFactory CreateLoggerFactory(IComponentContext context) =>
         LoggerFactory.Create(logging => logging.AddFile(Path.Combine(context.Resolve<IConfiguration>()["LogsDir"], "log-{Date}.txt")));
 
     /// <summary>
     /// The configuration holds the app's folders (DataDir, LogsDir, ImageTempDir, TempDir, InstallationDir).
     /// </summary>
-    private static IConfigurationBuilder arg() => new ConfigurationBuilder().Add(new ConfigurationSource());
+    private static IConfigurationBuilder CreateConfigurationBuilder() => new ConfigurationBuilder().Add(new ConfigurationSource());
 }

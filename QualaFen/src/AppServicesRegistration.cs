@@ -17,11 +17,11 @@ public sealed partial class AppServicesRegistration : IServicesRegistration
     /// </summary>
     public void Register(ContainerBuilder builder)
     {
-        builder.Register<ILoggerFactory>(arg).As<ILoggerFactory>().SingleInstance();
+        builder.Register<ILoggerFactory>(CreateLoggerFactory).As<ILoggerFactory>().SingleInstance();
         // One open generic registration supplies ILogger<T> for every T.
         builder.RegisterGeneric(typeof(Logger<>)).As(typeof(ILogger<>)).SingleInstance();
 
-        builder.RegisterInstance(arg().Build()).As<IConfiguration>();
+        builder.RegisterInstance(CreateConfigurationBuilder().Build()).As<IConfiguration>();
 
         builder.RegisterType<SettingsStore>().As<IUpdateChecker>().SingleInstance();
         builder.RegisterType<EasyCachingCacheService>().As<ICacheService>().SingleInstance();

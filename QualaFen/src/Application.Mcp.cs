@@ -15,11 +15,11 @@ public sealed class McpServerEntry
     private string _id;
     private string _displayName;
     private McpConnectionMode _transport;
-    private string _arguments;
+    private string _configPath;
     private bool _isInstalled;
     private int _priority;
-    private string _hint;
-    private string _description;
+    private string _homeUrl;
+    private string _executable;
     private string _snippet;
     private string _docsUrl;
     /// <summary>
@@ -60,14 +60,14 @@ public sealed class McpServerEntry
         _transport = value;
     }
 
-    public string GetArguments()
+    public string GetConfigPath()
     {
-        return _arguments;
+        return _configPath;
     }
 
-    public void SetArguments(string value)
+    public void SetConfigPath(string value)
     {
-        _arguments = value;
+        _configPath = value;
     }
 
     public string GetConfigRootKey()
@@ -142,26 +142,26 @@ public sealed class McpServerEntry
         }
     }
 
-    public string GetHint()
+    public string GetHomeUrl()
     {
-        return _hint;
+        return _homeUrl;
     }
 
-    public void SetHint(string value)
+    public void SetHomeUrl(string value)
     {
-        _hint = value;
+        _homeUrl = value;
     }
 
     public string Command { get; set; }
 
-    public string GetDescription()
+    public string GetExecutable()
     {
-        return _description;
+        return _executable;
     }
 
-    public void SetDescription(string value)
+    public void SetExecutable(string value)
     {
-        _description = value;
+        _executable = value;
     }
 
     public List<string> Steps
@@ -207,7 +207,7 @@ public sealed class McpServerEntry
         return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QualaFen.exe");
     }
 
-    public static bool IsLauncherProcess()
+    public static bool UsesDedicatedLauncher()
     {
         return string.Equals(Path.GetFileName(ResolveLauncherPath()), "qualafen-mcp.exe",
             StringComparison.OrdinalIgnoreCase);
@@ -219,7 +219,7 @@ public sealed class McpServerEntry
     /// </summary>
     public static string[] GetLauncherArgs()
     {
-        if (!IsLauncherProcess())
+        if (!UsesDedicatedLauncher())
         {
             return new string[] {"mcp-stdio"};
         }
@@ -238,27 +238,27 @@ internal static class LauncherLocator
     {
         try
         {
-            string text = CurrentInstallFolder();
-            if (text == null)
+            string installRoot = CurrentInstallFolder();
+            if (installRoot == null)
             {
                 return null;
             }
 
-            string text2 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "qualafen-mcp.exe");
-            if (!File.Exists(text2))
+            string sourcePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "qualafen-mcp.exe");
+            if (!File.Exists(sourcePath))
             {
                 return null;
             }
 
-            string installFolder = Path.Combine(text, "qualafen-mcp.exe");
+            string targetPath = Path.Combine(installRoot, "qualafen-mcp.exe");
             // Copies only when the target is missing or its file version differs, so an unchanged
             // launcher is not rewritten.
-            if (ShouldCopyLauncher(text2, installFolder))
+            if (ShouldCopyLauncher(sourcePath, targetPath))
             {
-                File.Copy(text2, installFolder, true);
+                File.Copy(sourcePath, targetPath, true);
             }
 
-            return File.Exists(installFolder) ? installFolder : null;
+            return File.Exists(targetPath) ? targetPath : null;
         }
         catch (Exception ex)
         {
@@ -272,14 +272,14 @@ internal static class LauncherLocator
     {
         try
         {
-            string text = CurrentInstallFolder();
-            if (text == null)
+            string installRoot = CurrentInstallFolder();
+            if (installRoot == null)
             {
                 return null;
             }
 
-            string text2 = Path.Combine(text, "qualafen-mcp.exe");
-            return File.Exists(text2) ? text2 : null;
+            string launcherPath = Path.Combine(installRoot, "qualafen-mcp.exe");
+            return File.Exists(launcherPath) ? launcherPath : null;
         }
         catch (Exception)
         {
@@ -310,18 +310,18 @@ internal static class LauncherLocator
             return null;
         }
 
-        string directoryName2 = Path.GetDirectoryName(directoryName);
-        if (string.IsNullOrEmpty(directoryName2))
+        string installRoot = Path.GetDirectoryName(directoryName);
+        if (string.IsNullOrEmpty(installRoot))
         {
             return null;
         }
 
-        if (!File.Exists(Path.Combine(directoryName2, "Update.exe")))
+        if (!File.Exists(Path.Combine(installRoot, "Update.exe")))
         {
             return null;
         }
 
-        return directoryName2;
+        return installRoot;
     }
 
     private static bool IsSquirrelAppFolder(string name)
@@ -344,9 +344,9 @@ internal static class LauncherLocator
 
         try
         {
-            string fileVersion = FileVersionInfo.GetVersionInfo(source).FileVersion;
-            string fileVersion2 = FileVersionInfo.GetVersionInfo(target).FileVersion;
-            return !string.Equals(fileVersion, fileVersion2, StringComparison.OrdinalIgnoreCase);
+            string sourceVersion = FileVersionInfo.GetVersionInfo(source).FileVersion;
+            string targetVersion = FileVersionInfo.GetVersionInfo(target).FileVersion;
+            return !string.Equals(sourceVersion, targetVersion, StringComparison.OrdinalIgnoreCase);
         }
         catch (Exception)
         {

@@ -15,8 +15,8 @@ public enum McpConnectionMode
 }
 
 /// <summary>
-/// The assistants the connect dialog offers. For an automatic client GetArguments() is its config file and
-/// GetConfigRootKey() the object that holds its servers; for a command client GetDescription() is the executable.
+/// The assistants the connect dialog offers. For an automatic client GetConfigRootKey() is the object
+/// in its config file that holds its servers.
 /// </summary>
 internal static class McpClientCatalog
 {
@@ -33,7 +33,7 @@ internal static class McpClientCatalog
         };
 
         var claudeCode = Entry("claude-code", "Claude Code", McpConnectionMode.Command, 5);
-        claudeCode.SetDescription("claude");
+        claudeCode.SetExecutable("claude");
         claudeCode.Command = "claude mcp add --scope user " + McpBridge.Host.ServerName + " -- " + CommandLine();
         claudeCode.Steps.Add(Loc.Get("Mcp.Connect.Steps.Command", claudeCode.DisplayName));
         clients.Add(claudeCode);
@@ -53,9 +53,9 @@ internal static class McpClientCatalog
     private static McpServerEntry Automatic(string id, string name, string configPath, string rootKey, string homeUrl, int priority)
     {
         var entry = Entry(id, name, McpConnectionMode.Automatic, priority);
-        entry.SetArguments(configPath);
+        entry.SetConfigPath(configPath);
         entry.SetConfigRootKey(rootKey);
-        entry.SetHint(homeUrl);
+        entry.SetHomeUrl(homeUrl);
         entry.SetInstalled(Directory.Exists(Path.GetDirectoryName(configPath)));
         entry.Snippet = new JObject { [rootKey] = new JObject { [McpBridge.Host.ServerName] = ServerJson(entry) } }.ToString(Formatting.Indented);
         entry.Steps.Add(Loc.Get("Mcp.Connect.Steps.Open", name, configPath));
@@ -79,18 +79,18 @@ internal static class McpClientCatalog
 /// <summary>The outcome of writing a client's config: a message for the dialog, and whether it worked.</summary>
 internal sealed class McpConfigResult
 {
-    private readonly string label;
-    private readonly bool active;
+    private readonly string message;
+    private readonly bool succeeded;
 
-    public McpConfigResult(string label, bool active)
+    public McpConfigResult(string message, bool succeeded)
     {
-        this.label = label;
-        this.active = active;
+        this.message = message;
+        this.succeeded = succeeded;
     }
 
-    public string GetLabel() => label;
+    public string GetMessage() => message;
 
-    public bool IsActive() => active;
+    public bool IsSuccess() => succeeded;
 }
 
 /// <summary>Adds QualaFen to an automatic client's config file, or takes it out, keeping everything else in it.</summary>
@@ -111,7 +111,7 @@ internal static class McpConfigService
 
     private static McpConfigResult Change(McpServerEntry client, string doneKey, Action<JObject> change)
     {
-        string path = client.GetArguments();
+        string path = client.GetConfigPath();
         try
         {
             JObject config = Read(client) ?? new JObject();
@@ -132,7 +132,7 @@ internal static class McpConfigService
     /// <summary>The client's config, or null when it has none yet; a file that is not JSON throws.</summary>
     private static JObject Read(McpServerEntry client)
     {
-        string path = client.GetArguments();
+        string path = client.GetConfigPath();
         if (string.IsNullOrEmpty(path) || !File.Exists(path)) return null;
         string text = File.ReadAllText(path);
         return string.IsNullOrWhiteSpace(text) ? null : JObject.Parse(text);

@@ -13,13 +13,13 @@ using Ixvanix.Common.Localization;
 using GalaSoft.MvvmLight;
 
 /// <summary>
-/// Read-only display model. Title and Subtitle are served from _stateLabel and _logoUri.
+/// Read-only display model.
 /// </summary>
 public sealed class LinkTile
 {
-    private readonly string _stateLabel;
+    private readonly string _title;
 
-    private readonly string _logoUri;
+    private readonly string _subtitle;
 
     private readonly string _url;
 
@@ -36,8 +36,8 @@ public sealed class LinkTile
 
     public LinkTile(string title, string subtitle, string url, string logoPath, Color color)
     {
-        _stateLabel = title;
-        _logoUri = subtitle;
+        _title = title;
+        _subtitle = subtitle;
         _url = url;
         _logo = LogoFromUri(logoPath);
         _tileBack = Frozen(new SolidColorBrush(WithAlpha(color, 0x20)));
@@ -45,9 +45,9 @@ public sealed class LinkTile
         _hoverBorderBrush = Frozen(new SolidColorBrush(color));
     }
 
-    public string Title => _stateLabel;
+    public string Title => _title;
 
-    public string Subtitle => _logoUri;
+    public string Subtitle => _subtitle;
 
     public string Url => _url;
 
@@ -119,11 +119,11 @@ public static class OutdatedShortcutChecker
                 return;
             }
 
-            string app = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             string fileNameWithoutExtension =
                 Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly()?.Location ??
                                                  "QualaFen");
-            string installRoot = Path.Combine(app, fileNameWithoutExtension);
+            string installRoot = Path.Combine(localAppData, fileNameWithoutExtension);
             if (!Directory.Exists(installRoot))
             {
                 return;
@@ -151,26 +151,26 @@ public static class OutdatedShortcutChecker
                 {
                     // Forwards the original arguments. Those containing spaces, tabs or quotes are
                     // wrapped, with embedded quotes escaped as \".
-                    string text =
+                    string arguments =
                         string.Join(" ", Environment.GetCommandLineArgs().Skip(1).Select(x =>
                             x.IndexOfAny(new[] {' ', '\t', '"'}) >= 0
                                 ? "\"" + x.Replace("\"", "\\\"") + "\""
                                 : x));
-                    if (!string.IsNullOrEmpty(text))
+                    if (!string.IsNullOrEmpty(arguments))
                     {
                         // This flag tells the relaunched instance that it was started because of
                         // an outdated shortcut.
-                        text += " " + "--bad-shortcut-detected";
+                        arguments += " " + "--bad-shortcut-detected";
                     }
                     else
                     {
-                        text = "--bad-shortcut-detected";
+                        arguments = "--bad-shortcut-detected";
                     }
 
                     Process.Start(new ProcessStartInfo
                     {
                         FileName = stubPath,
-                        Arguments = text,
+                        Arguments = arguments,
                         UseShellExecute = true
                     });
                     throw new OperationCanceledException("Relaunching from latest version");
@@ -187,9 +187,9 @@ public static class OutdatedShortcutChecker
             // below.
             throw;
         }
-        catch (Exception arg)
+        catch (Exception ex)
         {
-            ErrorLogger.LogError("Version check failed", arg);
+            ErrorLogger.LogError("Version check failed", ex);
         }
     }
 

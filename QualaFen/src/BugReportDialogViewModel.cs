@@ -36,7 +36,7 @@ internal sealed class BugReportDialogViewModel : DialogViewModel<ReportErrorDial
         _ = Dialog.DialogOverlay.ShowDialog(busy, isModal: false);
         try
         {
-            await IssueReporter.SendNotificationAsync(Description, IncludeLog, Email);
+            await IssueReporter.SendReportAsync(Description, IncludeLog, Email);
             await busy.Close();
             await Dialog.DialogOverlay.ShowDialog(Messages.Information(Loc.Get("BugReport.Sent")));
             await CloseDialog(true);

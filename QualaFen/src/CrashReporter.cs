@@ -46,11 +46,11 @@ public static class CrashReporter
         }
     }
 
-    static void LogFatal(string source, Exception innerException)
+    static void LogFatal(string source, Exception exception)
     {
         try
         {
-            ErrorLogger.LogError(source, innerException);
+            ErrorLogger.LogError(source, exception);
         }
         catch
         {

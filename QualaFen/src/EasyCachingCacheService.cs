@@ -27,10 +27,10 @@ public sealed class EasyCachingCacheService : ICacheService
 
         var serviceProvider = services.BuildServiceProvider();
 
-        var provider1 = serviceProvider.GetService<IEasyCachingProviderFactory>().GetCachingProvider("m1");
+        var provider = serviceProvider.GetService<IEasyCachingProviderFactory>().GetCachingProvider("m1");
 
         // Null if the factory returns a provider of another type; every member would then throw.
-        _instance = provider1 as DefaultInMemoryCachingProvider;
+        _instance = provider as DefaultInMemoryCachingProvider;
     }
 
     public T GetOrAdd<T>(string key, Func<T> initObject)
@@ -65,11 +65,11 @@ public sealed class EasyCachingCacheService : ICacheService
 
     public T Get<T>(string key)
     {
-        var params_ = _instance.Get<T>(key);
+        var cached = _instance.Get<T>(key);
 
-        if (params_.HasValue)
+        if (cached.HasValue)
         {
-            return params_.Value;
+            return cached.Value;
         }
         else
         {

@@ -19,7 +19,7 @@ public sealed class ErrorMessageService2 : IErrorMessageService
 
     public async Task SendLatestLog(string message)
     {
-        await ErrorReportService.DismissNotificationAsync(message);
+        await ErrorReportService.SendNoteAsync(message);
     }
 
     /// <summary>

@@ -40,20 +40,20 @@ internal sealed class ExchangeListViewModel : TriggerViewModelBase, IExchangeLis
     /// Clears the list, optionally puts the "all exchanges" entry first, loads every exchange, then
     /// subscribes to change events.
     /// </summary>
-    public async Task SetBusyAsync(bool addNew = false)
+    public async Task LoadAsync(bool addAllExchangesEntry = false)
     {
         GuiUtils.Invoke(_items.Clear);
-        if (addNew)
+        if (addAllExchangesEntry)
         {
-            GuiUtils.Invoke(_addNew);
+            GuiUtils.Invoke(AddAllExchangesEntry);
         }
 
         List<ExchangeBase> exchanges = await _exchangeRequests.GetExchanges();
-        foreach (ExchangeBase orderBase in exchanges)
+        foreach (ExchangeBase exchange in exchanges)
         {
             // Each exchange awaits its own props fetch, so exchanges load one after another in the
             // order returned.
-            ExchangeViewModel vm = await _addExchange(orderBase);
+            ExchangeViewModel vm = await CreateExchangeViewModelAsync(exchange);
             GuiUtils.Invoke(() =>
             {
                 _items.Add(vm);
@@ -79,7 +79,7 @@ internal sealed class ExchangeListViewModel : TriggerViewModelBase, IExchangeLis
             ExchangeBase? exchange = await _exchangeRequests.Get(e.ExchangeId);
             if (exchange is not null)
             {
-                ExchangeViewModel vm = await _addExchange(exchange);
+                ExchangeViewModel vm = await CreateExchangeViewModelAsync(exchange);
                 GuiUtils.Invoke(() =>
                 {
                     _items.Add(vm);
@@ -138,12 +138,12 @@ internal sealed class ExchangeListViewModel : TriggerViewModelBase, IExchangeLis
         }
     }
 
-    private void _addNew()
+    private void AddAllExchangesEntry()
     {
         _items.Add(new AllExchangesViewModel().BuildUp());
     }
 
-    private async Task<ExchangeViewModel> _addExchange(ExchangeBase model)
+    private async Task<ExchangeViewModel> CreateExchangeViewModelAsync(ExchangeBase model)
     {
         ExchangeViewModel vm = new(model);
         vm.Props = await _exchangeRequests.GetProps(vm.Id);
@@ -153,9 +153,9 @@ internal sealed class ExchangeListViewModel : TriggerViewModelBase, IExchangeLis
     /// <summary>
     /// Removes the exchange's model through the requests service.
     /// </summary>
-    public Task SelectExchangeAsync(ExchangeViewModel exchange) => _exchangeRequests.Remove(exchange.Model);
+    public Task RemoveExchangeAsync(ExchangeViewModel exchange) => _exchangeRequests.Remove(exchange.Model);
 
-    public async Task SelectExchangeAsync(ExchangeViewModel exchange, string name)
+    public async Task RenameExchangeAsync(ExchangeViewModel exchange, string name)
     {
         // The title changes only after the rename call completes without throwing.
         await _exchangeRequests.Rename(exchange.Model.Id, name);

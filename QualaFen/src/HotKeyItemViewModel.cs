@@ -231,6 +231,6 @@ internal sealed class HotKeyItemViewModel : ViewModelBase {
     /// no conflict.
     /// </summary>
     EntryGroup ConflictingOn(ShortcutGesture chord) {
-        return HotkeyOverrides.FindSymbolByBinding(_action.Id, chord);
+        return HotkeyOverrides.FindActionByBinding(_action.Id, chord);
     }
 }

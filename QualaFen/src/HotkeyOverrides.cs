@@ -47,9 +47,9 @@ public static class HotkeyOverrides
     /// </summary>
     private static SettingsHotkeys Settings() => _settings ??= Autofac.ResolutionExtensions.Resolve<ISettingService>(Ixvanix.Common.Implementation.ContainerService.GetContainer()).GetSettings<SettingsHotkeys>();
 
-    public static IReadOnlyList<ShortcutGesture> GetBindings(string definition)
+    public static IReadOnlyList<ShortcutGesture> GetBindings(string actionId)
     {
-        EntryGroup group = HotKeyRegistry.Find(definition);
+        EntryGroup group = HotKeyRegistry.Find(actionId);
         if (group == null)
         {
             return Array.Empty<ShortcutGesture>();
@@ -57,7 +57,7 @@ public static class HotkeyOverrides
 
         // An override replaces all defaults with a single gesture; an override that does not parse
         // yields no bindings rather than the defaults.
-        if (Settings().Overrides.TryGetValue(definition, out string value))
+        if (Settings().Overrides.TryGetValue(actionId, out string value))
         {
             ShortcutGesture gesture = ShortcutGesture.Parse(value);
             if (gesture == null)
@@ -71,13 +71,13 @@ public static class HotkeyOverrides
         return group.GetEntries();
     }
 
-    public static string GetBindingText(string definition) => string.Join(", ", GetBindings(definition).Select((ShortcutGesture hotKey) => hotKey.ToString()));
+    public static string GetBindingText(string actionId) => string.Join(", ", GetBindings(actionId).Select((ShortcutGesture hotKey) => hotKey.ToString()));
 
-    public static bool HasOverride(string definition) => Settings().Overrides.ContainsKey(definition);
+    public static bool HasOverride(string actionId) => Settings().Overrides.ContainsKey(actionId);
 
-    public static void SetOverride(string definition, ShortcutGesture? hotKey)
+    public static void SetOverride(string actionId, ShortcutGesture? hotKey)
     {
-        EntryGroup group = HotKeyRegistry.Find(definition);
+        EntryGroup group = HotKeyRegistry.Find(actionId);
         if (group == null || !group.IsEnabled())
         {
             return;
@@ -88,11 +88,11 @@ public static class HotkeyOverrides
         // only real differences. A null gesture stores an empty string.
         if (MatchesDefault(group, hotKey))
         {
-            Settings().Overrides.Remove(definition);
+            Settings().Overrides.Remove(actionId);
         }
         else
         {
-            Settings().Overrides[definition] = text;
+            Settings().Overrides[actionId] = text;
         }
 
         Settings().Save();
@@ -100,9 +100,9 @@ public static class HotkeyOverrides
         _changed?.Invoke(null, EventArgs.Empty);
     }
 
-    public static void RemoveOverride(string definition)
+    public static void RemoveOverride(string actionId)
     {
-        if (!Settings().Overrides.Remove(definition))
+        if (!Settings().Overrides.Remove(actionId))
         {
             return;
         }
@@ -123,14 +123,14 @@ public static class HotkeyOverrides
         _changed?.Invoke(null, EventArgs.Empty);
     }
 
-    public static EntryGroup? FindSymbolByBinding(string definition, ShortcutGesture hotKey)
+    public static EntryGroup? FindActionByBinding(string actionId, ShortcutGesture hotKey)
     {
         if (hotKey == null)
         {
             return null;
         }
 
-        return HotKeyRegistry.bindings.FirstOrDefault((EntryGroup group) => group.Id != definition && GetBindings(group.Id).Any((ShortcutGesture g) => g.Equals(hotKey)));
+        return HotKeyRegistry.bindings.FirstOrDefault((EntryGroup group) => group.Id != actionId && GetBindings(group.Id).Any((ShortcutGesture g) => g.Equals(hotKey)));
     }
 
     /// <summary>

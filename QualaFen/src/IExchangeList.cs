@@ -5,12 +5,12 @@ using System.Threading.Tasks;
 using Ixvanix.App.ViewModels.Exchanges;
 
 /// <summary>
-/// Selection is asynchronous; the overload with dataContext scopes the selection to a caller-given
-/// context string.
+/// Loading, removing and renaming are asynchronous; RenameExchangeAsync takes the new name as its
+/// second argument.
 /// </summary>
 internal interface IExchangeList : IDisposable
 {
-    Task SetBusyAsync(bool isBusy);
+    Task LoadAsync(bool addAllExchangesEntry);
 
     /// <summary>
     /// View over the exchange collection.
@@ -22,7 +22,7 @@ internal interface IExchangeList : IDisposable
     /// </summary>
     ObservableCollection<ExchangeViewModel> Items { get; }
 
-    Task SelectExchangeAsync(ExchangeViewModel exchangeViewModel);
+    Task RemoveExchangeAsync(ExchangeViewModel exchangeViewModel);
 
-    Task SelectExchangeAsync(ExchangeViewModel exchangeViewModel, string dataContext);
+    Task RenameExchangeAsync(ExchangeViewModel exchangeViewModel, string name);
 }

@@ -13,9 +13,9 @@ internal interface IItemsPanel : IDisposable
     ICollectionView View { get; }
 
     Task RefreshAsync();
-    Task SearchAsync(string searchText);
+    Task SearchAsync(string marketId);
     Task ClearAsync();
-    Task AddAsync(AlertViewModelBase item);
     Task RemoveAsync(AlertViewModelBase item);
-    Task SaveAsync();
+    Task ReactivateAsync(AlertViewModelBase item);
+    Task ClearTriggeredAsync();
 }

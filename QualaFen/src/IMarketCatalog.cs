@@ -10,10 +10,10 @@ using Ixvanix.App.ViewModels.Markets;
 /// </summary>
 internal interface IMarketCatalog : IDisposable
 {
-    Task<MarketViewModel> FindMarketAsync(string marketName, string symbol);
+    Task<MarketViewModel> FindMarketAsync(string exchangeId, string marketId);
     Task FilterExchangeAsync(ExchangeViewModel selectedExchange, Func<object, bool> filterPredicate);
 
-    Task AddMarketAsync(MarketViewModel market);
+    Task ToggleFavoriteAsync(MarketViewModel market);
 
     ObservableCollection<MarketViewModel> Items { get; }
 

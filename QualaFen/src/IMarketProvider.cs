@@ -3,14 +3,14 @@ using System.Threading.Tasks;
 using Ixvanix.App.Models;
 
 /// <summary>
-/// Markets are addressed by name; RenameMarketAsync takes the current name first and the new one
+/// Markets are addressed by id; each setter takes the market id first and the value to store
 /// second.
 /// </summary>
 internal interface IMarketProvider
 {
-    Task<MarketProps> GetMarketAsync(string marketName);
+    Task<MarketProps> GetMarketAsync(string marketId);
     Task<List<MarketProps>> GetMarketsAsync();
-    Task SetMarketEnabledAsync(string marketName, bool enabled);
-    Task SetMarketTypeAsync(string marketName, string marketType);
-    Task RenameMarketAsync(string marketName, string name);
+    Task SetFavoriteAsync(string marketId, bool isFavorite);
+    Task SetChartResolutionAsync(string marketId, string chartResolution);
+    Task SetChartStateAsync(string marketId, string chartState);
 }

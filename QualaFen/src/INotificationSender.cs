@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 public interface INotificationSender
 {
     /// <summary>
-    /// isPersistent marks a notification that stays until dismissed by id.
+    /// includeLog attaches the latest log file to the report.
     /// </summary>
-    Task SendNotificationAsync(string message, bool isPersistent, string title);
-    Task DismissNotificationAsync(string notificationId);
+    Task SendReportAsync(string text, bool includeLog, string email);
+    Task SendNoteAsync(string note);
 }

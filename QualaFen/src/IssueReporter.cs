@@ -18,13 +18,13 @@ public sealed class IssueReporter : INotificationSender
 
     private readonly IConfiguration _configuration;
 
-    public async Task DismissNotificationAsync(string note)
+    public async Task SendNoteAsync(string note)
     {
         // The note is wrapped in brackets and always sent with the log and no email.
-        await SendNotificationAsync($"[{note}]", true, null);
+        await SendReportAsync($"[{note}]", true, null);
     }
 
-    public async Task SendNotificationAsync(string text, bool includeLog, string email)
+    public async Task SendReportAsync(string text, bool includeLog, string email)
     {
         var payload = new SupportMessage
         {

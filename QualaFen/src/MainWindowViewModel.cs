@@ -198,15 +198,15 @@ public sealed partial class MainWindowViewModel : TabbedWindowViewModel, IBuildU
     {
         InitHeaderMenu();
         DialogsControl overlayDialogs = SubDialogOverlay.GetDialogsOverlay();
-        var dialogSnowflake = overlayDialogs.Create();
+        var dialogsOverlay = overlayDialogs.Create();
 
         var dialog = new InitializationDialogViewModel(this);
         dialog.Closed += (_, _) =>
         {
-            dialogSnowflake?.ShowStaticDialog(new TitledDialogViewModel(new SnowflakeWaveDialog()), true);
+            dialogsOverlay?.ShowStaticDialog(new TitledDialogViewModel(new SnowflakeWaveDialog()), true);
         };
 
-        dialogSnowflake?.ShowStaticDialog(dialog, true);
+        dialogsOverlay?.ShowStaticDialog(dialog, true);
     }
 
     /// <summary>

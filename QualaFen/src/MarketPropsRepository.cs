@@ -45,7 +45,7 @@ internal sealed class MarketPropsRepository : IMarketProvider
         return Task.FromResult(marketProps);
     }
 
-    public async Task RenameMarketAsync(string marketId, string chartState)
+    public async Task SetChartStateAsync(string marketId, string chartState)
     {
         IDatabase database = _storageService.GetDatabase("main");
 
@@ -66,7 +66,7 @@ internal sealed class MarketPropsRepository : IMarketProvider
         await Task.CompletedTask;
     }
 
-    public async Task SetMarketTypeAsync(string marketId, string chartResolution)
+    public async Task SetChartResolutionAsync(string marketId, string chartResolution)
     {
         IDatabase database = _storageService.GetDatabase("main");
 
@@ -79,13 +79,13 @@ internal sealed class MarketPropsRepository : IMarketProvider
             m.MarketId = marketId;
         }
         m.ChartResolution = chartResolution;
-        // Same find-or-create pattern as RenameMarketAsync; only ChartResolution changes.
+        // Same find-or-create pattern as SetChartStateAsync; only ChartResolution changes.
         col.Upsert(m);
 
         await Task.CompletedTask;
     }
 
-    public async Task SetMarketEnabledAsync(string marketId, bool isFavorite)
+    public async Task SetFavoriteAsync(string marketId, bool isFavorite)
     {
         IDatabase database = _storageService.GetDatabase("main");
 

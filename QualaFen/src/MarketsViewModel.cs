@@ -112,10 +112,10 @@ internal sealed class MarketsViewModel : TriggerViewModelBase, IMarketCatalog, I
     #region Public methods
     public async Task<MarketViewModel> FindMarketAsync(
        string exchangeId,
-       string symbol)
+       string marketId)
     {
         ExchangeBase exchangeModel = await _exchangeService.Get(exchangeId);
-        var marketModel = await _marketService.GetMarket(symbol, exchangeId);
+        var marketModel = await _marketService.GetMarket(marketId, exchangeId);
         var exchangeViewModel = new ExchangeViewModel(exchangeModel);
         var marketViewModel = new MarketViewModel(marketModel, exchangeViewModel);
 
@@ -278,13 +278,13 @@ internal sealed class MarketsViewModel : TriggerViewModelBase, IMarketCatalog, I
         }
     }
 
-    public async System.Threading.Tasks.Task AddMarketAsync(
+    public async System.Threading.Tasks.Task ToggleFavoriteAsync(
        MarketViewModel market)
     {
         // The favourite flag is flipped in the UI first, then saved with the new value.
         market.IsFavorite = !market.IsFavorite;
 
-        await _marketProvider.SetMarketEnabledAsync(market.Id, market.IsFavorite);
+        await _marketProvider.SetFavoriteAsync(market.Id, market.IsFavorite);
     }
 
     private async Task UpdateTickers(string exchangeId)

@@ -103,14 +103,14 @@ internal static partial class AutomationBridge
     //  Reading
     // =====================================================================
 
-    public static async Task<JObject> GetTree(bool includeAll) => Result(await UiAutomation.Tree(includeAll));
+    public static async Task<JObject> GetTree(bool includeProperties) => Result(await UiAutomation.Tree(includeProperties));
 
-    public static async Task<JObject> GetClickables(string query, bool includeHidden) =>
-        Result(await UiAutomation.Clickables(query, includeHidden));
+    public static async Task<JObject> GetClickables(string scope, bool includeHidden) =>
+        Result(await UiAutomation.Clickables(scope, includeHidden));
 
-    public static async Task<JObject> GetElement(string name, string scope)
+    public static async Task<JObject> GetValue(string target, string path)
     {
-        return await AnnotateAmbiguity(Result(await UiAutomation.Get(name, scope)), name);
+        return await AnnotateAmbiguity(Result(await UiAutomation.Get(target, path)), target);
     }
 
     public static Task<JObject> GetTailLog(int lines) =>
@@ -136,7 +136,7 @@ internal static partial class AutomationBridge
                 ["ok"] = true,
                 ["index"] = dialogs.IndexOf(match),
                 ["title"] = match.DisplayName,
-                ["selected"] = ReferenceEquals(match, DialogViewModelState())
+                ["selected"] = ReferenceEquals(match, SelectedDialog())
             };
         });
     }
@@ -148,7 +148,7 @@ internal static partial class AutomationBridge
         {
             var dialogs = AllOpenDialogs();
             var match = string.IsNullOrWhiteSpace(target)
-                ? DialogViewModelState()
+                ? SelectedDialog()
                 : target.StartsWith("#") && int.TryParse(target.Substring(1), out int index)
                     ? dialogs.ElementAtOrDefault(index)
                     : dialogs.FirstOrDefault(vm => vm.GetType().Name == target);
@@ -162,11 +162,11 @@ internal static partial class AutomationBridge
         });
     }
 
-    public static Task<JObject> GetWindowTree()
+    public static Task<JObject> ListTabs()
     {
         return Marshal(() =>
         {
-            var active = DialogViewModelState();
+            var active = SelectedDialog();
             var tabs = new JArray(AllOpenDialogs().Select((vm, i) => new JObject
             {
                 ["index"] = i,
@@ -177,24 +177,24 @@ internal static partial class AutomationBridge
         });
     }
 
-    public static async Task<JObject> WaitFor(string target, string condition, JToken value, int timeout)
+    public static async Task<JObject> WaitFor(string target, string path, JToken value, int timeoutSeconds)
     {
         // A JSON string is passed as its raw text. Other values are passed as compact JSON, so 5
         // becomes "5" and true becomes "true".
         string expected = value == null || value.Type == JTokenType.Null
             ? null
             : value.Type == JTokenType.String ? value.Value<string>() : value.ToString(Formatting.None);
-        return Result(await UiAutomation.Wait(target, condition, expected, timeout));
+        return Result(await UiAutomation.Wait(target, path, expected, timeoutSeconds));
     }
 
-    public static async Task<JObject> Screenshot(string mode, int index)
+    public static async Task<JObject> Screenshot(string mode, int scale)
     {
         bool desktop = string.Equals(mode, "desktop", StringComparison.OrdinalIgnoreCase);
         JObject result = desktop
             ? await DesktopSnapshot()
-            : Result(await UiAutomation.Screenshot(Path.Combine(Path.GetTempPath(), "qualafen-shots"), "qualafen", mode, index));
+            : Result(await UiAutomation.Screenshot(Path.Combine(Path.GetTempPath(), "qualafen-shots"), "qualafen", mode, scale));
         result["mode"] = desktop ? "desktop" : "window";
-        // The desktop result is passed as truncated, so it gets no activeTab.
+        // The desktop result gets no activeTab.
         return await AddContext(result, desktop);
     }
 
@@ -207,32 +207,32 @@ internal static partial class AutomationBridge
         var result = Result(await UiAutomation.Click(name));
         // The active-tab result is awaited but discarded. It only makes one round trip through the
         // UI thread after the action.
-        await RefreshForeground();
+        await ReadActiveTab();
         return result;
     }
 
     public static async Task<JObject> TypeInto(string target, string text, bool replace)
     {
         var result = Result(await UiAutomation.TypeInto(target, text, replace));
-        await RefreshForeground();
+        await ReadActiveTab();
         return result;
     }
 
-    public static async Task<JObject> InvokeAction(string target, string action, JToken arguments)
+    public static async Task<JObject> InvokeAction(string target, string command, JToken parameter)
     {
-        var result = Result(await UiAutomation.Invoke(target, action, Resolve(arguments)));
-        await RefreshForeground();
+        var result = Result(await UiAutomation.Invoke(target, command, Resolve(parameter)));
+        await ReadActiveTab();
         return await AnnotateAmbiguity(result, target);
     }
 
-    public static async Task<JObject> SetValue(string name, string scope, JToken value)
+    public static async Task<JObject> SetValue(string target, string path, JToken value)
     {
-        var result = Result(await UiAutomation.Set(name, scope, Resolve(value)));
-        await RefreshForeground();
-        return await AnnotateAmbiguity(result, name);
+        var result = Result(await UiAutomation.Set(target, path, Resolve(value)));
+        await ReadActiveTab();
+        return await AnnotateAmbiguity(result, target);
     }
 
-    public static async Task<JObject> PressKey(string key, string label)
+    public static async Task<JObject> PressKey(string key, string elementName)
     {
         if (string.IsNullOrWhiteSpace(key))
             return Fail("BAD_ARGS", "'key' is required, e.g. 'F5', 'Enter', 'Ctrl+F'.");
@@ -247,11 +247,11 @@ internal static partial class AutomationBridge
             if (window == null)
                 return Fail("NO_WINDOW", "The main window is not available.");
 
-            if (!string.IsNullOrWhiteSpace(label))
+            if (!string.IsNullOrWhiteSpace(elementName))
             {
-                var element = FindByName(window, label);
+                var element = FindByName(window, elementName);
                 if (element == null)
-                    return Fail("NOT_FOUND", "No element named '" + label + "'.");
+                    return Fail("NOT_FOUND", "No element named '" + elementName + "'.");
                 element.Focus();
             }
 
@@ -320,7 +320,7 @@ internal static partial class AutomationBridge
     }
 
     /// <summary>The dialog in the selected tab.</summary>
-    private static DialogViewModel DialogViewModelState()
+    private static DialogViewModel SelectedDialog()
     {
         var selected = (Application.Current?.MainWindow?.DataContext as TabbedWindowViewModel)
             ?.TabControl?.SelectedItem as ChromeTabItem;
@@ -350,21 +350,21 @@ internal static partial class AutomationBridge
         });
     }
 
-    private static Task<JObject> RefreshForeground()
+    private static Task<JObject> ReadActiveTab()
     {
         return Marshal(() => new JObject
         {
             ["ok"] = true,
-            ["activeTab"] = DialogViewModelState()?.DisplayName
+            ["activeTab"] = SelectedDialog()?.DisplayName
         });
     }
 
-    private static Task<JObject> AddContext(JObject result, bool truncated)
+    private static Task<JObject> AddContext(JObject result, bool isDesktop)
     {
         return Marshal(() =>
         {
-            if (!truncated)
-                result["activeTab"] = DialogViewModelState()?.DisplayName;
+            if (!isDesktop)
+                result["activeTab"] = SelectedDialog()?.DisplayName;
             return result;
         });
     }

@@ -60,7 +60,7 @@ internal static partial class McpTools
     {
         string exchangeId = McpEnvelope.Str(args, "exchangeId"), quote = McpEnvelope.Str(args, "quote"), sortBy = McpEnvelope.Str(args, "sortBy") ?? "volume";
         var lookup = await EnsureMarketsAsync(exchangeId);
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
 
         var tickerService = Svc<ITickerRequestService>();
@@ -96,7 +96,7 @@ internal static partial class McpTools
     static async Task<JObject> ScreenerAsync(string exchangeId, string preset, string quote)
     {
         var lookup = await EnsureMarketsAsync(exchangeId);
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
         if (string.IsNullOrWhiteSpace(preset))
             return Fail("INVALID_ARGUMENT", "preset is required; qualafen_presets lists the screener codes.");
@@ -117,7 +117,7 @@ internal static partial class McpTools
     static async Task<JObject> PresetsAsync(string exchangeId, string kind, string quote)
     {
         var lookup = await EnsureMarketsAsync(exchangeId);
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
         kind = string.IsNullOrWhiteSpace(kind) ? "both" : kind.Trim().ToLowerInvariant();
         if (kind != "both" && kind != "charts" && kind != "screener")
@@ -192,7 +192,7 @@ internal static partial class McpTools
     {
         string exchangeId = McpEnvelope.Str(args, "exchangeId"), preset = McpEnvelope.Str(args, "preset"), resolution = McpEnvelope.Str(args, "resolution");
         var lookup = await EnsureMarketsAsync(exchangeId);
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
 
         var marketIds = SplitList(McpEnvelope.Str(args, "marketIds"));
@@ -280,7 +280,7 @@ internal static partial class McpTools
     {
         string exchangeId = McpEnvelope.Str(args, "exchangeId"), marketId = McpEnvelope.Str(args, "marketId");
         var lookup = await EnsureMarketsAsync(exchangeId);
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
         if (lookup.Markets.All(m => m.Id != marketId))
             return Fail("NOT_FOUND", "No market '" + marketId + "' on this exchange. Look it up with qualafen_markets.");
@@ -357,7 +357,7 @@ internal static partial class McpTools
     static async Task<JObject> WatchlistAddAsync(string exchangeId, string marketIds, string resolution)
     {
         var lookup = await EnsureMarketsAsync(exchangeId);
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
         var ids = SplitList(marketIds);
         if (ids.Length == 0)

@@ -366,7 +366,7 @@ internal static partial class McpTools
             case "qualafen_ui_tree": return await AutomationBridge.GetTree(McpEnvelope.Bool(args, "properties", true));
             case "qualafen_ui_clickables": return await AutomationBridge.GetClickables(McpEnvelope.Str(args, "scope"), McpEnvelope.Bool(args, "includeHidden", false));
             case "qualafen_ui_click": return await AutomationBridge.ClickElement(McpEnvelope.Str(args, "element"));
-            case "qualafen_ui_get": return await AutomationBridge.GetElement(McpEnvelope.Str(args, "target"), McpEnvelope.Str(args, "path"));
+            case "qualafen_ui_get": return await AutomationBridge.GetValue(McpEnvelope.Str(args, "target"), McpEnvelope.Str(args, "path"));
             // value, parameter and expected are passed as raw tokens rather than strings, so the
             // bridge sees the JSON type the client sent. A missing args object gives null.
             case "qualafen_ui_set": return await AutomationBridge.SetValue(McpEnvelope.Str(args, "target"), McpEnvelope.Str(args, "path"), args?["value"]);
@@ -378,7 +378,7 @@ internal static partial class McpTools
             case "qualafen_screenshot":
                 return await AutomationBridge.Screenshot(McpEnvelope.Str(args, "mode"), McpEnvelope.Int(args, "scale", 1));
             case "qualafen_ui_key": return await AutomationBridge.PressKey(McpEnvelope.Str(args, "key"), McpEnvelope.Str(args, "element"));
-            case "qualafen_ui_focus": return await AutomationBridge.GetWindowTree();
+            case "qualafen_ui_focus": return await AutomationBridge.ListTabs();
             case "qualafen_ui_close_tab": return await AutomationBridge.CloseTab(McpEnvelope.Str(args, "target"));
             // Lines default to 0 here. The 1-500 range and the default of 50 are left to the
             // bridge.
@@ -397,9 +397,7 @@ internal static partial class McpTools
         // Error is set it is returned unchanged, so the caller sees the lookup's own code and
         // message.
         var lookup = await EnsureMarketsAsync(exchangeId);
-        // HasError() is true only when Error is null. So this branch runs when the lookup did set
-        // an error object.
-        if (!lookup.HasError())
+        if (!lookup.IsOk())
             return lookup.Error;
 
         IEnumerable<Market> list = lookup.Markets;
@@ -664,7 +662,7 @@ internal static partial class McpTools
         public JObject Error;
         public List<Market> Markets = new List<Market>();
 
-        public bool HasError()
+        public bool IsOk()
         {
             return Error == null;
         }

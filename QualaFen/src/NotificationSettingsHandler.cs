@@ -23,7 +23,7 @@ internal sealed class NotificationSettingsHandler : IPayloadHandler
     /// Shows a pop-up only when pop-ups are enabled; a null setting counts as disabled. Send errors
     /// are logged, not thrown.
     /// </summary>
-    public async Task HandlePayloadAsync(NotificationMessage option)
+    public async Task HandlePayloadAsync(NotificationMessage notification)
     {
         var settings = _settingService.GetSettings<SettingsCommon>();
 
@@ -34,7 +34,7 @@ internal sealed class NotificationSettingsHandler : IPayloadHandler
 
         try
         {
-            await SendOpt(option,
+            await ShowPopup(notification,
                 settings.SoundForPopupNotificationsEnabled.GetValueOrDefault(),
                 settings.PopupNotificationsShowInApp);
         }
@@ -44,12 +44,12 @@ internal sealed class NotificationSettingsHandler : IPayloadHandler
         }
     }
 
-    private static Task SendOpt(NotificationMessage option, bool playSound, bool inApp)
+    private static Task ShowPopup(NotificationMessage notification, bool playSound, bool inApp)
     {
         var notificationManager = new NotificationManager(System.Windows.Application.Current.Dispatcher);
 
         // Persistent notifications get a ten-day expiration; the rest get none.
-        TimeSpan? expiration = option.IsPersistent() ? TimeSpan.FromDays(10) : null;
+        TimeSpan? expiration = notification.IsPersistent() ? TimeSpan.FromDays(10) : null;
 
         // An empty area name is passed when not showing in the app; a non-empty one targets the
         // "WindowArea" area.
@@ -66,14 +66,14 @@ internal sealed class NotificationSettingsHandler : IPayloadHandler
             notificationManager.Show(
                 new NotificationContent()
                 {
-                    Title = option.Title,
-                    Message = option.GetMessage() + " : " + option.MarketUrl + " : " + option.AlertId,
-                    Type = option.NotificationType,
+                    Title = notification.Title,
+                    Message = notification.GetMessage() + " : " + notification.MarketUrl + " : " + notification.AlertId,
+                    Type = notification.NotificationType,
                     Icon = null,
                     Image = null,
-                    UserData = option,
-                    Timeout = option.Timeout,
-                    CloseOnClickingArea = option.IsPersistent()
+                    UserData = notification,
+                    Timeout = notification.Timeout,
+                    CloseOnClickingArea = notification.IsPersistent()
                 },
                 expirationTime: expiration,
                 areaName: area);

@@ -104,13 +104,13 @@ internal sealed class PopupNotificationSettingsViewModel : DialogViewModel<Popup
         try
         {
             // create alert and add dummy info
-            AlertTriggerInfo tr = AlertTriggerInfo.Sample();
-            tr.OptionalMessage = Loc.Get("Alerts.Notification.TestMessage");
+            AlertTriggerInfo triggerInfo = AlertTriggerInfo.Sample();
+            triggerInfo.OptionalMessage = Loc.Get("Alerts.Notification.TestMessage");
 
             // do popup
             await PopupNotificationService.HandlePayloadAsync(NotificationMessage.Create(
-                AlertFormatter.GetDefaultTitle(tr),
-                AlertFormatter.GetDefaultMessage(tr),
+                AlertFormatter.GetDefaultTitle(triggerInfo),
+                AlertFormatter.GetDefaultMessage(triggerInfo),
                 NotificationLevel.Information,
                 icon: null,
                 isPersistent: false,

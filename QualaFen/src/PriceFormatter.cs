@@ -46,8 +46,8 @@ public static class PriceFormatter
 
         // Uses "N" format, so group separators become Decimal tokens along with the point and
         // minus sign.
-        var para = decimal.Round(value, decimalPlaces, MidpointRounding.AwayFromZero).ToString("N" + decimalPlaces.ToString(), CultureInfo.InvariantCulture);
-        foreach (var ch in para)
+        var formatted = decimal.Round(value, decimalPlaces, MidpointRounding.AwayFromZero).ToString("N" + decimalPlaces.ToString(), CultureInfo.InvariantCulture);
+        foreach (var ch in formatted)
         {
             list.Add(new TextToken(char.IsDigit(ch) ? SegmentKind.Digit : SegmentKind.Decimal, ch.ToString()));
         }

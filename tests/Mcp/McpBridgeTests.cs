@@ -153,22 +153,22 @@ namespace QualaFen.Tests.Mcp
             string config = Path.Combine(TestContainer.TempDir(), "client", "mcp.json");
             var client = new McpServerEntry { Id = "test", DisplayName = "Test client" };
             client.SetTransport(McpConnectionMode.Automatic);
-            client.SetArguments(config);
+            client.SetConfigPath(config);
             client.GetArgList().Add("mcp-stdio");
-            Assert.True(McpConfigService.Connect(client).IsActive()); // no file yet: it is made
+            Assert.True(McpConfigService.Connect(client).IsSuccess()); // no file yet: it is made
             File.WriteAllText(config, "{\"theme\":\"dark\",\"mcpServers\":{\"other\":{\"command\":\"x\"}}}");
             Assert.False(McpConfigService.IsRegistered(client));
 
-            Assert.True(McpConfigService.Connect(client).IsActive());
+            Assert.True(McpConfigService.Connect(client).IsSuccess());
             Assert.True(McpConfigService.IsRegistered(client));
             var written = JObject.Parse(File.ReadAllText(config));
             Assert.Equal(("dark", "x", "mcp-stdio"), ((string)written["theme"], (string)written["mcpServers"]["other"]["command"], (string)written["mcpServers"]["qualafen"]["args"][0]));
-            Assert.True(McpConfigService.Disconnect(client).IsActive());
+            Assert.True(McpConfigService.Disconnect(client).IsSuccess());
             Assert.False(McpConfigService.IsRegistered(client));
             Assert.NotNull(JObject.Parse(File.ReadAllText(config))["mcpServers"]["other"]);
 
             File.WriteAllText(config, "not json");
-            Assert.False(McpConfigService.Connect(client).IsActive());
+            Assert.False(McpConfigService.Connect(client).IsSuccess());
             Assert.Equal("not json", File.ReadAllText(config));
         }
 

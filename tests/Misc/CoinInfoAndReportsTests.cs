@@ -91,7 +91,7 @@ namespace QualaFen.Tests.Misc
             File.WriteAllText(Path.Combine(dir, "Logs", "log-20240102.txt"), "newest line");
             var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["DataDir"] = dir }).Build();
 
-            await new IssueReporter(config).SendNotificationAsync("The chart froze", true, "me@example.org");
+            await new IssueReporter(config).SendReportAsync("The chart froze", true, "me@example.org");
             var report = Assert.Single(support.Received);
             Assert.Equal(("/service/reportIssue", "The chart froze", "me@example.org", "newest line"), (report.Path, report.Text, report.Email, report.Log));
         }

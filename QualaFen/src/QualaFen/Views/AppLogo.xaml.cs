@@ -45,7 +45,7 @@ namespace QualaFen.Views
 			this.CancelAnimation();
 		}
 
-		private Storyboard mlightsAnimation;
+		private Storyboard _lightsAnimation;
 		private void CheckAnimated()
 		{
 			// Storyboards need the named elements in the visual tree; before loading this waits
@@ -54,11 +54,11 @@ namespace QualaFen.Views
 				return;
 
 			// A non-null storyboard means the pulse is running, so it is never started twice.
-			if (IsAnimated && mlightsAnimation == null)
+			if (IsAnimated && _lightsAnimation == null)
 			{
-				mlightsAnimation = (Storyboard)Resources["Lights"];
+				_lightsAnimation = (Storyboard)Resources["Lights"];
 				// Controllable begin, so Stop can end it later.
-				mlightsAnimation.Begin(this, true);
+				_lightsAnimation.Begin(this, true);
 			}
 			else if (!IsAnimated)
 			{
@@ -68,10 +68,10 @@ namespace QualaFen.Views
 
 		private void CancelAnimation()
 		{
-			if (mlightsAnimation == null)
+			if (_lightsAnimation == null)
 				return;
-			mlightsAnimation.Stop(this);
-			mlightsAnimation = null;
+			_lightsAnimation.Stop(this);
+			_lightsAnimation = null;
 		}
 	}
 

@@ -13,25 +13,25 @@ namespace QualaFen.Views {
             {
                 return string.Empty;
             }
-            decimal multiplier = (decimal)obj;
+            decimal value = (decimal)obj;
             // Thresholds test the magnitude but divide the signed value, so -2500 gives "-2.5K".
-            decimal num = Math.Abs(multiplier);
-            if (num < new decimal(1000))
+            decimal magnitude = Math.Abs(value);
+            if (magnitude < new decimal(1000))
             {
-                return multiplier.ToString("0.##", culture);
+                return value.ToString("0.##", culture);
             }
-            if (num < new decimal(1000000))
+            if (magnitude < new decimal(1000000))
             {
                 // Rounding to one decimal can reach the next unit: 999,950 shows "1000K", not
                 // "1M".
-                return (multiplier / new decimal(1000)).ToString("0.#", culture) + "K";
+                return (value / new decimal(1000)).ToString("0.#", culture) + "K";
             }
-            if (num < new decimal(1000000000))
+            if (magnitude < new decimal(1000000000))
             {
-                return (multiplier / new decimal(1000000)).ToString("0.#", culture) + "M";
+                return (value / new decimal(1000000)).ToString("0.#", culture) + "M";
             }
             // Billions is the top unit, so 2.5e12 shows "2500B".
-            return (multiplier / new decimal(1000000000)).ToString("0.#", culture) + "B";
+            return (value / new decimal(1000000000)).ToString("0.#", culture) + "B";
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -12,16 +12,16 @@ namespace QualaFen.Views
 	/// </summary>
 	public sealed class EmailRecipientViewModel : ViewModelBase
 	{
-		private readonly SettingsEmail msettingsEmail;
-		private readonly EmailRecipientEntry memailModel;
+		private readonly SettingsEmail _settingsEmail;
+		private readonly EmailRecipientEntry _model;
 
 		public EmailRecipientViewModel(SettingsEmail settingsEmail, EmailRecipientEntry emailModel)
 		{
-			msettingsEmail = settingsEmail;
-			memailModel = emailModel;
+			_settingsEmail = settingsEmail;
+			_model = emailModel;
 		}
 
-		public EmailRecipientEntry Model => memailModel;
+		public EmailRecipientEntry Model => _model;
 
 		public string Email
 		{
@@ -95,7 +95,7 @@ namespace QualaFen.Views
 		/// </summary>
 		public override void RaisePropertyChanged(string property = null)
 		{
-			((Ixvanix.Models.Models.SettingsBase)msettingsEmail).Save();
+			((Ixvanix.Models.Models.SettingsBase)_settingsEmail).Save();
 			base.RaisePropertyChanged(property);
 		}
 	}

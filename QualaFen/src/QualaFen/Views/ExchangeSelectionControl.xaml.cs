@@ -15,9 +15,9 @@ namespace QualaFen.Views
 		/// Sets the exchange list as context before the markup loads, so bindings resolve at
 		/// creation.
 		/// </summary>
-		public ExchangeSelectionControl(ExchangeSelectionViewModel exchangeListObject)
+		public ExchangeSelectionControl(ExchangeSelectionViewModel viewModel)
 		{
-			DataContext = exchangeListObject;
+			DataContext = viewModel;
 			InitializeComponent();
 		}
 	}

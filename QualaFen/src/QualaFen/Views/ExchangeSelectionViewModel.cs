@@ -22,7 +22,7 @@ namespace QualaFen.Views
     internal sealed class ExchangeSelectionViewModel : EvtaRia.ViewModels.DialogViewModel<ExchangeSelectionControl> {
         private Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel selectedExchange;
         private Ixvanix.App.ViewModels.Markets.MarketViewModel selectedMarket;
-        private readonly bool cnlOnly;
+        private readonly bool includeAllExchanges;
         private readonly bool closeOnSelection, isTopLevel;
         private bool isMarketSelection;
         private IExchangeList viewModelService;
@@ -55,7 +55,7 @@ namespace QualaFen.Views
             this.SelectedMarket = market;
         }
 
-        public ExchangeSelectionViewModel( bool cnlOnly) { this.cnlOnly = cnlOnly; }
+        public ExchangeSelectionViewModel( bool includeAllExchanges) { this.includeAllExchanges = includeAllExchanges; }
         public override string Title { get => Loc.Get( "Exchange.AddNew"); }
         protected override System.Windows.Input.ICommand EscCommand { get => base.CloseCommand; }
         /// <summary>
@@ -134,68 +134,68 @@ namespace QualaFen.Views
         /// follow the same loop.
         /// </summary>
         public void AddExchangeSelectedHandler( System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action) {
-            System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action2 = this.exchangeSelected;
+            System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> current = this.exchangeSelected;
             while (true)
             {
-                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action3 = action2;
-                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action4 = ( System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>)System.Delegate.Combine( action3, action);
-                action2 = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>>( ref this.exchangeSelected, action4, action3);
-                if ((object)action2 == (object)action3)
+                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> expected = current;
+                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> updated = ( System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>)System.Delegate.Combine( expected, action);
+                current = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>>( ref this.exchangeSelected, updated, expected);
+                if ((object)current == (object)expected)
                     break;
             }
         }
         public void RemoveExchangeSelectedHandler( System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action) {
-            System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action2 = this.exchangeSelected;
+            System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> current = this.exchangeSelected;
             while (true)
             {
-                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action3 = action2;
-                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> action4 = ( System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>)System.Delegate.Remove( action3, action);
-                action2 = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>>( ref this.exchangeSelected, action4, action3);
-                if ((object)action2 == (object)action3)
+                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> expected = current;
+                System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel> updated = ( System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>)System.Delegate.Remove( expected, action);
+                current = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>>( ref this.exchangeSelected, updated, expected);
+                if ((object)current == (object)expected)
                     break;
             }
         }
         public void AddCancelHandler( System.Action action) {
-            System.Action action2 = this.cancelRequested;
+            System.Action current = this.cancelRequested;
             while (true)
             {
-                System.Action action3 = action2;
-                System.Action action4 = ( System.Action)System.Delegate.Combine( action3, action);
-                action2 = System.Threading.Interlocked.CompareExchange<System.Action>( ref this.cancelRequested, action4, action3);
-                if ((object)action2 == (object)action3)
+                System.Action expected = current;
+                System.Action updated = ( System.Action)System.Delegate.Combine( expected, action);
+                current = System.Threading.Interlocked.CompareExchange<System.Action>( ref this.cancelRequested, updated, expected);
+                if ((object)current == (object)expected)
                     break;
             }
         }
         public void RemoveCancelHandler( System.Action action) {
-            System.Action action2 = this.cancelRequested;
+            System.Action current = this.cancelRequested;
             while (true)
             {
-                System.Action action3 = action2;
-                System.Action action4 = ( System.Action)System.Delegate.Remove( action3, action);
-                action2 = System.Threading.Interlocked.CompareExchange<System.Action>( ref this.cancelRequested, action4, action3);
-                if ((object)action2 == (object)action3)
+                System.Action expected = current;
+                System.Action updated = ( System.Action)System.Delegate.Remove( expected, action);
+                current = System.Threading.Interlocked.CompareExchange<System.Action>( ref this.cancelRequested, updated, expected);
+                if ((object)current == (object)expected)
                     break;
             }
         }
         public void AddMarketSelectedHandler( System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action) {
-            System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action2 = this.marketSelected;
+            System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> current = this.marketSelected;
             while (true)
             {
-                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action3 = action2;
-                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action4 = ( System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>)System.Delegate.Combine( action3, action);
-                action2 = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>>( ref this.marketSelected, action4, action3);
-                if ((object)action2 == (object)action3)
+                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> expected = current;
+                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> updated = ( System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>)System.Delegate.Combine( expected, action);
+                current = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>>( ref this.marketSelected, updated, expected);
+                if ((object)current == (object)expected)
                     break;
             }
         }
         public void RemoveMarketSelectedHandler( System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action) {
-            System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action2 = this.marketSelected;
+            System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> current = this.marketSelected;
             while (true)
             {
-                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action3 = action2;
-                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> action4 = ( System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>)System.Delegate.Remove( action3, action);
-                action2 = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>>( ref this.marketSelected, action4, action3);
-                if ((object)action2 == (object)action3)
+                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> expected = current;
+                System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel> updated = ( System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>)System.Delegate.Remove( expected, action);
+                current = System.Threading.Interlocked.CompareExchange<System.Action<Ixvanix.App.ViewModels.Markets.MarketViewModel>>( ref this.marketSelected, updated, expected);
+                if ((object)current == (object)expected)
                     break;
             }
         }
@@ -248,7 +248,7 @@ namespace QualaFen.Views
             try {
                 // This must finish before the view is read, because the emptiness checks below
                 // depend on it.
-                await this.ViewModelService.SetBusyAsync( this.cnlOnly);
+                await this.ViewModelService.LoadAsync( this.includeAllExchanges);
                 // Three start-up cases. With no preselection and markets optional, the first
                 // visible exchange is selected. With no preselection and a market required, the
                 // last used exchange is reopened, or the first one if it is gone. With a

@@ -22,9 +22,9 @@ namespace QualaFen.Views
         /// every run.
         /// </summary>
         private static System.Windows.Media.ImageBrush CreateNoiseBrush() {
-            const int islandWidth = 128;
-            const int islandHeight = 128;
-            var pixels = new byte[islandWidth * islandHeight * 4];
+            const int tileWidth = 128;
+            const int tileHeight = 128;
+            var pixels = new byte[tileWidth * tileHeight * 4];
             var random = new Random(7);
             for (var i = 0; i < pixels.Length; i += 4) {
                 // Alpha is between 0 and 11. Half the pixels are black and the rest have colour
@@ -43,14 +43,14 @@ namespace QualaFen.Views
             }
 
             var source = System.Windows.Media.Imaging.BitmapSource.Create(
-                islandWidth,
-                islandHeight,
+                tileWidth,
+                tileHeight,
                 96d,
                 96d,
                 System.Windows.Media.PixelFormats.Pbgra32,
                 null,
                 pixels,
-                islandWidth * 4);
+                tileWidth * 4);
 
             source.Freeze();
 
@@ -58,7 +58,7 @@ namespace QualaFen.Views
                 TileMode = System.Windows.Media.TileMode.Tile,
                 Stretch = System.Windows.Media.Stretch.None,
                 ViewportUnits = System.Windows.Media.BrushMappingMode.Absolute,
-                Viewport = new System.Windows.Rect(0, 0, islandWidth, islandHeight)
+                Viewport = new System.Windows.Rect(0, 0, tileWidth, tileHeight)
             };
 
             overlay.Freeze();

@@ -433,9 +433,9 @@ namespace Ixvanix.App.ViewModels
 
         public void RefreshBarSingle(string tickerId, CandleInfo candle)
         {
-            var cancleStr = JsonConvert.SerializeObject(candle,
+            var candleJson = JsonConvert.SerializeObject(candle,
                 new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
-            BrowserContainer.ExecuteJsMethod(Browser, $"RefreshBarSingle({JsonConvert.SerializeObject(tickerId ?? string.Empty)}, {cancleStr});");
+            BrowserContainer.ExecuteJsMethod(Browser, $"RefreshBarSingle({JsonConvert.SerializeObject(tickerId ?? string.Empty)}, {candleJson});");
         }
 
         public void ForceUpdate()

@@ -34,8 +34,8 @@ namespace Ixvanix.App.Services.HttpHandlers
         public void CandleHover(string msg)
         {
             // The message is split on colons, and the first part is read as a timestamp.
-            var t = msg.Split(':');
-            var timestamp = Int64.TryParse(t[0], out var nts);
+            var parts = msg.Split(':');
+            var parsed = Int64.TryParse(parts[0], out var timestamp);
         }
 
         public async Task SaveChart(string chartId, string content)

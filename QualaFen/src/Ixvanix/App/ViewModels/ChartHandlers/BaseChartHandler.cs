@@ -59,8 +59,8 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             // Must match the key built in GetCandlesWithCache, e.g. market 42 at "60" gives
             // "42_60", or updates land in a cache that is never read.
             var key = $"{obj.Market.Id}_{obj.Resolution}";
-            var info = Cache.GetOrAdd(key, k => new CandleCache());
-            info.Upsert(obj.Candle);
+            var cache = Cache.GetOrAdd(key, k => new CandleCache());
+            cache.Upsert(obj.Candle);
         }
         protected ChromiumWebBrowser Browser { get; private set; }
 
@@ -171,13 +171,13 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             string resolution)
         {
             var key = $"{market.Id}_{resolution}";
-            var info = Cache.GetOrAdd(key, k => new CandleCache());
-            if (info.TryGetCached(fromTime, toTime, resolution, out var candles))
+            var cache = Cache.GetOrAdd(key, k => new CandleCache());
+            if (cache.TryGetCached(fromTime, toTime, resolution, out var candles))
                 return candles;
 
             EnsureSubscribedToCandles(market, resolution);
             candles = await MarketRequests.GetBars(market, fromTime, toTime, resolution);
-            info.AddRange(candles);
+            cache.AddRange(candles);
             return candles;
         }
 

@@ -130,14 +130,14 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
         protected override Task PersistState(MultiChartItem item, string state)
         {
             if (!_isWorkspaceCell)
-                return MarketPropsService!.RenameMarketAsync(item.Market.Id, state);
+                return MarketPropsService!.SetChartStateAsync(item.Market.Id, state);
             return MultiChartsRequests.UpdateChartState(item.Id, state, DialogId);
         }
 
         protected override Task PersistResolution(MultiChartItem item, string resolution)
         {
             if (!_isWorkspaceCell)
-                return MarketPropsService!.SetMarketTypeAsync(item.Market.Id, resolution);
+                return MarketPropsService!.SetChartResolutionAsync(item.Market.Id, resolution);
             return MultiChartsRequests.UpdateInterval(item.Id, resolution);
         }
 

@@ -112,11 +112,11 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                 // directory.
                 if (fileRelativePath.EndsWith("index.html"))
                 {
-                    var settingsService = SettingService.GetSettings<SettingsCommon>();
+                    var commonSettings = SettingService.GetSettings<SettingsCommon>();
                     var settingsCharts = SettingService.GetSettings<SettingsCharts>();
 
                     var htmlContent = ContentHelper.GetManifestResourceContent("Ixvanix.App.Resources.Pages.multichart.html", null);
-                    htmlContent = htmlContent.Replace("{timezone}", settingsService.TradingViewTimeZoneId);
+                    htmlContent = htmlContent.Replace("{timezone}", commonSettings.TradingViewTimeZoneId);
                     htmlContent = htmlContent.Replace("{locale}", LocaleProvider.GetCurrentCultureName());
                     htmlContent = htmlContent.Replace("{chart_font_size}", settingsCharts.ChartFontSize.ToString(CultureInfo.InvariantCulture));
                     htmlContent = htmlContent.Replace("{show_study_last_value}", settingsCharts.ShowIndicatorValuesOnScale ? "true" : "false");

@@ -103,7 +103,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             CurrentInterval = interval;
 
             // The interval is saved per market so the next page build starts on it.
-            await MarketPropsService.SetMarketTypeAsync(CurrentMarket.Id, interval);
+            await MarketPropsService.SetChartResolutionAsync(CurrentMarket.Id, interval);
         }
 
         [HttpMethod("GET", "/config")]
@@ -111,13 +111,13 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
         {
             var resolutions = await ChartRequestsService.GetResolutions(_currentExchange.Id);
 
-            ChartConfig settings = new ChartConfig
+            ChartConfig config = new ChartConfig
             {
                 SupportedResolutions = resolutions.Select(x => x.Resolution).ToList(),
                 SupportsSearch = true
             };
 
-            args.Response.WriteString(settings.ToJsonString(), "application/json");
+            args.Response.WriteString(config.ToJsonString(), "application/json");
         }
 
         [HttpMethod("GET", "/symbols")]
@@ -152,8 +152,8 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                 var resolutions = await ChartRequestsService.GetResolutions(_currentExchange.Id);
 
                 var marketProps = await MarketPropsService.GetMarketAsync(CurrentMarket.Id);
-                var dlg = SettingService.GetSettings<SettingsCommon>();
-                var timeScaleTab = SettingService.GetSettings<SettingsCharts>();
+                var commonSettings = SettingService.GetSettings<SettingsCommon>();
+                var chartSettings = SettingService.GetSettings<SettingsCharts>();
                 // The saved chart resolution wins; when none is stored, the first resolution the
                 // exchange reports is used, and CurrentInterval stays null if the exchange returns
                 // none.
@@ -178,14 +178,14 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
                     .Replace("{chartId}", _tradingViewModel.MultiChartItem?.Id)
                     .Replace("{default_studies_template}", defaultTemplates ?? "")
                     .Replace("{saved_chart}", savedChart ?? "")
-                    .Replace("{preserve_template_style}", timeScaleTab.PreserveTemplateStyleOnInitialLoad.ToString().ToLower()) // JS lower case boolean
+                    .Replace("{preserve_template_style}", chartSettings.PreserveTemplateStyleOnInitialLoad.ToString().ToLower()) // JS lower case boolean
                     .Replace("{symbol}", CurrentMarket.Model.Symbol ?? "")
                     .Replace("{service_url}", HttpServer.Url + '/' + HttpRequestHandlerId)
                     .Replace("{theme}", AppSkin.Current.IsLight ? "Light" : "Dark")
-                    .Replace("{timezone}", dlg.TradingViewTimeZoneId)
+                    .Replace("{timezone}", commonSettings.TradingViewTimeZoneId)
                     .Replace("{locale}", LocaleProvider.GetTradingViewLocaleName())
-                    .Replace("{chart_font_size}", timeScaleTab.ChartFontSize.ToString(CultureInfo.InvariantCulture))
-                    .Replace("{show_study_last_value}", (timeScaleTab.ShowIndicatorValuesOnScale ? "true" : "false"));
+                    .Replace("{chart_font_size}", chartSettings.ChartFontSize.ToString(CultureInfo.InvariantCulture))
+                    .Replace("{show_study_last_value}", (chartSettings.ShowIndicatorValuesOnScale ? "true" : "false"));
 
                 file = new MemoryStream(Encoding.UTF8.GetBytes(template));
             }
@@ -203,9 +203,9 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
 
             // The extension comes from the requested path even for the generated index page, so it
             // is served with the HTML type.
-            var contentType = Path.GetExtension(physicalPath);
+            var extension = Path.GetExtension(physicalPath);
 
-            args.Response.Headers.Add(new HttpHeader("Content-Type", contentType.GetHttpMimeType()));
+            args.Response.Headers.Add(new HttpHeader("Content-Type", extension.GetHttpMimeType()));
             args.Response.Headers.Add(new HttpHeader("Content-Length", file.Length.ToString()));
 
             args.Response.Write(file);

@@ -186,7 +186,7 @@ namespace Ixvanix.App.ViewModels.Chrome
             RaisePropertyChanged(() => IsDarkMode);
             RaisePropertyChanged(() => IsLightMode);
 
-            LoadApps();
+            LoadAppName();
         }
 
         private void OverlayOnClosedAll(object? sender, UIElement e)
@@ -229,10 +229,10 @@ namespace Ixvanix.App.ViewModels.Chrome
         public void OnBuiltUp()
         {
             EnsurePromotedApps();
-            LoadApps();
+            LoadAppName();
         }
 
-        private async Task LoadApps()
+        private async Task LoadAppName()
         {
             AppName = "QualaFen";
             RaisePropertyChanged(() => AppName);

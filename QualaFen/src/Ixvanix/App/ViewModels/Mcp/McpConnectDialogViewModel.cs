@@ -98,13 +98,13 @@ namespace Ixvanix.App.ViewModels.Mcp
 
         public string Command => Selected?.Command;
 
-        public string ConfigPath => Selected?.GetArguments();
+        public string ConfigPath => Selected?.GetConfigPath();
 
-        public bool HasConfigPath => !string.IsNullOrEmpty(Selected?.GetArguments());
+        public bool HasConfigPath => !string.IsNullOrEmpty(Selected?.GetConfigPath());
 
         // displayed path of the client's config file (null when the client has none)
         public string ConfigPathLabel =>
-            this.HasConfigPath ? Loc.Get("Mcp.Connect.Auto.Path", Selected.GetArguments()) : null;
+            this.HasConfigPath ? Loc.Get("Mcp.Connect.Auto.Path", Selected.GetConfigPath()) : null;
 
         public bool IsSelectedInstalled => Selected != null && Selected.IsInstalled();
 
@@ -114,7 +114,7 @@ namespace Ixvanix.App.ViewModels.Mcp
             : null;
 
         // "Get it" button: shown when the client has a home page and isn't installed yet
-        public bool HasHomeUrl => !string.IsNullOrEmpty(Selected?.GetHint()) && !IsSelectedInstalled;
+        public bool HasHomeUrl => !string.IsNullOrEmpty(Selected?.GetHomeUrl()) && !IsSelectedInstalled;
 
         public string GetItLabel => Selected != null
             ? Loc.Get("Mcp.Connect.Get", Selected.DisplayName)
@@ -137,7 +137,7 @@ namespace Ixvanix.App.ViewModels.Mcp
         /// <summary>
         /// Searches PATH each time it is read; RaiseAll re-reads it on every change.
         /// </summary>
-        public bool IsCommandOnPath => IsCommand && ResolveOnPath(Selected.GetDescription()) != null;
+        public bool IsCommandOnPath => IsCommand && ResolveOnPath(Selected.GetExecutable()) != null;
 
         public string CommandHint
         {
@@ -147,7 +147,7 @@ namespace Ixvanix.App.ViewModels.Mcp
                     return null;
 
                 return !IsCommandOnPath
-                    ? Loc.Get("Mcp.Connect.Command.NotOnPath", Selected.GetDescription(), Selected.DisplayName)
+                    ? Loc.Get("Mcp.Connect.Command.NotOnPath", Selected.GetExecutable(), Selected.DisplayName)
                     : Loc.Get("Mcp.Connect.Command.OnPath");
             }
         }
@@ -183,11 +183,11 @@ namespace Ixvanix.App.ViewModels.Mcp
             // Only automatic clients are written to their config; other modes rely on the shown
             // steps and snippets.
             var result = McpConfigService.Connect(Selected);
-            _resultMessage = result.GetLabel();
-            _resultIsError = !result.IsActive();
+            _resultMessage = result.GetMessage();
+            _resultIsError = !result.IsSuccess();
             // a success means the client is all configured now, so the collapsible steps stay hidden;
             // a failure keeps them visible so the user has the manual instructions right away
-            if (!result.IsActive())
+            if (!result.IsSuccess())
                 _showManualSteps = true;
 
             RaiseAll();
@@ -197,14 +197,14 @@ namespace Ixvanix.App.ViewModels.Mcp
         {
             // Unlike OnConnect, a failure here does not reveal the manual steps.
             var result = McpConfigService.Disconnect(Selected);
-            _resultMessage = result.GetLabel();
-            _resultIsError = !result.IsActive();
+            _resultMessage = result.GetMessage();
+            _resultIsError = !result.IsSuccess();
             RaiseAll();
         }
 
         private void OnOpenFolder()
         {
-            var path = Selected?.GetArguments();
+            var path = Selected?.GetConfigPath();
             if (string.IsNullOrEmpty(path))
                 return;
 
@@ -239,8 +239,8 @@ namespace Ixvanix.App.ViewModels.Mcp
         {
             try
             {
-                if (!string.IsNullOrEmpty(Selected?.GetHint()))
-                    Process.Start(Selected.GetHint());
+                if (!string.IsNullOrEmpty(Selected?.GetHomeUrl()))
+                    Process.Start(Selected.GetHomeUrl());
             }
             catch (System.Exception e)
             {
