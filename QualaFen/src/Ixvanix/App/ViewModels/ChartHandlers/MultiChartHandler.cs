@@ -24,7 +24,6 @@ using System.Threading.Tasks;
 using ChartConfig = Ixvanix.Models.Models.Chart.ChartConfig;
 using ChartResolution = Ixvanix.Models.Models.ChartResolution;
 using File = System.IO.File;
-using PointF = System.Windows.Point;
 
 namespace Ixvanix.App.ViewModels.ChartHandlers
 {
