@@ -242,7 +242,7 @@ public sealed class ShortcutGesture : InputGesture, IEquatable<ShortcutGesture>
         }
 
         parts.Add(KeyName(GetKey()));
-        return string.Join("+", (IEnumerable<string>) parts);
+        return string.Join("+", parts);
     }
 
     private static string KeyName(Key key)

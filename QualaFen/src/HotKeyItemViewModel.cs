@@ -75,7 +75,7 @@ internal sealed class HotKeyItemViewModel : ViewModelBase {
                 _shortcut = String.Empty;
                 SetError(null, false);
                 // Passing a null override removes the user's shortcut for this action.
-                HotkeyOverrides.SetOverride(_action.Id, (ShortcutGesture) null);
+                HotkeyOverrides.SetOverride(_action.Id, null);
             }
             else {
                 if (!ShortcutGesture.TryParse(value, out var parsed)) {

@@ -54,14 +54,14 @@ internal sealed class HotKeySettingsViewModel : DialogViewModel<HotkeysSettingsV
     /// </summary>
     protected override Task OnLoaded()
     {
-        ((INotifyPropertyChanged)Loc.Current).PropertyChanged += OnLocalizationChanged;
+        Loc.Current.PropertyChanged += OnLocalizationChanged;
         RefreshOverrides();
         return base.OnLoaded();
     }
 
     protected override Task OnClosing(CancelEventArgs e)
     {
-        ((INotifyPropertyChanged)Loc.Current).PropertyChanged -= OnLocalizationChanged;
+        Loc.Current.PropertyChanged -= OnLocalizationChanged;
         return base.OnClosing(e);
     }
 

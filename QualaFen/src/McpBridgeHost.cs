@@ -66,8 +66,7 @@ static class McpBridgeHost
 
     public static void WriteError(HttpRequestArgs ctx, string code, string message)
     {
-        // Cast to object so the already serialized envelope is written unchanged.
-        WriteJson(ctx, (object)McpEnvelope.Fail(code, message).ToString(Formatting.Indented));
+        WriteJson(ctx, McpEnvelope.Fail(code, message).ToString(Formatting.Indented));
     }
 
 }

@@ -95,7 +95,7 @@ namespace QualaFen.Views
 		/// </summary>
 		public override void RaisePropertyChanged(string property = null)
 		{
-			((Ixvanix.Models.Models.SettingsBase)_settingsEmail).Save();
+			_settingsEmail.Save();
 			base.RaisePropertyChanged(property);
 		}
 	}

@@ -20,7 +20,7 @@ namespace QualaFen.Views
 		{
 			ExchangeViewModel exchangeViewModel = (ExchangeViewModel)value;
 			object result;
-			if (exchangeViewModel == null || (object)exchangeViewModel.Model == null)
+			if (exchangeViewModel == null || exchangeViewModel.Model == null)
 			{
 				result = null;
 			}
@@ -29,7 +29,7 @@ namespace QualaFen.Views
 				var model = exchangeViewModel.Model;
 				// The pack URI points at Resources/logo.png inside the model's own assembly, so
 				// each exchange ships its own logo.
-				result = "pack://application:,,,/" + ((object)model).GetType().Assembly.GetName().Name + ";Component/Resources/logo.png";
+				result = "pack://application:,,,/" + model.GetType().Assembly.GetName().Name + ";Component/Resources/logo.png";
 			}
 			return result;
 		}

@@ -115,7 +115,7 @@ namespace QualaFen.Views
             get => this.selectedExchange;
             set {
                 this.selectedExchange = value;
-                this.RaisePropertyChanged<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>( ( Expression<Func<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>>)( () => this.SelectedExchange));
+                this.RaisePropertyChanged<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>( () => this.SelectedExchange);
             }
         }
 
@@ -124,7 +124,7 @@ namespace QualaFen.Views
             get => this.selectedMarket;
             private set {
                 this.selectedMarket = value;
-                this.RaisePropertyChanged<Ixvanix.App.ViewModels.Markets.MarketViewModel>( ( Expression<Func<Ixvanix.App.ViewModels.Markets.MarketViewModel>>)( () => this.SelectedMarket));
+                this.RaisePropertyChanged<Ixvanix.App.ViewModels.Markets.MarketViewModel>( () => this.SelectedMarket);
             }
         }
 
@@ -296,8 +296,8 @@ namespace QualaFen.Views
                 this.SelectExchange( this.ViewModelService.Items.FirstOrDefault<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>());
             if (this.ViewModelService.Items.Any<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>() && this.SelectedExchange == null)
                 this.SelectExchange( this.ViewModelService.Items.FirstOrDefault<Ixvanix.App.ViewModels.Exchanges.ExchangeViewModel>());
-            this.RaisePropertyChanged<bool>( ( System.Linq.Expressions.Expression<System.Func<bool>>)( () => this.HasItems));
-            this.RaisePropertyChanged<bool>( ( System.Linq.Expressions.Expression<System.Func<bool>>)( () => this.HasItemsExceptAllExchanges));
+            this.RaisePropertyChanged<bool>( () => this.HasItems);
+            this.RaisePropertyChanged<bool>( () => this.HasItemsExceptAllExchanges);
         }
         private void SelectMarket( Ixvanix.App.ViewModels.Markets.MarketViewModel marketViewModel)
         {
@@ -325,8 +325,8 @@ namespace QualaFen.Views
                 this.SelectedExchange = e;
                 this.SelectedMarket = null;
                 this.RaiseExchangeSelected( this.SelectedExchange);
-                this.RaisePropertyChanged<bool>( ( Expression<Func<bool>>)( () => this.HasItems));
-                this.RaisePropertyChanged<bool>( ( System.Linq.Expressions.Expression<System.Func<bool>>)( () => this.HasItemsExceptAllExchanges));
+                this.RaisePropertyChanged<bool>( () => this.HasItems);
+                this.RaisePropertyChanged<bool>( () => this.HasItemsExceptAllExchanges);
             } catch ( System.Exception ex) {
                 this.Logger.LogError( ex, "Exchange selection vm exchange selection", Array.Empty<object>());
             }

@@ -22,7 +22,7 @@ namespace Ixvanix.App.Services.HttpHandlers
         /// Built on first use and then reused; the null check is not locked, so two concurrent
         /// first requests may each build one.
         /// </summary>
-        private static McpRpc Protocol => _protocol ??= new McpRpc(McpBridge.Host, (IMcpToolSet)McpChartTools.Instance);
+        private static McpRpc Protocol => _protocol ??= new McpRpc(McpBridge.Host, McpChartTools.Instance);
         private static McpRpc _protocol;
 
         public Task LogRequestError(Exception exception)

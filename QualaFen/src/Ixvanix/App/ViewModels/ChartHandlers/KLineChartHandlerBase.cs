@@ -43,7 +43,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             // Pending bars are flushed every 250 ms on a thread pool thread. That caps how often
             // the page has to redraw, no matter how fast candles arrive.
             _pushTimer = new System.Threading.Timer(_ => PushPendingBars(), null, PushInterval, PushInterval);
-            ((INotifyPropertyChanged) Loc.Current).PropertyChanged += OnLanguageChanged;
+            Loc.Current.PropertyChanged += OnLanguageChanged;
         }
 
         public string ServiceUrl => RalroRel.HttpServer.HttpServer.Url + "/" + HttpRequestHandlerId;
@@ -608,7 +608,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             // browser and skips the script call.
             _cefBrowser = null;
             _pushTimer.Dispose();
-            ((INotifyPropertyChanged) Loc.Current).PropertyChanged -= OnLanguageChanged;
+            Loc.Current.PropertyChanged -= OnLanguageChanged;
             if (_commonSettings != null) _commonSettings.PropertyChanged -= OnCommonSettingChanged;
             base.Dispose();
         }
