@@ -70,8 +70,7 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
             if (CoinInfo == null)
                 return _marketVm?.BaseCurrency;
 
-            var name = $"{CoinInfo.Name} ({CoinInfo.Symbol}) : {ChartResolutionFormatter.ToChartInterval(_resolution)}";
-            return name;
+            return $"{CoinInfo.Name} ({CoinInfo.Symbol}) : {ChartResolutionFormatter.ToChartInterval(_resolution)}";
         }
     }
 
@@ -141,8 +140,7 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
             await _builtUp.Task;
             RaisePropertyChanged(nameof(ExchangeName));
             RaisePropertyChanged(nameof(AssetName));
-            var coinInfo = await CoinInfoRequestsService.GetBasicAssetInfo(_marketVm.BaseCurrency);
-            CoinInfo = coinInfo;
+            CoinInfo = await CoinInfoRequestsService.GetBasicAssetInfo(_marketVm.BaseCurrency);
             RaisePropertyChanged(nameof(AssetName));
         }
         catch (Exception ex)
@@ -192,8 +190,7 @@ class AddToMultiChartViewModel : DialogViewModel<AddToMultiChartDialog>, IBuildU
     {
         if (SelectedWorkspace?.Name == "Create new")
         {
-            var id = await WorkspaceRequestService.Add(NewWorkspaceName);
-            return id;
+            return await WorkspaceRequestService.Add(NewWorkspaceName);
         }
 
         return SelectedWorkspace?.Id;

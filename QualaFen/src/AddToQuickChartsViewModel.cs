@@ -89,8 +89,7 @@ internal sealed class AddToQuickChartsViewModel : DialogViewModel<AddToChartsDia
                 SelectedResolution = defaultResolution.Resolution;
             }
 
-            var coinInfo = await CoinInfoRequestsService.GetBasicAssetInfo(ViewModel.BaseCurrency);
-            CoinInfo = coinInfo;
+            CoinInfo = await CoinInfoRequestsService.GetBasicAssetInfo(ViewModel.BaseCurrency);
             // AssetName is computed from CoinInfo, so its change must be raised separately.
             RaisePropertyChanged("AssetName");
         }

@@ -102,8 +102,7 @@ internal sealed class AlertListViewModel : TriggerViewModelBase, IItemsPanel, ID
         var alert = await _alertRequestsService.Get(alertId);
         if (alert != null)
         {
-            var item = await _CreateItem(alert);
-            return item;
+            return await _CreateItem(alert);
         }
 
         return null;
@@ -208,9 +207,7 @@ internal sealed class AlertListViewModel : TriggerViewModelBase, IItemsPanel, ID
             {
                 // Coin info is looked up only after the view model exists, because the base symbol
                 // comes from its Market.
-                var coinInfo = await _coinInfoRequestsService.GetBasicAssetInfo(viewModel.Market.BaseSymbol);
-
-                viewModel.CoinInfo = coinInfo;
+                viewModel.CoinInfo = await _coinInfoRequestsService.GetBasicAssetInfo(viewModel.Market.BaseSymbol);
             }
         }
 

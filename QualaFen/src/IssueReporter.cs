@@ -69,8 +69,6 @@ public sealed class IssueReporter : INotificationSender
         using var fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         using var sr = new StreamReader(fs);
 
-        var text = sr.ReadToEnd();
-
-        return text;
+        return sr.ReadToEnd();
     }
 }

@@ -364,8 +364,7 @@ namespace Ixvanix.App.ViewModels.ChartHandlers
             var chartId = args.Request.Path.Split('/')[1];
             // Ids are matched exactly. An unknown id yields null, and each endpoint then ends
             // without touching the chart.
-            var item = _viewModel.Items.FirstOrDefault(x => x.Id == chartId);
-            return item;
+            return _viewModel.Items.FirstOrDefault(x => x.Id == chartId);
         }
 
         /// <summary>
