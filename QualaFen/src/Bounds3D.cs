@@ -6,11 +6,11 @@ public struct Bounds3D
     /// <summary>
     /// No check keeps the minimums at or below the maximums.
     /// </summary>
-    public double MinX;
-    public double MinY;
-    public double MinZ;
-    public double MaxX;
-    public double MaxY;
-    public double MaxZ;
+    public double Left;
+    public double Top;
+    public double Width;
+    public double Height;
+    public double FontSize;
+    public double VerticalOffset;
 
 }

@@ -68,7 +68,7 @@ public static class HotkeyOverrides
             return [gesture];
         }
 
-        return group.GetEntries();
+        return group.GetDefaultGestures();
     }
 
     public static string GetBindingText(string actionId) => string.Join(", ", GetBindings(actionId).Select((ShortcutGesture hotKey) => hotKey.ToString()));
@@ -141,9 +141,9 @@ public static class HotkeyOverrides
     {
         if (hotKey == null)
         {
-            return group.GetEntries().Count == 0;
+            return group.GetDefaultGestures().Count == 0;
         }
 
-        return group.GetEntries().Count == 1 && group.GetEntries()[0].Equals(hotKey);
+        return group.GetDefaultGestures().Count == 1 && group.GetDefaultGestures()[0].Equals(hotKey);
     }
 }

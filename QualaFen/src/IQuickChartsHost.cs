@@ -24,5 +24,5 @@ internal interface IQuickChartsHost : IDisposable
 
     Task AddHandlerAsync(QuickChartsHandler chartsViewModel);
     Task RemoveHandlerAsync(QuickChartsHandler chartsViewModel);
-    Task AddChartAsync(QuickChartsViewModel chartViewModel);
+    Task RemoveChartAsync(QuickChartsViewModel chartViewModel);
 }

@@ -55,9 +55,9 @@ internal sealed class ImageCacheStartupHandler : BaseRequestHandler, IRequestHan
         {
             var cacheFolder = CachedImage.ImageCacheFolder;
             // The bundled cache-images folder is copied only when present and when the target is
-            // missing or fails the vx check.
+            // missing or fails the HasAny check.
             if (!Directory.Exists("cache-images")) return;
-            if (Directory.Exists(cacheFolder) && Directory.GetFiles(cacheFolder).vx()) return;
+            if (Directory.Exists(cacheFolder) && Directory.GetFiles(cacheFolder).HasAny()) return;
             Utils.Copy("cache-images", cacheFolder);
         }
         catch (Exception ex)

@@ -22,7 +22,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
 {
     private readonly IWatchListRequestsService _watchListRequestsService;
     private readonly ITriggerService _triggerService;
-    private QuickChartsHandler _viewmodel;
+    private QuickChartsHandler _handler;
     private readonly IMarketRequestsService _marketRequestsService;
     private readonly ICoinInfoRequestsService _coinInfoRequestsService;
     private ObservableCollection<QuickChartsViewModel> _items;
@@ -54,11 +54,11 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
         _coinInfoRequestsService = coinInfoRequestsService;
     }
 
-    public async Task AddHandlerAsync(QuickChartsHandler e)
+    public async Task AddHandlerAsync(QuickChartsHandler handler)
     {
         try
         {
-            _viewmodel = e;
+            _handler = handler;
 
             // Loading happens only on the first handler; later handlers reuse Items and only
             // replace the one that receives ForceUpdate.
@@ -92,32 +92,29 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
                 await _triggerService.Subscribe<ScreenerChartItemRemoved>(this, ScreenerChartItemRemoved);
                 await _triggerService.Subscribe<ScreenerChartItemUpdated>(this, ScreenerChartItemUpdated);
 
-                if (_viewmodel != null)
+                if (_handler != null)
                 {
-                    GuiUtils.Invoke(_viewmodel.ForceUpdate, true);
+                    GuiUtils.Invoke(_handler.ForceUpdate, true);
                 }
             }
         }
-        catch (Exception e2)
+        catch (Exception e)
         {
-            Logger.LogError(e2, "Load user multi charts");
+            Logger.LogError(e, "Load user multi charts");
             // The error is logged here and rethrown, so the caller still sees the load fail.
             throw;
         }
     }
 
-    public Task RemoveHandlerAsync(QuickChartsHandler e)
+    public Task RemoveHandlerAsync(QuickChartsHandler handler)
     {
-        _viewmodel = null;
+        _handler = null;
         return Task.CompletedTask;
     }
 
-    /// <summary>
-    /// This calls Remove on the watch list service with the ticker id; nothing is added here.
-    /// </summary>
-    public Task AddChartAsync(QuickChartsViewModel e)
+    public Task RemoveChartAsync(QuickChartsViewModel chart)
     {
-        return _watchListRequestsService.Remove(e.Model.TickerId);
+        return _watchListRequestsService.Remove(chart.Model.TickerId);
     }
 
     private async Task<QuickChartsViewModel> GetQuickChartsViewModel(QuickChartItem item, Market market)
@@ -161,12 +158,12 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
                     Items.Add(model);
                 }, true);
 
-                ForceViewmodelUpdate();
+                ForceHandlerUpdate();
             }
         }
-        catch (Exception e2)
+        catch (Exception ex)
         {
-            Logger.LogError(e2, "User ticker added");
+            Logger.LogError(ex, "User ticker added");
         }
     }
 
@@ -182,12 +179,12 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
                 // the registration made when it was added.
                 await _marketRequestsService.UnRegisterFromCandleUpdates(it.Market, it.Resolution);
                 GuiUtils.Invoke(() => Items.Remove(it), true);
-                ForceViewmodelUpdate();
+                ForceHandlerUpdate();
             }
         }
-        catch (Exception e2)
+        catch (Exception ex)
         {
-            Logger.LogError(e2, "User ticker removed");
+            Logger.LogError(ex, "User ticker removed");
         }
     }
 
@@ -206,14 +203,14 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
                 await quickChartsViewModel.Update(e);
             }
         }
-        catch (Exception e2)
+        catch (Exception ex)
         {
-            Logger.LogError(e2, "User ticker updated");
+            Logger.LogError(ex, "User ticker updated");
         }
     }
 
-    private void ForceViewmodelUpdate()
+    private void ForceHandlerUpdate()
     {
-        _viewmodel?.ForceUpdate();
+        _handler?.ForceUpdate();
     }
 }

@@ -144,11 +144,11 @@ internal sealed class QuickChartsDialogViewModel : DialogViewModel<ScreenerChart
 
         if (ViewModelService.Items != null)
         {
-            // A copy is iterated because adding charts may change the live collection.
+            // A copy is iterated because removing charts may change the live collection.
             foreach (var qv in ViewModelService.Items.ToList() )
             {
                 // These calls are not awaited, so closing continues before they finish.
-                ViewModelService.AddChartAsync(qv);
+                ViewModelService.RemoveChartAsync(qv);
             }
         }
 

@@ -29,7 +29,7 @@ using QualaFen.Views;
 
 internal sealed partial class ScreenerDialogViewModel : DialogViewModel<ScreenerDialogView>, IReopenableTab
 {
-	private QuickChartsDialogViewModel screenerDialog;
+	private QuickChartsDialogViewModel quickChartsDialog;
 	private SettingsScreener cachedSettings;
 	private bool quickChartsVisible;
 	private bool searchVisible;
@@ -390,7 +390,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 	protected override async Task OnLoaded()
 	{
 		// The quick-charts panel fills the screener's column (its browser has no size of its own to center in a box).
-		Dialog.filterOverlay.ShowStaticDialog(screenerDialog = new QuickChartsDialogViewModel(this, Dialog.resultOverlay).BuildUp(), true);
+		Dialog.filterOverlay.ShowStaticDialog(quickChartsDialog = new QuickChartsDialogViewModel(this, Dialog.resultOverlay).BuildUp(), true);
 
 		await TriggerService.Subscribe<TickersUpdated>(this, OnTickersUpdated);
 
@@ -416,7 +416,7 @@ internal sealed partial class ScreenerDialogViewModel : DialogViewModel<Screener
 	protected override Task OnClosing(System.ComponentModel.CancelEventArgs e)
 	{
 		// The quick-charts dialog shown at load is closed together with the tab.
-		screenerDialog.CloseDialog(true);
+		quickChartsDialog.CloseDialog(true);
 
 		return Task.CompletedTask;
 	}

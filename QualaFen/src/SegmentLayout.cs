@@ -83,21 +83,21 @@ public static class SegmentLayout
                 var width = itemWidths[i] * scale * stretch;
                 result[i] = new Bounds3D
                 {
-                    MinX = left,
-                    MinY = top,
-                    MinZ = width,
-                    MaxX = rowHeight,
-                    MaxY = Math.Max(6, Math.Floor(weights[i] * scale * sizeRatio)),
+                    Left = left,
+                    Top = top,
+                    Width = width,
+                    Height = rowHeight,
+                    FontSize = Math.Max(6, Math.Floor(weights[i] * scale * sizeRatio)),
                 };
                 left += width;
             }
 
-            var rowLabel = LabelSizes(result[start].MaxY);
+            var rowLabel = LabelSizes(result[start].FontSize);
             // The items in a row share the baseline of the first item's label, so mixed sizes line
             // up.
             var baseline = (rowHeight - rowLabel.Item1) / 2 + rowLabel.Item2;
             for (j = start; j < end; j++)
-                result[j].MaxZ = Math.Max(0, baseline - LabelSizes(result[j].MaxY).Item2);
+                result[j].VerticalOffset = Math.Max(0, baseline - LabelSizes(result[j].FontSize).Item2);
             top += rowHeight;
         }
         return result;

@@ -141,7 +141,7 @@ sealed class MarketSelectorViewModel : DialogViewModel<MarketSelectionView> {
         MarketTypeChips = chipItems;
     }
 
-    public ICommand SelectionChangedCommand => new RelayCommand<SelectionChangedEventArgs>(MarketsSelectedCommand);
+    public ICommand SelectionChangedCommand => new RelayCommand<SelectionChangedEventArgs>(OnSelectionChanged);
 
     /// <summary>
     /// Event handlers run first; the dialog closes here only for a preset, a plain market is left
@@ -194,13 +194,13 @@ sealed class MarketSelectorViewModel : DialogViewModel<MarketSelectionView> {
     public ExchangeViewModel SwitchToExchange { get; private set; }
 
     public bool IsPresetsSelectorVisible {
-        get => _presetsBool;
+        get => _isPresetsSelectorVisible;
         set {
-            if(value == _presetsBool) {
+            if(value == _isPresetsSelectorVisible) {
                 return;
             }
 
-            _presetsBool = value;
+            _isPresetsSelectorVisible = value;
             RaisePropertyChanged(nameof(IsPresetsSelectorVisible));
         }
     }
@@ -306,15 +306,15 @@ sealed class MarketSelectorViewModel : DialogViewModel<MarketSelectionView> {
         CloseDialog(false);
     }
 
-    void MarketsSelectedCommand(SelectionChangedEventArgs e) {
+    void OnSelectionChanged(SelectionChangedEventArgs e) {
         // Ignores deselection events, which carry no added items; only the first added item is
         // used.
         if(e.AddedItems.Count == 0)
             return;
-        MarketsSelectedCommand((MarketViewModel)e.AddedItems[0]);
+        SelectMarket((MarketViewModel)e.AddedItems[0]);
     }
 
-    void MarketsSelectedCommand(MarketViewModel market) {
+    void SelectMarket(MarketViewModel market) {
         try {
             SelectedMarket = market;
             // Without button confirmation, each list selection is reported at once.
@@ -332,7 +332,7 @@ sealed class MarketSelectorViewModel : DialogViewModel<MarketSelectionView> {
     string _selectedMarketType;
     MarketViewModel _selectedMarket;
     bool _loaded;
-    private bool _presetsBool;
+    private bool _isPresetsSelectorVisible;
     private ChartsPreset _selectedPreset;
     private readonly bool _requiresButtonSelection;
     private bool _hidePresetsButton = false;

@@ -154,7 +154,7 @@ internal sealed class EmailSettingsViewModel : DialogViewModel<EmailSettingsView
 
         // Each recipient view model wraps the live entry and the shared settings, so edits write
         // straight into Settings.
-        this.Items = new ObservableCollection<EmailRecipientViewModel>(Settings.Recipients.Select(MapToModel));
+        this.Items = new ObservableCollection<EmailRecipientViewModel>(Settings.Recipients.Select(CreateRecipientViewModel));
         
         this.Providers = this.GetProviders();
 
@@ -370,7 +370,7 @@ internal sealed class EmailSettingsViewModel : DialogViewModel<EmailSettingsView
         }); }
     }
 
-    private EmailRecipientViewModel MapToModel(EmailRecipientEntry x)
+    private EmailRecipientViewModel CreateRecipientViewModel(EmailRecipientEntry x)
     {
         return new EmailRecipientViewModel(this.Settings, x);
     }

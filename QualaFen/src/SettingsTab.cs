@@ -59,10 +59,10 @@ internal sealed class SettingsTab : EvtaRia.ViewModels.SettingsPageViewModel, IR
     public override string Title => Loc.Get("Settings.Title");
 
     /// <summary>
-    /// Selects the tab whose dialog has exactly type v; a dialog nested in a parent tab selects
+    /// Selects the tab whose dialog has exactly type dialogType; a dialog nested in a parent tab selects
     /// that parent. Does nothing if the tab control is missing or no dialog matches.
     /// </summary>
-    public void NavigateToDialog(Type v)
+    public void NavigateToDialog(Type dialogType)
     {
         if (Dialog.TabControl == null)
         {
@@ -70,14 +70,14 @@ internal sealed class SettingsTab : EvtaRia.ViewModels.SettingsPageViewModel, IR
         }
 
         var dialogs = Dialog.TabControl.Items.OfType<DialogViewModel>().ToList();
-        // Exact type match, so a subclass of v does not match.
-        var dialog = dialogs.FirstOrDefault(x => x.GetType() == v);
+        // Exact type match, so a subclass of dialogType does not match.
+        var dialog = dialogs.FirstOrDefault(x => x.GetType() == dialogType);
 
         if (dialog == null)
         {
             foreach (var parentSettings in dialogs.OfType<ParentSettingsDialogViewModel>())
             {
-                dialog = parentSettings.Items.FirstOrDefault(x => x.GetType() == v);
+                dialog = parentSettings.Items.FirstOrDefault(x => x.GetType() == dialogType);
 
                 if (dialog != null)
                 {

@@ -85,12 +85,12 @@ public static class SingleInstanceGuard {
 }
 
 public sealed class TextNotification : INotification {
-	private readonly string command;
-	public TextNotification(string command) {
-		this.command = command;
+	private readonly string message;
+	public TextNotification(string message) {
+		this.message = message;
 	}
 	public string GetMessage() {
-		return command;
+		return message;
 	}
 }
 
@@ -110,13 +110,13 @@ sealed class ExpandableItem {
 
 	public bool IsExpanded { get; private set; }
 
-	public static ExpandableItem CreateCountItem(int remainingPasses) {
+	public static ExpandableItem CreateCountItem(int hiddenCount) {
 		// Count items are never selected.
-		ExpandableItem result = new(remainingPasses > 0 ? "+" + remainingPasses : string.Empty, false);
+		ExpandableItem result = new(hiddenCount > 0 ? "+" + hiddenCount : string.Empty, false);
 		result.IsToggle = true;
-		// Expanded only when no passes remain; a positive count shows as e.g. "+3", zero or
+		// Expanded only when hiddenCount is zero; a positive count shows as e.g. "+3", zero or
 		// negative as an empty name.
-		result.IsExpanded = remainingPasses == 0;
+		result.IsExpanded = hiddenCount == 0;
 		return result;
 	}
 }

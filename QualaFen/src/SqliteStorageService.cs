@@ -122,13 +122,13 @@ public sealed class SqliteStorageService : IRelationalDbStorageService
                         command.Parameters.AddWithValue(null, "");
                     }
 
-                    foreach (var param in dataToWrite)
+                    foreach (var row in dataToWrite)
                     {
                         // A row shorter than parameters keeps the previous row's values for the
                         // rest; a longer one throws.
-                        for (int i = 0; i < param.Length; i++)
+                        for (int i = 0; i < row.Length; i++)
                         {
-                            command.Parameters[i].Value = param[i];
+                            command.Parameters[i].Value = row[i];
                         }
 
                         command.ExecuteNonQuery();

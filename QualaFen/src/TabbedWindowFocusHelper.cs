@@ -15,28 +15,28 @@ public static class TabbedWindowFocusHelper
   /// <summary>
   /// Set while a focus attempt is queued, so triggers arriving before it runs return early.
   /// </summary>
-  private static bool _initQueued;
+  private static bool _focusQueued;
 
   public static void Attach(TabbedWindow window)
   {
     // Focus, activation, load and tab switches all funnel into the same queued attempt.
     window.GotKeyboardFocus += (_, _) =>
     {
-      Init(window, true, 0);
+      QueueFocusAttempt(window, true, 0);
     };
     window.Activated += (_, _) =>
     {
-      Init(window, true, 0);
+      QueueFocusAttempt(window, true, 0);
     };
     if (window.IsLoaded)
     {
-      Init(window, true, 0);
+      QueueFocusAttempt(window, true, 0);
     }
     else
     {
       window.Loaded += (_, _) =>
       {
-        Init(window, true, 0);
+        QueueFocusAttempt(window, true, 0);
       };
     }
 
@@ -45,26 +45,26 @@ public static class TabbedWindowFocusHelper
     {
       tabControl.SelectionChanged += (_, _) =>
       {
-        Init(window, true, 0);
+        QueueFocusAttempt(window, true, 0);
       };
     }
   }
 
-  private static void Init(TabbedWindow window, bool forceFocus, int attempt)
+  private static void QueueFocusAttempt(TabbedWindow window, bool forceFocus, int attempt)
   {
-    if (_initQueued)
+    if (_focusQueued)
     {
       return;
     }
-    _initQueued = true;
+    _focusQueued = true;
     window.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
     {
-      _initQueued = false;
-      InitActualFocus(window, forceFocus, attempt);
+      _focusQueued = false;
+      StartFocusPolling(window, forceFocus, attempt);
     }));
   }
 
-  private static void InitActualFocus(TabbedWindow window, bool forceFocus, int attempt)
+  private static void StartFocusPolling(TabbedWindow window, bool forceFocus, int attempt)
   {
     // Polls every 300 ms until the core check reports it is done.
     var timer = new DispatcherTimer(DispatcherPriority.Background, window.Dispatcher)
@@ -76,14 +76,14 @@ public static class TabbedWindowFocusHelper
 
     void TimerTick(object? sender, EventArgs e)
     {
-      if (InitActualFocusCore(window, forceFocus))
+      if (TryFocusActiveTab(window, forceFocus))
       {
         timer.Stop();
       }
     }
   }
 
-  private static bool InitActualFocusCore(TabbedWindow window, bool forceFocus)
+  private static bool TryFocusActiveTab(TabbedWindow window, bool forceFocus)
   {
     // Returning true stops polling; only a missing tab content returns false and keeps the timer
     // going.

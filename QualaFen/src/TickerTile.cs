@@ -221,14 +221,14 @@ internal sealed class TickerTile : Button
         }
 
         double fontSize = GetFontSize();
-        (double top, double body, double fraction) = SegmentLayout.LabelSizes(fontSize);
-        double upperHeight = 0.34 * fontSize;
-        double xRatio = GetVerticalOffset();
+        (double boxHeight, double baselineAscent, double labelSize) = SegmentLayout.LabelSizes(fontSize);
+        double leftPadding = 0.34 * fontSize;
+        double verticalOffset = GetVerticalOffset();
         // Clip keeps oversized text and the arrow inside the tile; popped at the end of OnRender.
         context.PushClip(new RectangleGeometry(new System.Windows.Rect(0.0, 0.0, width, height)));
-        double xPattern = xRatio + top - 1.1 * fontSize;
-        double xPrice = xRatio + body;
-        double xCursor = upperHeight;
+        double digitTopY = verticalOffset + boxHeight - 1.1 * fontSize;
+        double digitBaselineY = verticalOffset + baselineAscent;
+        double xCursor = leftPadding;
         for (int i = 0; i < _items.Count; i++)
         {
             TextToken token = _items[i];
@@ -240,9 +240,9 @@ internal sealed class TickerTile : Button
             if (token.GetCategory() == SegmentKind.Count)
             {
                 double pitch = fontSize * 0.56;
-                // Subscript digits sit on a baseline 1.88 pitches below xPattern, with pitch at
+                // Subscript digits sit on a baseline 1.88 pitches below digitTopY, with pitch at
                 // 0.56 of the font size.
-                double baseline = xPattern + 0.93 * pitch + 0.95 * pitch;
+                double baseline = digitTopY + 0.93 * pitch + 0.95 * pitch;
                 string text = token.Text;
                 for (int j = 0; j < text.Length; j++)
                 {
@@ -257,34 +257,34 @@ internal sealed class TickerTile : Button
             }
             else
             {
-                double width2 = TextMeasurer.MeasureToken(token) * fontSize;
-                FormattedText span2 = TextForeground(token.Text, state, fontSize, false);
+                double tokenWidth = TextMeasurer.MeasureToken(token) * fontSize;
+                FormattedText tokenText = TextForeground(token.Text, state, fontSize, false);
                 // Digits are centred in their measured width; other segments are left aligned.
-                double offset = token.GetCategory() == SegmentKind.Digit ? (width2 - span2.WidthIncludingTrailingWhitespace) / 2.0 : 0.0;
-                context.DrawText(span2, new System.Windows.Point(xCursor + offset, xPrice - span2.Baseline));
-                xCursor += width2;
+                double offset = token.GetCategory() == SegmentKind.Digit ? (tokenWidth - tokenText.WidthIncludingTrailingWhitespace) / 2.0 : 0.0;
+                context.DrawText(tokenText, new System.Windows.Point(xCursor + offset, digitBaselineY - tokenText.Baseline));
+                xCursor += tokenWidth;
             }
         }
 
         double x = xCursor + 0.16 * fontSize;
-        DrawTriangle(context, x, xPattern + 0.435 * fontSize, 0.38 * fontSize, 0.33 * fontSize);
-        double priceSize = fraction;
+        DrawTriangle(context, x, digitTopY + 0.435 * fontSize, 0.38 * fontSize, 0.33 * fontSize);
+        double priceSize = labelSize;
         FormattedText reference = TextForeground("0", 3, priceSize, false);
-        double xBaselinePrice = xRatio + (priceSize * 1.2 - reference.Height) / 2.0 + reference.Baseline;
-        double priceEdge = DrawGlyphs(context, upperHeight, xBaselinePrice, priceSize);
+        double labelBaselineY = verticalOffset + (priceSize * 1.2 - reference.Height) / 2.0 + reference.Baseline;
+        double priceEdge = DrawGlyphs(context, leftPadding, labelBaselineY, priceSize);
         FormattedText? price = PriceText(priceSize);
         if (price != null)
         {
             // The change text is right aligned but never starts left of the arrow's right edge or
             // closer than one price size after the symbol glyphs.
             double priceLeft = Math.Max(x + 0.38 * fontSize, priceEdge + priceSize + price.WidthIncludingTrailingWhitespace);
-            context.DrawText(price, new System.Windows.Point(priceLeft - price.WidthIncludingTrailingWhitespace, xBaselinePrice - price.Baseline));
+            context.DrawText(price, new System.Windows.Point(priceLeft - price.WidthIncludingTrailingWhitespace, labelBaselineY - price.Baseline));
         }
 
         context.Pop();
     }
 
-    private void DrawTriangle(DrawingContext context, double x0, double y, double upper, double lower)
+    private void DrawTriangle(DrawingContext context, double x0, double y, double width, double height)
     {
         Brush? brush = GetDirection() > 0
             ? GetUpBrush()
@@ -299,15 +299,15 @@ internal sealed class TickerTile : Button
         {
             if (GetDirection() > 0)
             {
-                streamGeometryContext.BeginFigure(new System.Windows.Point(x0 + upper / 2.0, y), isFilled: true, isClosed: true);
-                streamGeometryContext.LineTo(new System.Windows.Point(x0 + upper, y + lower), isStroked: false, isSmoothJoin: false);
-                streamGeometryContext.LineTo(new System.Windows.Point(x0, y + lower), isStroked: false, isSmoothJoin: false);
+                streamGeometryContext.BeginFigure(new System.Windows.Point(x0 + width / 2.0, y), isFilled: true, isClosed: true);
+                streamGeometryContext.LineTo(new System.Windows.Point(x0 + width, y + height), isStroked: false, isSmoothJoin: false);
+                streamGeometryContext.LineTo(new System.Windows.Point(x0, y + height), isStroked: false, isSmoothJoin: false);
             }
             else
             {
                 streamGeometryContext.BeginFigure(new System.Windows.Point(x0, y), isFilled: true, isClosed: true);
-                streamGeometryContext.LineTo(new System.Windows.Point(x0 + upper, y), isStroked: false, isSmoothJoin: false);
-                streamGeometryContext.LineTo(new System.Windows.Point(x0 + upper / 2.0, y + lower), isStroked: false, isSmoothJoin: false);
+                streamGeometryContext.LineTo(new System.Windows.Point(x0 + width, y), isStroked: false, isSmoothJoin: false);
+                streamGeometryContext.LineTo(new System.Windows.Point(x0 + width / 2.0, y + height), isStroked: false, isSmoothJoin: false);
             }
         }
 
@@ -318,7 +318,7 @@ internal sealed class TickerTile : Button
         context.Pop();
     }
 
-    private double DrawGlyphs(DrawingContext context, double start, double xRatio, double fontSize)
+    private double DrawGlyphs(DrawingContext context, double start, double baselineY, double fontSize)
     {
         double spacing = 0.07 * fontSize;
         double cursor = start;
@@ -328,7 +328,7 @@ internal sealed class TickerTile : Button
         while (elements.MoveNext())
         {
             FormattedText span = TextForeground(elements.GetTextElement(), 3, fontSize, false);
-            context.DrawText(span, new System.Windows.Point(cursor, xRatio - span.Baseline));
+            context.DrawText(span, new System.Windows.Point(cursor, baselineY - span.Baseline));
             cursor += span.WidthIncludingTrailingWhitespace + spacing;
         }
 
@@ -348,10 +348,10 @@ internal sealed class TickerTile : Button
         {
             // Colour follows the sign: negative uses the down brush, zero and positive the up
             // brush.
-            Brush? dimmer = GetPrice() < 0m
+            Brush? brush = GetPrice() < 0m
                 ? GetDownBrush()
                 : GetUpBrush();
-            _priceText = new FormattedText(PriceFormatter.Change(GetPrice()), CultureInfo.InvariantCulture, FlowDirection.LeftToRight, TextMeasurer.mediumTypeface, size, dimmer!, _pixelsPerDip);
+            _priceText = new FormattedText(PriceFormatter.Change(GetPrice()), CultureInfo.InvariantCulture, FlowDirection.LeftToRight, TextMeasurer.mediumTypeface, size, brush!, _pixelsPerDip);
         }
 
         return _priceText;

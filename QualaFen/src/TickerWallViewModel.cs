@@ -298,14 +298,14 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
     // Fetch the markets, re-rank them and apply them on the UI thread.
     // The gate makes the callers run one at a time end to end.
     /// <returns>Whether any tickers were available.</returns>
-    private async Task<bool> LoadAsync(bool forceReload, bool rebuild)
+    private async Task<bool> LoadAsync(bool resetSelection, bool skipIfUnchanged)
     {
         // The semaphore allows one load at a time, so timer, setting and notification loads can't
         // interleave their writes to _markets and _coins.
         await _gate.WaitAsync();
         try
         {
-            return await RunLoadAsync(forceReload, rebuild);
+            return await RunLoadAsync(resetSelection, skipIfUnchanged);
         }
         finally
         {
@@ -427,19 +427,19 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
         {
             // A tile is created once per coin and gets its first price here; later prices come
             // only from the stream.
-            if (coin.Series() == null)
+            if (coin.Tile() == null)
             {
-                coin.SetSeries(new TickerTile(coin.Market.BaseSymbol)
+                coin.SetTile(new TickerTile(coin.Market.BaseSymbol)
                 {
                     Command = OpenChartCommand,
                     CommandParameter = coin.Market.Symbol
                 });
-                coin.Series().SetItemsAndPrice(
-                    PriceFormatter.ToSegments(coin.LastPrice(), coin.Index()),
+                coin.Tile().SetItemsAndPrice(
+                    PriceFormatter.ToSegments(coin.LastPrice(), coin.Decimals()),
                     PriceFormatter.PercentChange(coin.LastPrice(), coin.Open()));
             }
 
-            tiles.Add(coin.Series());
+            tiles.Add(coin.Tile());
             weights.Add(SizeByVolume ? SegmentLayout.ScaleFactor((double)coin.Volume, maxVolume) : 1);
         }
 
@@ -485,7 +485,7 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
             {
                 // Only coins already shown and with a tile are updated; the stream never adds or
                 // re-ranks coins.
-                if (!_coins.TryGetValue(ticker.Symbol, out var coin) || coin.Series() == null) continue;
+                if (!_coins.TryGetValue(ticker.Symbol, out var coin) || coin.Tile() == null) continue;
 
                 var sign = Math.Sign(ticker.Last - coin.LastPrice());
                 var open = ticker.Open;
@@ -499,7 +499,7 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
 
                 if (changed)
                     (updates ??= new List<(CoinEntry, List<TextToken>, int, decimal?)>())
-                        .Add((coin, PriceFormatter.ToSegments(ticker.Last, coin.Index()), sign, PriceFormatter.PercentChange(ticker.Last, open)));
+                        .Add((coin, PriceFormatter.ToSegments(ticker.Last, coin.Decimals()), sign, PriceFormatter.PercentChange(ticker.Last, open)));
             }
         }
 
@@ -510,7 +510,7 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
         Application.Current?.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
         {
             foreach (var (coin, tokens, sign, percent) in updates)
-                coin.Series().UpdateItems(tokens, sign, percent, DateTime.UtcNow);
+                coin.Tile().UpdateItems(tokens, sign, percent, DateTime.UtcNow);
 
             lock (_dataLock) TicksApplied += updates.Count;
         }));
@@ -637,21 +637,21 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
 
     private sealed class CoinEntry
     {
-        private readonly int _index;
+        private readonly int _decimals;
         private decimal _lastPrice;
         private decimal _open;
         private int _position;
-        private TickerTile _series;
+        private TickerTile _tile;
 
         public CoinEntry(Market market, int index)
         {
             Market = market;
-            _index = index;
+            _decimals = index;
         }
 
         public Market Market { get; }
 
-        public int Index() => _index;
+        public int Decimals() => _decimals;
 
         public decimal LastPrice() => _lastPrice;
         public void SetLastPrice(decimal value) => _lastPrice = value;
@@ -664,7 +664,7 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
         public int Position() => _position;
         public void SetPosition(int value) => _position = value;
 
-        public TickerTile Series() => _series;
-        public void SetSeries(TickerTile value) => _series = value;
+        public TickerTile Tile() => _tile;
+        public void SetTile(TickerTile value) => _tile = value;
     }
 }

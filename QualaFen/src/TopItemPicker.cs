@@ -5,13 +5,13 @@ using System.Linq;
 public static class TopItemPicker
 {
     public static List<string> SelectTopRanked(
-        IReadOnlyDictionary<string, decimal> volumeByCollection,
+        IReadOnlyDictionary<string, decimal> volumeBySymbol,
         ICollection<string> favourites,
         int take)
     {
         // Only positive volumes are ranked; ties are broken by ordinal key order so the result is
         // deterministic.
-        var sorted = volumeByCollection
+        var sorted = volumeBySymbol
             .Where(kvp => kvp.Value > 0)
             .OrderByDescending(kvp => kvp.Value)
             .ThenBy(kvp => kvp.Key, StringComparer.Ordinal)

@@ -22,7 +22,7 @@ public sealed class EntryGroup
   private readonly string _label;
   private readonly string _category;
   private readonly bool _enabled;
-  private readonly IReadOnlyList<ShortcutGesture> _entries;
+  private readonly IReadOnlyList<ShortcutGesture> _defaultGestures;
 
   public EntryGroup(
     string id,
@@ -37,7 +37,7 @@ public sealed class EntryGroup
     _enabled = enabled;
     // Entries that fail to parse are dropped silently, so a group can end up with fewer gestures
     // than were passed, or none.
-    _entries = [.. entries.Select(ShortcutGesture.Parse).Where(x => x != null)];
+    _defaultGestures = [.. entries.Select(ShortcutGesture.Parse).Where(x => x != null)];
   }
 
   public string Id => _id;
@@ -48,21 +48,21 @@ public sealed class EntryGroup
 
   public bool IsEnabled() => _enabled;
 
-  public IReadOnlyList<ShortcutGesture> GetEntries() => _entries;
+  public IReadOnlyList<ShortcutGesture> GetDefaultGestures() => _defaultGestures;
 }
 
 internal sealed class InitializeDatabaseHandler : BaseRequestHandler,
   IRequestHandler<InitializeDatabaseRequest>
 {
-  private readonly IStorageService _locaStorageService;
+  private readonly IStorageService _localStorageService;
   private readonly IRelationalDbStorageService _relationalDbStorageService;
 
   public InitializeDatabaseHandler(
-    IStorageService locaStorageService,
+    IStorageService localStorageService,
     IRelationalDbStorageService relationalDbStorageService,
     ILogger<InitializeDatabaseHandler> logger) : base(logger)
   {
-    _locaStorageService = locaStorageService;
+    _localStorageService = localStorageService;
     _relationalDbStorageService = relationalDbStorageService;
   }
 
@@ -72,7 +72,7 @@ internal sealed class InitializeDatabaseHandler : BaseRequestHandler,
   /// </summary>
   public async Task<Unit> Handle(InitializeDatabaseRequest request, CancellationToken cancellationToken)
   {
-    var db = _locaStorageService.GetDatabase("main");
+    var db = _localStorageService.GetDatabase("main");
     db.ConfigureEntityId<SettingsBase, string>(x => x.Id);
     db.ConfigureEntityId<ExchangeBase, string>(x => x.Id);
     db.ConfigureEntityId<MultiChartItem, string>(x => x.Id);

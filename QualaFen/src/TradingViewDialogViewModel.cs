@@ -26,7 +26,7 @@ internal sealed class TradingViewDialogViewModel : DialogViewModel
 {
     private KLineTradingChartHandler _chartHandler;
     private BrowserContainer? _browserContainer;
-    private ExchangeSelectionViewModel? _exchangeKeyState;
+    private ExchangeSelectionViewModel? _exchangeSelection;
 
     private ExchangeSelectionToggleButton? _exchangeSelectionButton;
 
@@ -194,11 +194,11 @@ internal sealed class TradingViewDialogViewModel : DialogViewModel
             SetMarket(Market);
 
             //create the exchange selection for the market and link it with the selection button
-            _exchangeKeyState = Ixvanix.Common.Helpers.ContainerExtensions.BuildUp(new ExchangeSelectionViewModel(Market));
-            _exchangeKeyState.MarketSelection = RequirementLevel.Required;
-            _exchangeKeyState.AddMarketSelectedHandler(ChangeMarket);
-            _exchangeKeyState.AddCancelHandler(ExchangeSelectionCancelled);
-            _exchangeSelectionButton.DataContext = _exchangeKeyState;
+            _exchangeSelection = Ixvanix.Common.Helpers.ContainerExtensions.BuildUp(new ExchangeSelectionViewModel(Market));
+            _exchangeSelection.MarketSelection = RequirementLevel.Required;
+            _exchangeSelection.AddMarketSelectedHandler(ChangeMarket);
+            _exchangeSelection.AddCancelHandler(ExchangeSelectionCancelled);
+            _exchangeSelectionButton.DataContext = _exchangeSelection;
 
             // The browser can only be handed to the chart handler once its initialization has
             // finished; a false result leaves the chart without a browser.
@@ -228,10 +228,10 @@ internal sealed class TradingViewDialogViewModel : DialogViewModel
 
         try
         {
-            var tickers = await TickerRequestService.Get(Market.ExchangeId,
+            var ticker = await TickerRequestService.Get(Market.ExchangeId,
                 Market.QuoteCurrency, Market.BaseCurrency);
 
-            Market.UpdateTicker(tickers);
+            Market.UpdateTicker(ticker);
         }
         catch (Exception ex)
         {

@@ -11,11 +11,11 @@ public sealed class VisibilityMultiValueConverter : IMultiValueConverter
 {
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-        var x = values.ElementAtOrDefault(0) as Visibility?;
+        var visibility = values.ElementAtOrDefault(0) as Visibility?;
         // Anything that is not a bool, including a missing value, counts as false.
-        var y = values.ElementAtOrDefault(1) as bool?;
+        var isEnabled = values.ElementAtOrDefault(1) as bool?;
 
-        return (x == Visibility.Visible || x == null) && y == true ? Visibility.Visible : Visibility.Collapsed;
+        return (visibility == Visibility.Visible || visibility == null) && isEnabled == true ? Visibility.Visible : Visibility.Collapsed;
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

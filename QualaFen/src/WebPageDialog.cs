@@ -48,7 +48,7 @@ internal sealed class WebPageDialog : DialogViewModel<WebBrowserView>
         return Dialog.IsKeyboardFocusWithin;
     }
 
-    public ICommand СopyCommand
+    public ICommand CopyCommand
     {
         get { return new RelayCommand(CopyUrl, false); }
     }

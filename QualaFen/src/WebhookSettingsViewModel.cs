@@ -54,7 +54,7 @@ internal sealed class WebhookSettingsViewModel : DialogViewModel<WebhooksSetting
         }
     }
 
-    public ICommand RemoveEmailCommand => new DelegateCommand<WebhookEntryViewModel>(OnRemoveEmail);
+    public ICommand RemoveEmailCommand => new DelegateCommand<WebhookEntryViewModel>(OnRemoveWebhook);
     public ICommand AddNewItemCommand => new DelegateCommand(OnAddNewItem);
     private ICommand testCommand;
 
@@ -102,7 +102,7 @@ internal sealed class WebhookSettingsViewModel : DialogViewModel<WebhooksSetting
         return base.OnLoaded();
     }
 
-    private void OnRemoveEmail(WebhookEntryViewModel item)
+    private void OnRemoveWebhook(WebhookEntryViewModel item)
     {
         // The entry is removed from the settings model and from the list, so both stay in step.
         WebhooksSettings.RemoveEntry(item.Model);

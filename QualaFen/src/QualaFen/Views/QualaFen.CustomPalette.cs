@@ -163,18 +163,18 @@ namespace QualaFen.Views
 				{
 					return;
 				}
-				int num = list.IndexOf(this._draggedItem);
-				int num2 = list.IndexOf(target);
+				int draggedIndex = list.IndexOf(this._draggedItem);
+				int targetIndex = list.IndexOf(target);
 				// A negative index means one of the items is no longer in the list, and equal
 				// indexes would be a no-op move.
-				if (num >= 0 && num2 >= 0 && num != num2)
+				if (draggedIndex >= 0 && targetIndex >= 0 && draggedIndex != targetIndex)
 				{
 					// Removing first and then inserting at the target index lands the item where
 					// the target was. Example: moving index 1 onto index 3 in five items removes
 					// it, shifting the old 3 to 2, then inserts at 3, so the dragged item ends
 					// just after the target.
-					list.RemoveAt(num);
-					list.Insert(num2, this._draggedItem);
+					list.RemoveAt(draggedIndex);
+					list.Insert(targetIndex, this._draggedItem);
 					return;
 				}
 			}
@@ -183,12 +183,12 @@ namespace QualaFen.Views
 				// Without an ItemsSource, the ListBox holds its items directly, so the same
 				// remove-then-insert runs on Items.
 				global::System.Windows.Controls.ItemCollection items = this.ItemsListBox.Items;
-				int num3 = items.IndexOf(this._draggedItem);
-				int num4 = items.IndexOf(target);
-				if (num3 >= 0 && num4 >= 0 && num3 != num4)
+				int draggedIndex = items.IndexOf(this._draggedItem);
+				int targetIndex = items.IndexOf(target);
+				if (draggedIndex >= 0 && targetIndex >= 0 && draggedIndex != targetIndex)
 				{
-					items.RemoveAt(num3);
-					items.Insert(num4, this._draggedItem);
+					items.RemoveAt(draggedIndex);
+					items.Insert(targetIndex, this._draggedItem);
 				}
 			}
 		}

@@ -38,19 +38,19 @@ namespace QualaFen.Views
 			base.OnPropertyChanged(e);
 		}
 
-		private void Handle_Click(object sender, RoutedEventArgs __unused )
+		private void Handle_Click(object sender, RoutedEventArgs e )
 		{
 			// A click writes the rating, which also pushes it back to a two-way binding.
 			SetValue(RatingValueProperty, GetRating(sender));
 		}
 
-		private void Handle_MouseEnter(object sender, System.Windows.Input.MouseEventArgs __unused)
+		private void Handle_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
 		{
 			// Hover previews the rating under the pointer without storing it.
 			UpdateStars(GetRating(sender));
 		}
 
-		private void Handle_MouseLeave(object sender, System.Windows.Input.MouseEventArgs __unused)
+		private void Handle_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
 		{
 			// Leaving restores the display to the stored rating.
 			UpdateStars(RatingValue);

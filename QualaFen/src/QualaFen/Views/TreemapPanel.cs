@@ -99,10 +99,10 @@ namespace QualaFen.Views {
             {
                 base.Children.Clear();
                 this.tiles.Clear();
-                foreach (TickerTile inner in newTiles)
+                foreach (TickerTile tile in newTiles)
                 {
-                    this.tiles.Add(inner);
-                    base.Children.Add(inner);
+                    this.tiles.Add(tile);
+                    base.Children.Add(tile);
                 }
             }
             this.tileFactors = factors.ToList<double>();
@@ -118,8 +118,8 @@ namespace QualaFen.Views {
         public int ApplySamples(IEnumerable<ChartRow> samples)
         {
             DateTime utcNow = DateTime.UtcNow;
-            int num = 0;
-            bool flag = false;
+            int appliedCount = 0;
+            bool layoutChanged = false;
             // Non-forced clear first, so tiles decide for themselves which highlights have expired
             // at this timestamp before new values arrive.
             this.ClearHighlights(utcNow, false);
@@ -129,18 +129,18 @@ namespace QualaFen.Views {
                 // updates keeps the current rectangles.
                 if (!row.Tile.UpdateItems(row.Tokens, row.Direction, row.Price, utcNow))
                 {
-                    flag = true;
+                    layoutChanged = true;
                 }
-                num++;
+                appliedCount++;
             }
-            if (flag)
+            if (layoutChanged)
             {
                 this.InvalidateLayout();
             }
             // Stop then Start restarts the interval from now, pushing the forced clear back.
             this.highlightTimer.Stop();
             this.highlightTimer.Start();
-            return num;
+            return appliedCount;
         }
 
         private void ClearHighlights(DateTime now, bool force)
@@ -187,16 +187,16 @@ namespace QualaFen.Views {
                     Bounds3D bounds = this.tileBounds[i];
                     // Edges are rounded in device pixels, so neighbouring tiles share an exact
                     // edge. At 1.5 scale, 10.3 becomes 15 px and back to 10 DIP.
-                    double num2 = Math.Round(bounds.MinX * dpiScaleX);
-                    double num3 = Math.Round(bounds.MinY * dpiScaleY);
-                    double num4 = Math.Round((bounds.MinX + bounds.MinZ) * dpiScaleX);
-                    double num5 = Math.Round((bounds.MinY + bounds.MaxX) * dpiScaleY);
+                    double left = Math.Round(bounds.Left * dpiScaleX);
+                    double top = Math.Round(bounds.Top * dpiScaleY);
+                    double right = Math.Round((bounds.Left + bounds.Width) * dpiScaleX);
+                    double bottom = Math.Round((bounds.Top + bounds.Height) * dpiScaleY);
                     // One device pixel is removed unless the edge touches the panel's right or
                     // bottom, leaving a 1 px gap that shows the background brush as a grid line.
                     // Max(0, …) keeps tiny tiles from a negative size.
-                    double num6 = num4 - num2 - ((num4 < finalSize.Width * dpiScaleX - 0.5) ? 1 : 0);
-                    double num7 = num5 - num3 - ((num5 < finalSize.Height * dpiScaleY - 0.5) ? 1 : 0);
-                    this.tiles[i].Arrange(new Rect(num2 / dpiScaleX, num3 / dpiScaleY, Math.Max(0.0, num6 / dpiScaleX), Math.Max(0.0, num7 / dpiScaleY)));
+                    double width = right - left - ((right < finalSize.Width * dpiScaleX - 0.5) ? 1 : 0);
+                    double height = bottom - top - ((bottom < finalSize.Height * dpiScaleY - 0.5) ? 1 : 0);
+                    this.tiles[i].Arrange(new Rect(left / dpiScaleX, top / dpiScaleY, Math.Max(0.0, width / dpiScaleX), Math.Max(0.0, height / dpiScaleY)));
                 }
             }
             return finalSize;
@@ -210,14 +210,14 @@ namespace QualaFen.Views {
             this.lastLayoutSize = size;
             int num = this.GetRecalcCount();
             this.SetRecalcCount(num + 1);
-            List<double> list = this.tiles.Select(tile => TextMeasurer.MeasureTokens(tile.GetItems())).ToList<double>();
-            List<double> list2 = this.tiles.Select<TickerTile, double>(this.GetTileFactor).ToList<double>();
-            this.tileBounds = SegmentLayout.BuildLayout(list, list2, size.Width, size.Height);
+            List<double> widths = this.tiles.Select(tile => TextMeasurer.MeasureTokens(tile.GetItems())).ToList<double>();
+            List<double> factors = this.tiles.Select<TickerTile, double>(this.GetTileFactor).ToList<double>();
+            this.tileBounds = SegmentLayout.BuildLayout(widths, factors, size.Width, size.Height);
             for (int i = 0; i < this.tiles.Count; i++)
             {
                 if (i < this.tileBounds.Length)
                 {
-                    this.tiles[i].SetLayout(this.tileBounds[i].MaxY, this.tileBounds[i].MaxZ);
+                    this.tiles[i].SetLayout(this.tileBounds[i].FontSize, this.tileBounds[i].VerticalOffset);
                 }
             }
         }

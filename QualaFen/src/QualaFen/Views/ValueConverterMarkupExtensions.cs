@@ -15,7 +15,7 @@ namespace QualaFen.Views
 		{
 		}
 
-		public override object Convert(object value, Type __unused2, object __unused3, CultureInfo __unused4)
+		public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			var code = value as string;
 			if (string.IsNullOrEmpty(code))
@@ -39,7 +39,7 @@ namespace QualaFen.Views
 		{
 		}
 
-		public override object Convert(object value, Type __unused2, object __unused3, CultureInfo __unused4)
+		public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Anything other than true, including null, hides the element but keeps its layout
 			// space.

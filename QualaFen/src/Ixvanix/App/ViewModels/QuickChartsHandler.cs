@@ -353,7 +353,7 @@ namespace Ixvanix.App.ViewModels
             var chartViewModel = _viewModelService.Items.FirstOrDefault(t => t.Model.TickerId == id);
             if (chartViewModel != null)
             {
-                await _viewModelService.AddChartAsync(chartViewModel);
+                await _viewModelService.RemoveChartAsync(chartViewModel);
                 EnsureUnsubscribedFromCandles(chartViewModel.Market, chartViewModel.Resolution);
 
                 // Clean up update time tracking
