@@ -124,8 +124,7 @@ internal sealed class QuickChartsCoordinator : TriggerViewModelBase, IQuickChart
         {
             // Coin info is optional: if the lookup throws, the model is returned with CoinInfo
             // left unset.
-            var it = await _coinInfoRequestsService.GetBasicAssetInfo(item.BaseSymbol);
-            model.CoinInfo = it;
+            model.CoinInfo = await _coinInfoRequestsService.GetBasicAssetInfo(item.BaseSymbol);
         }
         catch (Exception)
         {

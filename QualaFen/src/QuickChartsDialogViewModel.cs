@@ -51,7 +51,7 @@ internal sealed class QuickChartsDialogViewModel : DialogViewModel<ScreenerChart
         {
             // Waits for the shared Cef startup before touching the embedded browser; the result
             // itself is not checked here.
-            var isInitialized = await Global.CefInitialization;
+            await Global.CefInitialization;
 
             // If the browser never initializes, loading stops early and no handler, settings or
             // collection subscriptions are made.

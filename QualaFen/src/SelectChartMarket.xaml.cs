@@ -275,8 +275,7 @@ sealed class MarketSelectorViewModel : DialogViewModel<MarketSelectionView> {
             // Set before fetching presets, so a preset failure is only logged and does not cause
             // the markets to reload.
             _loaded = true;
-            List<ChartsPreset> presets = await MultiChartsRequestsService.GetChartPresets(Exchange.Id);
-            Presets = presets;
+            Presets = await MultiChartsRequestsService.GetChartPresets(Exchange.Id);
             RaisePropertyChanged(() => Presets);
         } catch(Exception ex) {
             Logger.LogError(ex, "Market view model load markets");

@@ -227,7 +227,7 @@ internal sealed class EmailSettingsViewModel : DialogViewModel<EmailSettingsView
 
     private List<ServerConnection> GetProviders()
     {
-        var providers = new List<ServerConnection>()
+        return new List<ServerConnection>()
         {
             new ServerConnection()
             {
@@ -248,8 +248,6 @@ internal sealed class EmailSettingsViewModel : DialogViewModel<EmailSettingsView
                 ProviderName = "Custom",
             }
         };
-
-        return providers;
     }
 
     public ICommand NavigateExternalCommand

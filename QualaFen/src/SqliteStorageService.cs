@@ -166,8 +166,7 @@ public sealed class SqliteStorageService : IRelationalDbStorageService
         {
             var command = _connection.CreateCommand();
             command.CommandText = query;
-            var cmdReader = command.ExecuteReader();
-            return new SqliteDataReaderAdapter(cmdReader);
+            return new SqliteDataReaderAdapter(command.ExecuteReader());
         }
         catch (Exception ex)
         {

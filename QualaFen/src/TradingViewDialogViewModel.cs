@@ -204,8 +204,7 @@ internal sealed class TradingViewDialogViewModel : DialogViewModel
             // finished; a false result leaves the chart without a browser.
             if (await _browserContainer.GetInitializationTask())
             {
-                var browser = _browserContainer?.GetBrowser();
-                _chartHandler.SetBrowser(browser);
+                _chartHandler.SetBrowser(_browserContainer?.GetBrowser());
                 // The market is passed again here because the SetMarket call above ran before the
                 // browser was attached.
                 _chartHandler?.SetMarket(Market);

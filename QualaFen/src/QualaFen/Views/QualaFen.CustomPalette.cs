@@ -84,8 +84,7 @@ namespace QualaFen.Views
 				// dragged item's own row keeps it from trying to swap with itself.
 				if (listBoxItem != null && listBoxItem.Content != this._draggedItem)
 				{
-					object content = listBoxItem.Content;
-					this.MoveItem(content);
+					this.MoveItem(listBoxItem.Content);
 				}
 			}
 		}

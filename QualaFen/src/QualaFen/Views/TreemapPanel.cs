@@ -165,8 +165,7 @@ namespace QualaFen.Views {
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            int num = this.GetArrangeCount();
-            this.SetArrangeCount(num + 1);
+            this.SetArrangeCount(this.GetArrangeCount() + 1);
             if (this.layoutDirty || this.lastLayoutSize != finalSize)
             {
                 this.RecalculateLayout(finalSize);
@@ -208,8 +207,7 @@ namespace QualaFen.Views {
             // the next pass dirty.
             this.layoutDirty = false;
             this.lastLayoutSize = size;
-            int num = this.GetRecalcCount();
-            this.SetRecalcCount(num + 1);
+            this.SetRecalcCount(this.GetRecalcCount() + 1);
             List<double> widths = this.tiles.Select(tile => TextMeasurer.MeasureTokens(tile.GetItems())).ToList<double>();
             List<double> factors = this.tiles.Select<TickerTile, double>(this.GetTileFactor).ToList<double>();
             this.tileBounds = SegmentLayout.BuildLayout(widths, factors, size.Width, size.Height);
