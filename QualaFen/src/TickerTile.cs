@@ -387,7 +387,7 @@ internal sealed class TickerTile : Button
         {
         }
 
-        protected override string GetNameCore() => ((TickerTile)(object)Owner).GetDisplayText();
+        protected override string GetNameCore() => ((TickerTile)Owner).GetDisplayText();
 
         protected override string GetClassNameCore() => "TickerTile";
     }
