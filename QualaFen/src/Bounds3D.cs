@@ -1,11 +1,8 @@
 /// <summary>
-/// Minimum and maximum coordinates on three axes.
+/// A tile's rectangle, with the font size and vertical offset of its text.
 /// </summary>
 public struct Bounds3D
 {
-    /// <summary>
-    /// No check keeps the minimums at or below the maximums.
-    /// </summary>
     public double Left;
     public double Top;
     public double Width;

@@ -643,10 +643,10 @@ internal sealed partial class TickerWallViewModel : DialogViewModel<TickerWallVi
         private int _position;
         private TickerTile _tile;
 
-        public CoinEntry(Market market, int index)
+        public CoinEntry(Market market, int decimals)
         {
             Market = market;
-            _decimals = index;
+            _decimals = decimals;
         }
 
         public Market Market { get; }
