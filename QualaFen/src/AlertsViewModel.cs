@@ -37,7 +37,7 @@ internal sealed class AlertsViewModel : DialogViewModel<AlertsPageDialog>, IReop
     /// Reopening builds a fresh view model rather than reusing this one, whose service is disposed
     /// on closing.
     /// </summary>
-    public ClosedTab DescribeForReopen() => new ClosedTab(Title, () => new AlertsViewModel(), () => Dialog.SubDialog.ShowDialog(this), "alerts");
+    public ClosedTab DescribeForReopen() => new ClosedTab(Title, () => new AlertsViewModel(), () => Dialog.SubDialog.ShowDialog(new AlertsViewModel().BuildUp()), "alerts");
 
     public ILogger<AlertsViewModel> Logger { get; set; }
 

@@ -151,7 +151,7 @@ public static class StringUtils
         }
 
         // Wrapping in a paragraph makes the parser treat the text as element content; tags are
-        // stripped and entities decoded, so the result is plain text, not escaped HTML.
+        // stripped and entities are kept as written, so encoded markup stays encoded.
         var htmlInput = "<p>" + input + "</p>";
         var htmlDocument = new HtmlDocument();
         htmlDocument.LoadHtml(htmlInput);
